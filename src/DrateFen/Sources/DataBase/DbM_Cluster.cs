@@ -1,0 +1,25 @@
+using CommonClasses;
+
+namespace DrateFen.Sources.DataBase
+{
+    public static class DbM_Cluster
+    {
+
+        public static DbM M;
+        public static void Init()
+        {
+            M = new DbM();
+        }
+
+        public static void Close()
+        {
+            if (M != null)
+            {
+                M.Close();
+            }
+        }
+
+        public static string Stamp = "DrateFen DataBase";
+       
+    }
+}

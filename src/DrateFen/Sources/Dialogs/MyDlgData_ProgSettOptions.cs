@@ -1,0 +1,13 @@
+namespace DrateFen.Sources.Dialogs
+{
+    public class MyDlgData_ProgSettOptions : System.IDisposable
+    {
+        public MyDlgData_ProgSettOptions()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

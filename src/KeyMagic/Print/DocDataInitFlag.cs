@@ -1,0 +1,15 @@
+namespace KeyMagic.Print
+{
+	using System.Drawing.Printing;
+	using System.Windows.Forms;
+
+	public enum DocDataInitFlag
+	{
+		None = 0x00000000,
+
+		TotalPages = 0x00000001,
+		IsPreview = 0x00000002,
+		MxLinePerRow = 0x00000004,
+		MxNextPageRecs = 0x00000008
+	}
+}

@@ -1,0 +1,10 @@
+namespace KeyMagic.Print
+{
+	public enum ImgAlignment
+	{
+		Unknown = 0x00000000,
+		Left,
+		Right,
+		Centered
+	}
+}

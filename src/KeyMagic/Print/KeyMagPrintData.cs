@@ -1,0 +1,33 @@
+namespace KeyMagic.Print
+{
+	using System.Drawing.Printing;
+	using System.Windows.Forms;
+
+	public enum PrintMode
+	{
+		Unknown = 0x00000000,
+
+		Project_Settings = 0x00000001,
+		Program_Settings = 0x00000002,
+		Print            = 0x00000003
+	}
+	public enum MouseHitPos
+	{
+		NoWhere = 0x00000000,
+		OnItem,
+		OnItemSel,
+		OnItemSel_TopLeft,
+		OnItemSel_TopMiddle,
+		OnItemSel_TopRight,
+		OnItemSel_MiddleLeft,
+		OnItemSel_MiddleRight,
+		OnItemSel_BottomLeft,
+		OnItemSel_BottomMiddle,
+		OnItemSel_BottomRight,
+		OnMargin_Right,
+		OnMargin_Bottom,
+		OnMargin_BottomRight,
+		OnMargin_Left,
+		OnMargin_BottomLeft
+	}
+}

@@ -1,0 +1,2 @@
+namespace KeyMagic.Sources.DataBase.Misc.Address {
+}

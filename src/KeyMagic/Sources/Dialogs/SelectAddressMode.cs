@@ -1,0 +1,11 @@
+namespace KeyMagic.Sources.Dialogs {
+
+  public enum SelectAddressMode {
+    Undefined,
+
+    Address,
+
+    Logo,
+
+  }
+}

@@ -1,0 +1,11 @@
+namespace KeyMagic.Sources
+{
+    public enum ImpExcel_RowMode
+    {
+        Unknown = 0,
+
+        New,
+        Upd,
+        Ignored,
+    }
+}

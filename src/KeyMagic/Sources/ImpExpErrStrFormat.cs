@@ -1,0 +1,11 @@
+namespace KeyMagic.Sources
+{
+    public enum ImpExpErrStrFormat
+    {
+        Unknown = 0,
+
+        None,
+        Slash,
+        DashAndReturn,
+    }
+}

@@ -1,0 +1,11 @@
+namespace KeyMagic.Sources
+{
+    public enum ImpExpStage
+    {
+        Unknown = 0,
+
+        Load_Done,
+        Analyse_Done,
+        ImpExp_Done, 
+    }
+}

@@ -1,0 +1,14 @@
+namespace KeyMagic.Sources
+{
+    public enum KeyType
+    {
+        Undefined = 0,
+
+        Mech,
+        Elec,
+        MechElec_Suiting_Yes,
+        MechElec_Suiting_No,
+
+        PleaseSelect = 100,
+    }
+}

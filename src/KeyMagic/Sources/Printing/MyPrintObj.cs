@@ -1,0 +1,16 @@
+namespace KeyMagic.Sources.Printing {
+
+  public delegate void OnChanged();
+
+  public enum PrintDataMode {
+
+    Unknown,
+
+    Standard,
+
+    Consolidate,
+
+    KeyStateChg
+
+  }
+}

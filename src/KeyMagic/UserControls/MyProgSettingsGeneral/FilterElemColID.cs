@@ -1,0 +1,4 @@
+namespace KeyMagic.UserControls.MyProgSettingsGeneral {
+
+  public enum FilterElemColID { Desc, Pattern }
+}

@@ -1,0 +1,2 @@
+namespace KeyMagic.UserControls {
+}
