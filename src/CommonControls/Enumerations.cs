@@ -5,6 +5,16 @@ namespace CommonControls
 {
   #region ================== enums ==================
 
+  public enum BrushStyle
+  {
+    Solid,
+    Hatch_Percent30,
+    SmallCheckerBoard,
+    LinearGradient_LeftRight,
+    LinearGradient_TopDown,
+    DarkUpwardDiagonal
+  }
+
   public enum GridCmd
   {
     Unknown,

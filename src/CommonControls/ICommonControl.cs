@@ -1,5 +1,3 @@
-using MyClassCode.Sys.Component.DataOverview.MatrixRecord;
-using MyClassCode.Adapter.Matrix;
 using System.Drawing;
 using System.Windows.Forms;
 

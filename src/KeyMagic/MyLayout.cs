@@ -8,7 +8,6 @@ using KeyMagic.Sources.Journal;
 using KeyMagic.Sources.Printing;
 using KeyMagic.Types;
 using KeyMagic.UserControls;
-using KeyMagic.UserControls.MySingleGridCtrl;
 using KeyMagic.UserControls.MyTwoGridCtrl;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Drawing;
 using CommonClasses;
 using KeyMagic.Sources;
 using KeyMagic.UserControls;
-using KeyMagic.UserControls.MySingleGridCtrl;
 using KeyMagic.UserControls.MyTwoGridCtrl;
 using KeyMagic.Sources.Printing;
 

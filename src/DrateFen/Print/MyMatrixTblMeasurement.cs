@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using CommonClasses;
-using DrateFen.Sources;
-using DataBase = DrateFen.Sources.DataBase;
+using KeyMagic.Sources;
+using DataBase = KeyMagic.Sources.DataBase;
 
-namespace DrateFen.Print {
+namespace KeyMagic.Print {
     public class MyMatrixTblMeasurement {
         public MyCont_DocuObjMatrix DocuObjMatrix;
         public DocuObjTblType TblType;

@@ -1,7 +1,7 @@
 using CommonClasses;
-using DrateFen.Sources;
+using KeyMagic.Sources;
 
-namespace DrateFen.Print {
+namespace KeyMagic.Print {
     public class PrintObjMetrics_Struct : IMyPrintObjMetrics {
         MyPrintObj m_PrintObj;
         MyPrintDoc m_Doc;

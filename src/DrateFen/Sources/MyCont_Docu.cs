@@ -7,12 +7,12 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
-using DrateFen.Print;
-using DrateFen.Properties;
-using DrateFen.Sources.DataBase;
-using DrateFen.Sources.Dialogs;
+using KeyMagic.Print;
+using KeyMagic.Properties;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Dialogs;
 
-namespace DrateFen.Sources {
+namespace KeyMagic.Sources {
 
     /// <summary>
     /// The container class holding all data of one printing document.
@@ -209,16 +209,16 @@ namespace DrateFen.Sources {
             }
 
             switch (ImgID) {
-                case DrateFen.ImgID.DocuList_16x16: return DrateFen.ImgID.DocuList_NotUsed_16x16;
-                case DrateFen.ImgID.DocuLetter_16x16: return DrateFen.ImgID.DocuLetter_NotUsed_16x16;
-                case DrateFen.ImgID.DocuOrder_16x16: return DrateFen.ImgID.DocuOrder_NotUsed_16x16;
-                case DrateFen.ImgID.DocuMatrix_16x16: return DrateFen.ImgID.DocuMatrix_NotUsed_16x16;
-                case DrateFen.ImgID.Middle_16x16: return DrateFen.ImgID.Middle_NotUsed_16x16;
-                case DrateFen.ImgID.Header_16x16: return DrateFen.ImgID.Header_NotUsed_16x16;
-                case DrateFen.ImgID.Footer_16x16: return DrateFen.ImgID.Footer_NotUsed_16x16;
-                case DrateFen.ImgID.Options_16x16: return DrateFen.ImgID.Options_NotUsed_16x16;
+                case KeyMagic.ImgID.DocuList_16x16: return KeyMagic.ImgID.DocuList_NotUsed_16x16;
+                case KeyMagic.ImgID.DocuLetter_16x16: return KeyMagic.ImgID.DocuLetter_NotUsed_16x16;
+                case KeyMagic.ImgID.DocuOrder_16x16: return KeyMagic.ImgID.DocuOrder_NotUsed_16x16;
+                case KeyMagic.ImgID.DocuMatrix_16x16: return KeyMagic.ImgID.DocuMatrix_NotUsed_16x16;
+                case KeyMagic.ImgID.Middle_16x16: return KeyMagic.ImgID.Middle_NotUsed_16x16;
+                case KeyMagic.ImgID.Header_16x16: return KeyMagic.ImgID.Header_NotUsed_16x16;
+                case KeyMagic.ImgID.Footer_16x16: return KeyMagic.ImgID.Footer_NotUsed_16x16;
+                case KeyMagic.ImgID.Options_16x16: return KeyMagic.ImgID.Options_NotUsed_16x16;
             }
-            return DrateFen.ImgID.Warning1_16x16;
+            return KeyMagic.ImgID.Warning1_16x16;
         }
 
         public void SetTreeNodeImage(TreeNode Node) {
@@ -846,31 +846,31 @@ namespace DrateFen.Sources {
                     switch (type) {
                         case DocuObjAddrType.Sett:
                             text = MyCult.GetStr(StrID.Address);
-                            img = global::DrateFen.Properties.Resources.Address_16x16;
+                            img = global::KeyMagic.Properties.Resources.Address_16x16;
                             break;
                         case DocuObjAddrType.Pers:
                             text = MyCult.GetStr(StrID.Addr_Pers);
-                            img = global::DrateFen.Properties.Resources.Person_16x16;
+                            img = global::KeyMagic.Properties.Resources.Person_16x16;
                             break;
                         case DocuObjAddrType.Conn_Pers:
                             text = MyCult.GetStr(StrID.ConPers);
-                            img = global::DrateFen.Properties.Resources.MainCon;
+                            img = global::KeyMagic.Properties.Resources.MainCon;
                             break;
                         case DocuObjAddrType.Conn_Sett_Billing:
                             text = MyCult.GetStr(StrID.Billing_Addr);
-                            img = global::DrateFen.Properties.Resources.MainCon;
+                            img = global::KeyMagic.Properties.Resources.MainCon;
                             break;
                         case DocuObjAddrType.Conn_Sett_Recipient:
                             text = MyCult.GetStr(StrID.Recipient_Addr);
-                            img = global::DrateFen.Properties.Resources.MainCon;
+                            img = global::KeyMagic.Properties.Resources.MainCon;
                             break;
                         case DocuObjAddrType.Conn_Sett_Sender:
                             text = MyCult.GetStr(StrID.Sender_Addr);
-                            img = global::DrateFen.Properties.Resources.MainCon;
+                            img = global::KeyMagic.Properties.Resources.MainCon;
                             break;
                         case DocuObjAddrType.Conn_Sett_Shipping:
                             text = MyCult.GetStr(StrID.Shipping_Addr);
-                            img = global::DrateFen.Properties.Resources.MainCon;
+                            img = global::KeyMagic.Properties.Resources.MainCon;
                             break;
 
                         default:

@@ -1,7 +1,7 @@
 using CommonClasses;
 using CommonControls;
-using DrateFen.Print;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Print;
+using KeyMagic.Sources.DataBase;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public abstract class MyContainer<T> : IMyContainer where T : MyContainer<T>, new()
     {

@@ -6,14 +6,11 @@ using System.Linq;
 
 using CommonClasses;
 using CommonControls;
-using CommonGridView;
-using CommonSpecControls;
 
-using DrateFen.Parents;
-using DrateFen.Sources.DataBase;
-using DrateFen.UserControls;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.UserControls;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public partial class MyCtrlData_Struct
     {

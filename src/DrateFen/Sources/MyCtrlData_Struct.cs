@@ -4,17 +4,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
-using DrateFen.Dlgs;
-using DrateFen.Packs;
-using DrateFen.Properties;
-using DrateFen.Reports;
-using DrateFen.Sources;
-using DrateFen.Sources.DataBase;
-using DrateFen.Sources.Locksys;
-using DrateFen.Sources.Niox.Lenses;
-using DrateFen.UserControls;
+using KeyMagic.Properties;
+using KeyMagic.Sources;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.UserControls;
 
-namespace DrateFen.Sources {
+namespace KeyMagic.Sources {
 	public partial class MyCtrlData_Struct {
 		public StructItemID m_item_id;
 		public MyStu_YN m_stu_yn;
@@ -296,7 +291,7 @@ namespace DrateFen.Sources {
 
 		static UserControls.MyUserControl loadedCtrl;
 
-		private static void DoEvent(DrateFen.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec) {
+		private static void DoEvent(KeyMagic.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec) {
 			if (loadedCtrl == null) {
 				return;
 			}
@@ -322,15 +317,15 @@ namespace DrateFen.Sources {
 			Ctrl.m_HG_Data.Refresh(Ctrl.myCtrlOverviewHG, true);
 		}
 
-		public static void OnEvent_Ins(DrateFen.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, InsFlag flag) {
+		public static void OnEvent_Ins(KeyMagic.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, InsFlag flag) {
 			DoEvent(rec);
 		}
 
-		public static void OnEvent_Del(DrateFen.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, DelFlag flag) {
+		public static void OnEvent_Del(KeyMagic.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, DelFlag flag) {
 			DoEvent(rec);
 		}
 
-		public static void OnEvent_Upd(DrateFen.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, UpdFlag flag) {
+		public static void OnEvent_Upd(KeyMagic.Sources.DataBase.MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec, UpdFlag flag) {
 			DoEvent(rec);
 		}
 
@@ -491,7 +486,7 @@ namespace DrateFen.Sources {
 				}
 				grid = maskCtrl.Grid;
 			}
-			DrateFen.Sources.DataBase.MyTblMain_Module sql_generic = grid == myGrid1a ? Tbl1a : Tbl1b;
+			KeyMagic.Sources.DataBase.MyTblMain_Module sql_generic = grid == myGrid1a ? Tbl1a : Tbl1b;
 			switch (Action) {
 			case MainAction.ScreenShot_Data:
 			case MainAction.Grid_ClipBoard_Copy:

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 
-namespace DrateFen.Sources {
+namespace KeyMagic.Sources {
     public class MyGraphics {
         private struct STRUCT_RECT {
             public int left;

@@ -9,10 +9,10 @@ using System.Threading;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
-using DrateFen.Sources.DataBase;
-using DrateFen.Threading;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Threading;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
   {
   public class MyKwdModExp : MyKwdMod
     {

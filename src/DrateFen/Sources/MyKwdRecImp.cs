@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using CommonClasses;
-using DrateFen.Sources.DataBase;
-using MyRecB = DrateFen.Sources.DataBase.MyDbMaster<DrateFen.Sources.DataBase.TblID_Main, DrateFen.Sources.DataBase.FldID_Main>.MyRecB;
+using KeyMagic.Sources.DataBase;
+using MyRecB = KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>.MyRecB;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyKwdRecImp : IMyImpExpRowObject<int>
     {

@@ -4,7 +4,7 @@ using System.Linq;
 using CommonClasses;
 using MyPath = CommonClasses.MyPath;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     #region Lic File Online
 

@@ -11,16 +11,16 @@ using Microsoft.Win32;
 
 using CommonClasses;
 using CommonControls;
-using DrateFen.UserControls;
-using DrateFen.Sources.Dialogs;
-using DrateFen.Sources.DataBase;
-using DrateFen.Sources.Forms_and_Controls;
-using DrateFen.Sources.Journal;
-using DrateFen.Sources.Printing;
-using DrateFen.Sources.Threading;
+using KeyMagic.UserControls;
+using KeyMagic.Sources.Dialogs;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Forms_and_Controls;
+using KeyMagic.Sources.Journal;
+using KeyMagic.Sources.Printing;
+using KeyMagic.Sources.Threading;
 
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
 	public class MyMainAction
 	{
@@ -103,7 +103,7 @@ namespace DrateFen.Sources
 
 		#region on Convert Action to MainAction
 
-		static MainAction _FnctKey2MainAction(DrateFen.FnctKey Key)
+		static MainAction _FnctKey2MainAction(KeyMagic.FnctKey Key)
 		{
 			MyCont_User_Template Template = DbM_Cluster.M.p_Rec_User.p_Container.p_Template;
 
@@ -175,8 +175,8 @@ namespace DrateFen.Sources
 			else if (ActionObj.GetType() == typeof(MyFldMain)) {
 				Result = _Fld2MainAction((MyFldMain)ActionObj);
 			}
-			else if (ActionObj.GetType() == typeof(DrateFen.FnctKey)) {
-				Result = _FnctKey2MainAction((DrateFen.FnctKey)ActionObj);
+			else if (ActionObj.GetType() == typeof(KeyMagic.FnctKey)) {
+				Result = _FnctKey2MainAction((KeyMagic.FnctKey)ActionObj);
 			}
 
 			if (MyEnvironment.p_ShowDebugMsgBox && Result == MainAction.Unknown) {

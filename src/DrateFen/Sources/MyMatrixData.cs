@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonClasses;
 using CommonControls;
-using DrateFen.Sources.DataBase;
-using DrateFen.Threading;
-namespace DrateFen.Sources {
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Threading;
+namespace KeyMagic.Sources {
 
     /// <summary>
     /// Hält die 'Matrix'-Informationen zu einer Schließung.

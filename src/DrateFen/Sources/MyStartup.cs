@@ -9,12 +9,11 @@ using System.Windows.Forms;
 
 using CommonClasses;
 using CommonControls;
-using DrateFen.Sources.DataBase;
-using DrateFen.Sources.Forms_and_Controls;
-using DrateFen.Types;
-using DrateFen.Types.Forms_and_Controls;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Forms_and_Controls;
+using KeyMagic.Types;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyStartup
     {
@@ -176,7 +175,7 @@ namespace DrateFen.Sources
         #region [public] (static) Do Work; Terminate
         public static void DoWork
         (
-              DrateFen.Sources.Forms_and_Controls.SplashForm splashForm
+              KeyMagic.Sources.Forms_and_Controls.SplashForm splashForm
         )
         {
             if (Instance == null)

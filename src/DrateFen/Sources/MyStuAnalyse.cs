@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using CommonClasses;
-using DrateFen.Sources.Stu.Enums;
-using DrateFen.Sources.Article;
+using KeyMagic.Sources.Article;
 
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     /// <summary>
     /// Authorization code analyse

@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
 using CommonClasses;
-using DrateFen.Sources.Stu.Enums;
 
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyStuCriteria
     {

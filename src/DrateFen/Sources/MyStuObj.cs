@@ -1,7 +1,6 @@
 using System;
-using DrateFen.Sources.Stu.Enums;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyStuObj
     {

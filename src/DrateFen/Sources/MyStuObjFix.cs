@@ -1,8 +1,8 @@
 using CommonClasses;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Sources.DataBase;
 using System;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyStuObjFix
     {

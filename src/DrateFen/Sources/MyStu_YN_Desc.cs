@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using CommonClasses;
 
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public class MyStu_YN_Desc
     {

@@ -1,4 +1,4 @@
-namespace DrateFen.Sources
+namespace KeyMagic.Sources
 {
     public enum StrID : int
     {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace DrateFen.UserControls
+namespace KeyMagic.UserControls
 {
   public class MyFlowPanelMetrics
   {

@@ -1,9 +1,9 @@
 using System.Windows.Forms;
 
 using CommonClasses;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Sources.DataBase;
 
-namespace DrateFen.UserControls
+namespace KeyMagic.UserControls
 {
   public class MyMaskGroupInfo
   {

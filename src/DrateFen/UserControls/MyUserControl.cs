@@ -1,13 +1,8 @@
 using CommonClasses;
 using CommonControls;
-using DrateFen.Controls;
-using DrateFen.Enums;
-using DrateFen.Sources;
-using DrateFen.Sources.DataBase;
-using DrateFen.Sources.DataBase.Tables;
-using DrateFen.Threading;
-using DrateFen.UserControls.SettingsModules.Projects.LogFile;
-using VALSAFEN_AudioLibrary.Sources;
+using KeyMagic.Sources;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Threading;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +11,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace DrateFen.UserControls
+namespace KeyMagic.UserControls
 {
     public class MyUserControl : UserControl
     {

@@ -6,8 +6,6 @@ using System.Net.Sockets;
 using System.Security.Policy;
 using System.Windows.Forms;
 
-using KeyMagic.Forms;
-using RDFD_MsgBox;
 using static KeyMagic.Sources.Matrix;
 using static KeyMagic.Sources.Overall;
 

@@ -1,6 +1,5 @@
 using CommonClasses;
 using CommonControls;
-using CommonControls.Filter;
 using KeyMagic.Properties;
 using KeyMagic.Sources.DataBase;
 using System.Linq;

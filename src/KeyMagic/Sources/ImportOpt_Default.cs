@@ -1,9 +1,7 @@
 using CommonClasses;
 using CommonControls;
-using CommonControls.Filter;
 using KeyMagic.Sources.DataBase;
 using System.Drawing;
-using KeyMagic.Sources.Exchange;
 using KeyMagic.Properties;
 
 namespace KeyMagic.Sources

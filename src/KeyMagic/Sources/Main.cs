@@ -1,9 +1,5 @@
 using CommonClasses;
 using KeyMagic.Sources.DataBase;
-using KeyMagic.Sources.Formulas;
-using KeyMagic.Sources.ObjDef;
-using KeyMagic.Sources.Project;
-using KeyMagic.Sources.Skin;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

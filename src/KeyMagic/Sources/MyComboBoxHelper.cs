@@ -1,33 +1,11 @@
 using KeyMagic.Sources.Article;
-using KeyMagic.Sources.Common.MyFtp;
 using KeyMagic.Sources.DataBase;
 using System.Drawing;
 using System.Drawing.Printing;
-using USB_Licensing.Device;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Properties;
-using KeyMagic.Sources.Administration;
-using KeyMagic.Sources.Backup;
-using KeyMagic.Sources.Common;
-using KeyMagic.Sources.Common.MyAnalysis;
-using KeyMagic.Sources.Common.MyAutoFix;
-using KeyMagic.Sources.Common.MyEmail;
-using KeyMagic.Sources.Common.MyExportImport;
-using KeyMagic.Sources.Common.MyImportWeb;
-using KeyMagic.Sources.Common.MyMigration;
-using KeyMagic.Sources.Common.MySDK;
-using KeyMagic.Sources.DataBase.Migration;
-using KeyMagic.Sources.LicenseManagement;
-using KeyMagic.Sources.POSinterface;
-using KeyMagic.Sources.Print;
-using KeyMagic.Sources.Project;
-using KeyMagic.Sources.Routing;
-using KeyMagic.Sources.Tableview;
 using KeyMagic.Sources.Tools;
-using KeyMagic.Sources.Update;
-using KeyMagic.Sources.Vacation;
-using SharpFragment;
 
 namespace KeyMagic.Sources
 {

@@ -4,7 +4,6 @@ using KeyMagic.Properties;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.UserControls;
-using ServerCommon;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

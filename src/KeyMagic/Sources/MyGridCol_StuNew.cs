@@ -1,7 +1,6 @@
 using System.Drawing;
 using CommonClasses;
 using CommonControls;
-using DlgStd;
 using KeyMagic.Properties;
 using KeyMagic.Sources.DataBase;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CommonClasses;
 using CommonControls;
-using DlgStd;
 using KeyMagic.Properties;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.UserControls;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using KeyMagic.Sources.DataBase;
-using KeyWin1252.EntireKM.Part2.Standards.InbOtb;
 
 using CommonClasses;
 using CommonControls;

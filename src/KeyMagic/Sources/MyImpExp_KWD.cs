@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
-using CommonControls.ControlObjects;
-using CommonControls.Wizard;
-using CommonDialogs;
 using KeyMagic.Sources;
 using KeyMagic.Sources.DataBase;
 

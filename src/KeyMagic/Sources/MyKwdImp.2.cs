@@ -1,5 +1,4 @@
 using CommonClasses;
-using CommonClasses.Sources;
 using KeyMagic.Sources.Article;
 using KeyMagic.Sources.DataBase;
 using System;

@@ -1,6 +1,5 @@
 using CommonClasses;
 using CommonControls;
-using KeyMagic.Languages;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.Threading;

@@ -1,5 +1,4 @@
 using CommonClasses;
-using CommonControls.Filter;
 using KeyMagic.Sources.DataBase;
 using System.Linq;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using CommonStyles;
 using KeyMagic.Sources.DataBase;
 using CommonClasses;
-using DataAccesses;
 using CommonControls;
-using KeyMagic.Sources.DataBase.Manager;
 
 namespace KeyMagic.Sources
 {

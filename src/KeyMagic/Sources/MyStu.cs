@@ -9,8 +9,6 @@ using CommonControls;
 using VistaDB.DDA;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.UserControls;
-using KeyMagic.Sources.DataBaseInterfaces;
-using KeyMagic.SpecialLibrary;
 using KeyMagic.Properties;
 
 namespace KeyMagic.Sources

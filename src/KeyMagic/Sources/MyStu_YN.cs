@@ -5,9 +5,7 @@ using System.Text;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Sources;
-using KeyMagic.Sources.CylSufi;
 using KeyMagic.Sources.DataBase;
-using KeyMagic.Sources.KeySufi;
 using KeyMagic.UserControls;
 
 namespace KeyMagic.Sources {

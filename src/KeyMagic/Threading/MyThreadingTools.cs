@@ -1,7 +1,5 @@
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Forms_and_Controls;
-using KeyMagic.Sources.Global;
-using KeyMagic.Sources.Misc;
 using KeyMagic.Sources.Threading;
 using System.Windows.Forms;
 

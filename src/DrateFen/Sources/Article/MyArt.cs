@@ -4,10 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 
 using CommonClasses;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Sources.DataBase;
 using CommonControls;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
   public class MyArt
   {

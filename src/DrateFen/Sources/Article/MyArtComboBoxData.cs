@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CommonClasses;
 using CommonControls;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
     // 物品Comb/物品一覧Comb用データ
     public class MyArtComboBoxData

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
     // 変数配列の制約条件
     public class MyConstraints
@@ -107,4 +107,4 @@ namespace DrateFen.Sources.Article
             return dicConst;
         } // public static MyDictionary<int, MyConstraints> Populate
     } // public class MyConstraints
-} // namespace DrateFen.Sources.Article
+} // namespace KeyMagic.Sources.Article

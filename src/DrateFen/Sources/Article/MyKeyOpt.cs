@@ -1,7 +1,7 @@
 using CommonClasses;
 using System;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
     // 変数⇒Optの対応をスッキリさせるために
     // データ管理が厳しければ MyHashSet<(int LocalOptID, MyValDesc ValDesc)> にしてもいいかもしれない
@@ -46,4 +46,4 @@ namespace DrateFen.Sources.Article
             return iRes;
         }
     } // public class MyKeyOpt
-} // namespace DrateFen.Sources.Article
+} // namespace KeyMagic.Sources.Article

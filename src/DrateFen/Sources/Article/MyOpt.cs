@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
     // ▼ Opt（基幹アプリケーションに対する別のオプション）
     //   (例 日本語版基幹アプリケーションの 消費税率8%/10%の指定)
@@ -262,4 +262,4 @@ namespace DrateFen.Sources.Article
             return a;
         }
     } // public class MyOpt
-} // namespace DrateFen.Sources.Article
+} // namespace KeyMagic.Sources.Article

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CommonClasses;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
     // 変数⇒Optの依存関係コレクションにおける
     // 一貫した「依存関係」の保持

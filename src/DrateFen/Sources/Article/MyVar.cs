@@ -1,9 +1,8 @@
 using CommonClasses;
-using DrateFen.Sources.Dat;
 using System;
 using System.Linq;
 
-namespace DrateFen.Sources.Article
+namespace KeyMagic.Sources.Article
 {
   public class MyVar
   {

@@ -1,13 +1,12 @@
 using CommonClasses;
 using CommonControls;
-using DrateFen.Sources.DataLayer;
-using DrateFen.UserControls;
+using KeyMagic.UserControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static DrateFen.Sources.DataLayer.DbM_Common;
+using static KeyMagic.Sources.DataBase.DbM_Common;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class DbM : DbM_Common
     {

@@ -1,6 +1,6 @@
 using CommonClasses;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public static class DbM_Cluster
     {

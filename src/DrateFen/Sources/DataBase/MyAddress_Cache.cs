@@ -1,9 +1,9 @@
 using CommonClasses;
 using CommonControls;
 using System.Collections.Generic;
-using static DrateFen.Sources.DataBase.MyDbMaster<DrateFen.Sources.DataBase.TblID_Main, DrateFen.Sources.DataBase.FldID_Main>;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class MyAddress_Cache
     {

@@ -1,4 +1,4 @@
-namespace DrateFen.Sources.DataBase;
+namespace KeyMagic.Sources.DataBase;
 
 public class MyContU_System : MyDbMaster<TblID_WndUser, FldID_WndUser>.MyContB
 {

@@ -1,7 +1,7 @@
 using CommonClasses;
 using System.Text;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class MyCont_Cyl : MyDbMaster<TblID_Main, FldID_Main>.MyContB
     {

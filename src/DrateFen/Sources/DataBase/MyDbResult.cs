@@ -1,7 +1,7 @@
 using System;
 using VistaDB.Diagnostic;
 using VistaDB.Provider;
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class MyVistaParam
     {

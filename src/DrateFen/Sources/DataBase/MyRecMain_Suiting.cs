@@ -6,9 +6,9 @@ using CommonControls;
 using VistaDB.DDA;
 using VistaDB.Engine.Internal.Scripting;
 using System.Windows.Forms;
-using DrateFen.Sources.Dialogs;
+using KeyMagic.Sources.Dialogs;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class MyRecMain_Suiting : MyDbMaster<TblID_Main, FldID_Main>.MyRecB, IMyMatrixRec_Suiting, IMyRecMain_Protect, IMyRecMain_KeyOrCylOrSuiting
     {

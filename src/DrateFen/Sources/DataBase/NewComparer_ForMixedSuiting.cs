@@ -2,7 +2,7 @@ using CommonClasses;
 using CommonControls;
 using System.Collections.Generic;
 
-namespace DrateFen.Sources.DataBase
+namespace KeyMagic.Sources.DataBase
 {
     public class NewComparer_ForMixedSuiting : MyComparer<MyGridRowBase>
     {

@@ -1,13 +1,13 @@
 using CommonClasses;
 using CommonControls;
-using DrateFen.Properties;
-using DrateFen.Sources.Article;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Properties;
+using KeyMagic.Sources.Article;
+using KeyMagic.Sources.DataBase;
 using System;
 using System.Drawing;
 using System.Runtime;
 
-namespace DrateFen.Sources.Dialogs
+namespace KeyMagic.Sources.Dialogs
 {
   //## Class
   public class MyDlgData_Article : IDisposable
@@ -18,9 +18,9 @@ namespace DrateFen.Sources.Dialogs
 
       this.m_Rows = Grid.GetSelected();
 
-      this.m_DispMode = DrateFen.Sources.DataBase.DbU_Cluster.p_ArtDispMode;
+      this.m_DispMode = KeyMagic.Sources.DataBase.DbU_Cluster.p_ArtDispMode;
 
-      this.m_Dict_Art = new CommonClasses.MyDictionary<DrateFen.Sources.Article.MyArt, MyArtItem>();
+      this.m_Dict_Art = new CommonClasses.MyDictionary<KeyMagic.Sources.Article.MyArt, MyArtItem>();
       this.m_LockSysOK = true;
 
       this.m_Different = false;
@@ -33,31 +33,31 @@ namespace DrateFen.Sources.Dialogs
 
       this.m_Img_OptFeature = Resources.OptFeature_16x16;
 
-      DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl mrmkc = (DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl) this.m_Rows[ 0 ];
+      KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl mrmkc = (KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl) this.m_Rows[ 0 ];
 
-      foreach ( DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl row in (CommonClasses.MyList<CommonControls.MyGridRowBase>) this.m_Rows )
+      foreach ( KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl row in (CommonClasses.MyList<CommonControls.MyGridRowBase>) this.m_Rows )
       {
         if ( this.m_LockSysOK )
         {
-          this.m_LockSysOK = ((DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl) row).p_LockSysID == mrmkc.p_LockSysID;
+          this.m_LockSysOK = ((KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl) row).p_LockSysID == mrmkc.p_LockSysID;
         }
 
         if ( !this.m_Different )
         {
-          this.m_Different = mrmkc.p_Article.CompareTo( ((DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl) row).p_Article ) != 0;
+          this.m_Different = mrmkc.p_Article.CompareTo( ((KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl) row).p_Article ) != 0;
         }
       }
 
       this.m_IsKey = mrmkc.p_IsKey;
 
-      this.m_Tbl = (DrateFen.Sources.DataBase.MyTblMain) ( (DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl) mrmkc ).p_Tbl;
+      this.m_Tbl = (KeyMagic.Sources.DataBase.MyTblMain) ( (KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl) mrmkc ).p_Tbl;
 
-      DrateFen.Sources.DataBase.MyRecMain_LockSys lock_sys = mrmkc.GetForeignRec_LockSys();
+      KeyMagic.Sources.DataBase.MyRecMain_LockSys lock_sys = mrmkc.GetForeignRec_LockSys();
 
       if ( lock_sys == null )
       {
         this.m_Sys = SystemType.Empty;
-        this.m_FeatureInfo = DrateFen.Sources.Article.MyFeatureInfo.New_ByStr_DB( this.m_Sys, string.Empty );
+        this.m_FeatureInfo = KeyMagic.Sources.Article.MyFeatureInfo.New_ByStr_DB( this.m_Sys, string.Empty );
         this.m_location = MyLocation.Current;
       }
       else
@@ -67,13 +67,13 @@ namespace DrateFen.Sources.Dialogs
         this.m_location = lock_sys.p_Stu.Location;
       }
 
-      this.m_ArtComboBoxData = DrateFen.Sources.Article.MyArtData.GetComboBoxData( this.m_Sys, this.m_IsKey );
+      this.m_ArtComboBoxData = KeyMagic.Sources.Article.MyArtData.GetComboBoxData( this.m_Sys, this.m_IsKey );
 
-      this.OnArt_Init( (DrateFen.Sources.DataBase.MyDbMaster<DrateFen.Sources.DataBase.TblID_Main, DrateFen.Sources.DataBase.FldID_Main>.MyRecB) mrmkc );
+      this.OnArt_Init( (KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>.MyRecB) mrmkc );
     }
 
     //## Function
-    public bool OnArt_Chg( DrateFen.Sources.Article.MyArt Art )
+    public bool OnArt_Chg( KeyMagic.Sources.Article.MyArt Art )
     {
       var ret = ( this.m_ArtItem.Art != Art );
 
@@ -91,7 +91,7 @@ namespace DrateFen.Sources.Dialogs
 
 
     //## Function
-    public void OnArt_Init( DrateFen.Sources.DataBase.MyDbMaster<DrateFen.Sources.DataBase.TblID_Main, DrateFen.Sources.DataBase.FldID_Main>.MyRecB rec )
+    public void OnArt_Init( KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>.MyRecB rec )
     {
       this.AddArtItem( false, MyArtItem.New_ByRec( rec ) );
     }
@@ -112,12 +112,12 @@ namespace DrateFen.Sources.Dialogs
 
       this.m_Rows.ForEach( r =>
       {
-        DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl mrm = (DrateFen.Sources.DataBase.IMyRecMain_KeyOrCyl) r;
+        KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl mrm = (KeyMagic.Sources.DataBase.IMyRecMain_KeyOrCyl) r;
         mrm.p_Article = str;
-        ((DrateFen.Sources.DataBase.IMyRecB)mrm).UpdateRec( DrateFen.Sources.DataBase.UpdFlag.Article_Changed );
+        ((KeyMagic.Sources.DataBase.IMyRecB)mrm).UpdateRec( KeyMagic.Sources.DataBase.UpdFlag.Article_Changed );
       });
 
-      DrateFen.Sources.DataBase.DbU_Cluster.p_ArtDispMode = this.m_DispMode;
+      KeyMagic.Sources.DataBase.DbU_Cluster.p_ArtDispMode = this.m_DispMode;
     }
 
     public void Dispose()
@@ -135,21 +135,21 @@ namespace DrateFen.Sources.Dialogs
 
     public MyTblMain m_Tbl;
 
-    public CommonClasses.MyDictionary<DrateFen.Sources.Article.MyArt, MyArtItem> m_Dict_Art;
+    public CommonClasses.MyDictionary<KeyMagic.Sources.Article.MyArt, MyArtItem> m_Dict_Art;
 
     public MyArtItem m_ArtItem;
 
     public CommonControls.MyGrid m_Grid_Art;
 
-    public DrateFen.Sources.Article.ArtDispMode m_DispMode;
+    public KeyMagic.Sources.Article.ArtDispMode m_DispMode;
 
-    public DrateFen.Sources.Article.ArtType m_ArtType;
+    public KeyMagic.Sources.Article.ArtType m_ArtType;
 
     public CommonClasses.SystemType m_Sys;
 
-    public DrateFen.Sources.Article.MyFeatureInfo m_FeatureInfo;
+    public KeyMagic.Sources.Article.MyFeatureInfo m_FeatureInfo;
 
-    public DrateFen.Sources.Article.MyArtComboBoxData m_ArtComboBoxData;
+    public KeyMagic.Sources.Article.MyArtComboBoxData m_ArtComboBoxData;
 
     public Image m_Img_OptDefault;
 

@@ -1,4 +1,4 @@
-namespace DrateFen.Sources.Dialogs
+namespace KeyMagic.Sources.Dialogs
 {
     public class MyDlgData_ProgSettOptions : System.IDisposable
     {

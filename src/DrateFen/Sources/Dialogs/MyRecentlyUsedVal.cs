@@ -1,8 +1,8 @@
 using CommonClasses;
-using DrateFen.Sources.DataBase;
+using KeyMagic.Sources.DataBase;
 
 
-namespace DrateFen.Sources.Dialogs
+namespace KeyMagic.Sources.Dialogs
 {
     public class MyRecentlyUsedVal
     {

@@ -1,10 +1,10 @@
 using CommonClasses;
-using DrateFen.UserControls;
+using KeyMagic.UserControls;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace DrateFen.Sources.Forms_and_Controls
+namespace KeyMagic.Sources.Forms_and_Controls
 {
     // メインメニュー専用_メニューアイテム
     // （汎用化するなら自前イベントをビルトインにするのがいいかもしれない

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using CommonClasses;
 using CommonControls;
-using CommonDialogs;
 
 namespace KeyMagic.Sources.DataBase
 {

@@ -1,6 +1,5 @@
 using CommonClasses;
 using CommonControls;
-using CommonDialogs;
 using System.Text;
 using System.Windows.Forms;
 

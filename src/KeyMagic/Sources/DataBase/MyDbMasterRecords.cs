@@ -1,16 +1,4 @@
-using KeyMagic.Sources.DataBase.Main;
-using KeyMagic.Sources.DataBase.Main.Jour;
-using KeyMagic.Sources.DataBase.Main.KeyOrCyl;
-using KeyMagic.Sources.DataBase.Main.KeyOrCyl.Jour;
-using KeyMagic.Sources.DataBase.Main.Suiting;
-using KeyMagic.Sources.DataBase.Main.Suiting.BuildedRec;
-using KeyMagic.Sources.DataBase.Main.Suiting.KeyOrCylRec;
-using KeyMagic.Sources.DataBase.Main.Suiting.KeyOrCylRec.Jour;
-using KeyMagic.Sources.DataBase.Sys.ProgUser.Priv;
-using KeyMagic.Sources.DataBase.Sys.WndUser;
 using KeyMagic.Sources.Dialogs;
-using KeyMagic.Sources.Global;
-using KeyMagic.Sources.Misc;
 using System;
 
 namespace KeyMagic.Sources.DataBase {

@@ -1,14 +1,12 @@
 using CommonClasses;
 using CommonControls;
-using CompareSw;
 using KeyMagic.Sources.Article;
 using KeyMagic.Sources.DataBase;
-using KeyMagic.Sources.DataBase.SubCont;
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using static CompareSw.MyDbM_Cluster;
-using static CompareSw.MyDbMaster<CompareSw.TblID_Main, CompareSw.FldID_Main>;
+using static KeyMagic.Sources.DataBase.MyDbM_Cluster;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
 {

@@ -4,7 +4,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using VisualControls;
 using static KeyMagic.Sources.DataBase.DbM_Common;
 using static KeyMagic.Sources.DataBase.MyRecMain_LockSys;
 

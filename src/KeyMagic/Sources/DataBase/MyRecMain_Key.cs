@@ -1,8 +1,6 @@
 using CommonClasses;
 using CommonControls;
-using KeyMagic.Common;
 using KeyMagic.Sources.Article;
-using KeyMagic.Sources.DataBase.InclFiles;
 using System;
 using System.Linq;
 

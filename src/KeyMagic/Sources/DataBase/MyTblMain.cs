@@ -1,6 +1,5 @@
 using CommonClasses;
 using CommonControls;
-using CommonInterfaceClasses;
 using KeyMagic.UserControls;
 using System;
 using System.Collections.Generic;

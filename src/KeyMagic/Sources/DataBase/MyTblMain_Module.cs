@@ -5,14 +5,9 @@ using System.Linq;
 
 using CommonClasses;
 using CommonControls;
-using CommonControls.Common;
-using CommonControls.Layout;
-using CommonControls.Matrix;
 using KeyMagic.Properties;
-using KeyMagic.Windows;
 using System.Windows.Forms;
 using System.Drawing;
-using CommonControls.MyPanels;
 
 namespace KeyMagic.Sources.DataBase
 {

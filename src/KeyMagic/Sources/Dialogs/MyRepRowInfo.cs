@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using StrRes;
 using KeyMagic.Properties;
 using CommonClasses;
 using System.Drawing;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Sources.DataBase;
-using StrRes;
 
 namespace KeyMagic.Sources.Dialogs
 {

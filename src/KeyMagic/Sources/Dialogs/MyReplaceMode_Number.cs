@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
-using StrRes;
 
 namespace KeyMagic.Sources.Dialogs
 {

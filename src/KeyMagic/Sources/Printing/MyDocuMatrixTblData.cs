@@ -1,8 +1,5 @@
 using KeyMagic.UserControls;
-using KeyMagic.Forms;
-using KeyMagic.Help;
 
-using Service;
 
 namespace KeyMagic.Sources.Printing
 {

@@ -1,0 +1,7 @@
+namespace CommonClasses
+{
+    public interface IMyKeyItem<K>
+    {
+        K p_Key { get; }
+    }
+}

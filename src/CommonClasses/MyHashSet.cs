@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace CommonClasses
+{
+    public class MyHashSet<T> : HashSet<T>, IDisposable
+    {
+        public MyHashSet()
+        {
+        }
+
+        public MyHashSet(IEnumerable<T> Items) : base(Items)
+        {
+        }
+
+        public bool TryAdd(T Item)
+        {
+            return Add(Item);
+        }
+
+        public void Dispose()
+        {
+            Clear();
+        }
+    }
+}
