@@ -605,4 +605,42 @@ namespace CommonClasses
         SAM59_LegicPrime = 0x440000,
         SAM64_LegicPrime = 0x480000,
     }
+
+    [Flags]
+    public enum CtrlFlag
+    {
+        None = 0,
+        Init = 0x1,
+        Refresh = 0x2,
+        Columns = 0x4,
+        Lang = 0x8,
+        Language = Lang,
+        Culture = Lang,
+        Lock = 0x10,
+        Sort = 0x20,
+        GridColumnOrderOrCnt = 0x40,
+        GridColumnResize = 0x80,
+        Overview = 0x100,
+        SimulateGridSelChanged = 0x200,
+        SelectTree = 0x400,
+        KeyLinkMask = 0x800,
+        Privileges = 0x1000,
+        OnBlackList_Changed = 0x2000,
+        OnColorTheme_Changed = 0x4000,
+        OnSomethingChanged_PlzRefreshMeIfYouHaveAContextMenu = 0x8000,
+        DB_All = Overview | Lock | Privileges | KeyLinkMask
+    }
+
+    public enum ProgramEvent
+    {
+        Ctrl
+    }
+
+    public enum WM_Msg
+    {
+        WM_NCLBUTTONDOWN = 0xA1,
+        WM_KEYDOWN = 0x100,
+        WM_SYSKEYDOWN = 0x104,
+        WM_LBUTTONDOWN = 0x201
+    }
 }

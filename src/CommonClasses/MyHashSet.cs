@@ -18,6 +18,21 @@ namespace CommonClasses
             return Add(Item);
         }
 
+        public void AddRange(IEnumerable<T> Items)
+        {
+            UnionWith(Items);
+        }
+
+        public void TryAddRange(IEnumerable<T> Items)
+        {
+            UnionWith(Items);
+        }
+
+        public bool TryRem(T Item)
+        {
+            return Remove(Item);
+        }
+
         public void Dispose()
         {
             Clear();

@@ -6,6 +6,8 @@ namespace CommonClasses
 {
     public class MyList<T> : List<T>, IDisposable
     {
+        public IComparer<T> p_Comparer { get; set; }
+
         public MyList()
         {
         }
@@ -26,12 +28,83 @@ namespace CommonClasses
             }
         }
 
+        public MyList<T> Add2(Action<MyList<T>> Fill)
+        {
+            Fill(this);
+            return this;
+        }
+
+        public void SortExt(IComparer<T> Comparer)
+        {
+            var sorted = this.OrderBy(x => x, Comparer).ToArray();
+            Clear();
+            AddRange(sorted);
+        }
+
+        public T TryGetOrDefault(int Index)
+        {
+            return Index >= 0 && Index < Count ? this[Index] : default(T);
+        }
+
         public bool TryRemove(Predicate<T> Match)
         {
             int i = FindIndex(Match);
             if (i < 0) return false;
             RemoveAt(i);
             return true;
+        }
+
+        public bool RemoveFirst(Predicate<T> Match)
+        {
+            return TryRemove(Match);
+        }
+
+        public void Move(int From, int To)
+        {
+            T item = this[From];
+            RemoveAt(From);
+            Insert(To > From ? To - 1 : To, item);
+        }
+
+        public void Move(T Item, int To)
+        {
+            int From = IndexOf(Item);
+            if (From >= 0) Move(From, To);
+        }
+
+        public new int Add(T Item)
+        {
+            if (p_Comparer == null)
+            {
+                base.Add(Item);
+                return Count - 1;
+            }
+            int i = BinarySearch(Item, p_Comparer);
+            if (i < 0) i = ~i;
+            Insert(i, Item);
+            return i;
+        }
+
+        public int Modify(int Index, T Item)
+        {
+            if (p_Comparer == null)
+            {
+                this[Index] = Item;
+                return Index;
+            }
+            RemoveAt(Index);
+            return Add(Item);
+        }
+
+        public IEnumerable<(T Item, int Index)> WithIndex()
+        {
+            return this.Select((x, i) => (x, i));
+        }
+
+        public static MyList<T> SaveDispose(MyList<T> List)
+        {
+            List?.Dispose();
+            return null;
         }
 
         public void Dispose()

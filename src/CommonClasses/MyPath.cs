@@ -230,7 +230,11 @@ namespace CommonClasses
                     {
                         // Schlüssel trimmen und in Großbuchstaben
                         var key = split[0].Trim().ToUpper();
-                        if (dict.TryGetValue(key, out var pathItem))
+                        if (key == "HOSTHTTPS")
+                        {
+                            MyPath.dict[PathItemID.Host_Https] = split[1].Trim();
+                        }
+                        else if (dict.TryGetValue(key, out var pathItem))
                         {
                             // Werte des Pfades setzen
                             var val = split[1].Trim();

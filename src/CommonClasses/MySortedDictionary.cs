@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace CommonClasses
 {
     public class MySortedDictionary<K, V> : SortedDictionary<K, V>, IDisposable
     {
-        private IComparer<V> m_ValueComparer;
+        public IComparer<V> p_Comparer { get; set; }
 
         public MySortedDictionary()
         {
@@ -14,17 +13,46 @@ namespace CommonClasses
 
         public MySortedDictionary(IComparer<V> ValueComparer)
         {
-            m_ValueComparer = ValueComparer;
+            p_Comparer = ValueComparer;
         }
+
+        public int p_Count => Count;
 
         public MyList<V> p_List
         {
             get
             {
                 var list = new MyList<V>(Values);
-                if (m_ValueComparer != null) list.Sort(m_ValueComparer);
+                if (p_Comparer != null) list.SortExt(p_Comparer);
                 return list;
             }
+        }
+
+        public void SortExt(IComparer<V> ValueComparer)
+        {
+            p_Comparer = ValueComparer;
+        }
+
+        public bool ContainesKey(K Key)
+        {
+            return ContainsKey(Key);
+        }
+
+        public bool TryAdd(K Key, V Value)
+        {
+            if (ContainsKey(Key)) return false;
+            Add(Key, Value);
+            return true;
+        }
+
+        public void TryAddOrModify(K Key, V Value)
+        {
+            this[Key] = Value;
+        }
+
+        public bool TryRemove(K Key)
+        {
+            return Remove(Key);
         }
 
         public void Dispose()

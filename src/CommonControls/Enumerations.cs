@@ -15,6 +15,182 @@ namespace CommonControls
     DarkUpwardDiagonal
   }
 
+  [Flags]
+  public enum CellInfoFlag
+  {
+    None = 0,
+    Bold = 0x1,
+    FixedPitch = 0x2,
+    ForeMarked = 0x4,
+    BackError = 0x8,
+    Dual = 0x10,
+    Dual_Calc = 0x20,
+    Dual_Possible = 0x40,
+    NoBorder_Error = 0x80,
+    NoBorder_Marked = 0x100,
+    Error = 0x200,
+    Err = 0x400,
+    Err_MuteIfNormal = 0x800,
+    Warning = 0x1000,
+    ReadOnly = 0x2000,
+    Gray = 0x4000,
+    Italic = 0x8000,
+    AlignTopLeft = 0x10000,
+    UseBackColor = 0x20000,
+    UseBlackFont = 0x40000,
+    Row_Height_Normal = 0x80000,
+    Cell_Padding_Normal = 0x100000
+  }
+
+  [Flags]
+  public enum ComboBoxDrawFlag
+  {
+    None = 0,
+    Arrow = 0x1,
+    Disabled = 0x2,
+    Focused = 0x4,
+    ReadOnly = 0x8,
+    Selected = 0x10,
+    PaintOnGrid = 0x20,
+    OnError1 = 0x40,
+    OnError2 = 0x80
+  }
+
+  [Flags]
+  public enum ComboBoxFlag
+  {
+    EnableTextSearch = 0x1,
+    Text_Right = 0x2,
+    OnError1 = 0x4,
+    OnError2 = 0x8
+  }
+
+  [Flags]
+  public enum ComboBoxItemFlag
+  {
+    None = 0,
+    Normal = 0x1,
+    OnError1 = 0x2,
+    OnError2 = 0x4,
+    Invisible = 0x8,
+    Hide_SimpleMode = 0x10
+  }
+
+  public enum DynamicChildCtrlMode
+  {
+    CtrlCreate,
+    CtrlCreateByMouseHit,
+    CtrlChanged,
+    CtrlDestroy
+  }
+
+  public enum FindCmd
+  {
+    Execute,
+    Restore
+  }
+
+  public enum FindMode
+  {
+    Unknown,
+    Find,
+    Cancel,
+    FindStart = Find,
+    FindStop = Cancel
+  }
+
+  public enum FindOperator
+  {
+    None,
+    Empty,
+    EqualPartial,
+    EqualExact,
+    EqualValue,
+    WildCard,
+    WildCardMultiple,
+    WildCardSingle,
+    GreaterThan,
+    GreaterThanOrEqual,
+    Less,
+    LessOrEqual,
+    Range,
+    Duplicate
+  }
+
+  public enum GridAction
+  {
+    GetFlags,
+    GetColumns,
+    GetRows,
+    GetComparer,
+    SetComparer,
+    SetInitText,
+    Select_AfterLoad,
+    SelectRow,
+    SelectionChanging,
+    SelectionChanged,
+    Col_Sel_Changed,
+    ColChg,
+    ColDblClick,
+    RowDblClick,
+    RowsMoved,
+    RowsSwapped,
+    CanSwapRows,
+    GridDataSwapped,
+    IsCmdEnable,
+    PreCmdHook,
+    IsRadioBtnSet,
+    RadioBtnHit,
+    IsCheckBoxSet,
+    CheckBoxHit,
+    DynCtrl_Init,
+    DynCtrl_Chg,
+    DynCtrl_Destroy,
+    LeftMouseBtnClick_Anywhere,
+    RightMouseBtnClick_Col,
+    RightMouseBtnClick_ColTitle,
+    New,
+    Save,
+    QryDel,
+    Del,
+    Cpy,
+    CpyShowDlg,
+    FindShowDlg,
+    Goto,
+    Add,
+    Rem,
+    Print,
+    Replace,
+    Export,
+    OrderUndo,
+    StatusChg,
+    KeyArticle,
+    CylArticle
+  }
+
+  public enum GridCellCtrlType
+  {
+    None,
+    TextBox,
+    ComboBox,
+    CheckBox,
+    CheckBoxDisabled
+  }
+
+  [Flags]
+  public enum GridCellFlag
+  {
+    None = 0,
+    HasText = 0x1,
+    HasImage = 0x2,
+    HasTextBox = 0x4,
+    HasComboBox = 0x8,
+    ComboBox_Disabled = 0x10,
+    CheckBox = 0x20,
+    CheckBox_Disabled = 0x40,
+    CheckBox_Placeholder = 0x80
+  }
+
   public enum GridCmd
   {
     Unknown,
@@ -61,7 +237,7 @@ namespace CommonControls
   }
 
   [Flags]
-  public enum GridColumnFlag
+  public enum GridColumnFlag : long
   {
     None = 0,
     RightAligned = 0x1,
@@ -91,18 +267,47 @@ namespace CommonControls
     ComboBox_Possible = 0x100000,
     CheckBox_Possible = 0x200000,
 
-    FindRemWhiteSpace = 0x00400000
+    FindRemWhiteSpace = 0x00400000,
+
+    BreakCell = 0x00800000,
+    BreakRow = 0x01000000,
+    LimitedWidth = 0x02000000,
+    Visible = 0x04000000,
+    Hide = 0x08000000,
+    Centered = 0x10000000,
+    CopyCutPaste = 0x20000000,
+    DynCtrl = 0x40000000,
+    Ident = 0x80000000,
+    IdentDynCtrl = 0x100000000,
+    LockedSize = 0x200000000,
+    Move = 0x400000000,
+    NextToGrow = 0x800000000,
+    UserIndex = 0x1000000000,
+    Marked = 0x2000000000,
+    Marked_Red = 0x4000000000,
+    Marked_Yellow = 0x8000000000,
+
+    AutoSize = CalculateWidth,
+    FixedWidth = FixWidth,
+    Hidden = Hide,
+    Sel = Selected,
+    TitleImage = HasTitelImage
   }
 
   [Flags]
   public enum GridDataInitFlag
   {
     BitArray = 0x1,
-    Sort = 0x4
+    ObjectArray = 0x2,
+    Sort = 0x4,
+    SortedData = 0x8,
+    ComboBoxList = 0x10,
+    Address = 0x20,
+    Default = BitArray | Sort
   }
 
   [Flags]
-  public enum GridFlag
+  public enum GridFlag : long
   {
     None = 0,
     EnableColDrag = 0x1,
@@ -117,7 +322,30 @@ namespace CommonControls
     NoSel_Row = 512,
     Sel_Col = 1024,
     NoHotCell = 2048,
-    UserDefSort = 0x1000
+    UserDefSort = 0x1000,
+    AllowAllZoom = 0x2000,
+    BackColorScroll = 0x4000,
+    CellDoubleBorder = 0x8000,
+    Col1_GrayBackColor = 0x10000,
+    ColChangeable = 0x20000,
+    ColSortable = 0x40000,
+    ColUserChangeable = 0x80000,
+    ContextMenu = 0x100000,
+    DblClickToEdit = 0x200000,
+    DoColAutoSizeAfterLoad = 0x400000,
+    HideColHeaderIfOnlyOneColumn = 0x800000,
+    IsRO = 0x1000000,
+    MultiSelect = 0x2000000,
+    NotMuteReadOnly = 0x4000000,
+    OddColouring = 0x8000000,
+    Padding_Normal = 0x10000000,
+    Scrollbars_Optimize = 0x20000000,
+    SkipEmptyCols = 0x40000000,
+    SkipEmptyRows = 0x80000000,
+    UseHeaderX2_W = 0x100000000,
+
+    Default = None,
+    Load = LoadCol | LoadComparer | Sort
   }
 
   public enum GridRowMove
@@ -135,7 +363,9 @@ namespace CommonControls
     Standard,
     Standard_Find,
     Consolidate,
-    Consolidate_Find
+    Consolidate_Find,
+    Normal = Standard,
+    Swapped = Consolidate
   }
 
   public enum GridUserDefSort
@@ -172,7 +402,9 @@ namespace CommonControls
     Marked,
     UserDef,
     Working,
-    Error
+    Error,
+    Default = Normal,
+    Mark = Marked
   }
 
   public enum MouseHit
@@ -270,7 +502,9 @@ namespace CommonControls
     Normal_Transparent_Border,
     Disabled,
     Disabled_Border,
-    Hidden
+    Hidden,
+    NoFrame = Normal,
+    GrayOut = Disabled
   }
 
   public enum PictureBoxSizeStyle
@@ -289,7 +523,9 @@ namespace CommonControls
     ToolStrip_Color_Solid,
     Panel,
     Dialog_Small,
-    Dialog_Big
+    Dialog_Big,
+    StatusStrip_ColorGradient = ToolStrip_Color_Gradient,
+    StatusStrip_ColorSolid = ToolStrip_Color_Solid
   }
 
   public enum RichTextBoxDisplayStyle
@@ -313,7 +549,9 @@ namespace CommonControls
   public enum ScrollAppearance
   {
     Normal,
-    NewLook
+    NewLook,
+    Default = Normal,
+    MetroFlat = NewLook
   }
 
   public enum ScrollCtrlStyle
@@ -370,7 +608,10 @@ namespace CommonControls
     InitialFocusPossible = 0x10000,
     IsDate = 0x20000,
     ReadOnly = 0x40000,
-    IsStatus = 0x80000
+    IsStatus = 0x80000,
+    Number = IsInt | IsFloat,
+    Date = IsDate,
+    String = TextBox | TextBoxMultiLine | TextBoxWithBtn
   }
 
   public enum TextBoxBtnMode
@@ -402,7 +643,10 @@ namespace CommonControls
     Dimmed,
     MarkedA,
     MarkedB,
-    Working
+    Working,
+    Invalid,
+    AssignOK,
+    AssignInvalid
   }
 
   public enum TextChgMode
@@ -427,7 +671,8 @@ namespace CommonControls
     Unknown,
     Normal,
     Marked0,
-    Marked1
+    Marked1,
+    Default = Normal
   }
 
   public enum ValidationRes

@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using CommonClasses;
 
 namespace CommonControls
@@ -228,6 +230,10 @@ namespace CommonControls
 		{
 			//replace rowdata
 			this.p_Data = RowData;
+		}
+		public virtual IComparable p_Compare_ID
+		{
+			get { return ( this.p_Data as IComparable ) ?? RuntimeHelpers.GetHashCode( this ); }
 		}
 		public T DataAs<T>()
 		{

@@ -311,7 +311,9 @@ namespace KeyMagic
     Virtual_ProgLogo_16x16,
     Virtual_ProgLogo_64x64,
 
-    Virtual_AddressDefaultLogo
+    Virtual_AddressDefaultLogo,
+    IC_SymelorBlack_18,
+    IC_Zeiss_18,
   }
   #endregion
 

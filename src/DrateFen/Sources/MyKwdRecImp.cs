@@ -14,6 +14,8 @@ namespace KeyMagic.Sources
         {
             Analyse = 0,
             Update = 1,
+            Import = 2,
+            BaseCond = 3,
         }
 
         public MyKwdModImp m_Mod;

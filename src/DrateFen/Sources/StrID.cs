@@ -3,6 +3,7 @@ namespace KeyMagic.Sources
     public enum StrID : int
     {
         Undefined = 0,
+        None = Undefined,
 
         StuYN_Dimension = 1,
         StuYN_FixDimension = 2,
@@ -1314,6 +1315,22 @@ namespace KeyMagic.Sources
         GenZeroItemTitel = 1239,
         GenZeroItemBtnNo = 1240,
         GenZeroItemBtnYes = 1241,
+        Authorization = 1242,
+        ChangeDataAboutALock = 1243,
+        Cylinder = 1244,
+        Dormakaba = 1245,
+        DoubleClickAssign_Cyl = 1246,
+        DoubleClickAssign_Key = 1247,
+        InfoAboutLock = 1248,
+        InfoCtrl_ArticleFeature = 1249,
+        InfoCtrl_SystemFeature = 1250,
+        ItemPlural = 1251,
+        ItemSingular = 1252,
+        Recommendation = 1253,
+        StuTypeResp_Denied_TryAnother_BL = 1254,
+        System_AND_Location_MustBeMatch = 1255,
+        _A = 1256,
+        _B = 1257,
 
         _LongShort  =     0x10000000,               // Long/short description
 
@@ -1367,6 +1384,8 @@ namespace KeyMagic.Sources
         InstallationExpiresSoon = 0x40000000 + 17,
         LicDataTitle2 = 0x40000000 + 18,
         GenZerItemBtnDefaultOpt = 0x40000000 + 19,
+        DoubleClickAssign_Cyl_p = 0x40000000 + 20,
+        DoubleClickAssign_Key_p = 0x40000000 + 21,
 
         _RTF_File =        int.MinValue,            // MsgID is oriented at a RTF text file
         LicenseInfo2 =     int.MinValue + 1,        // License code I

@@ -6,11 +6,22 @@ using System.Net.Sockets;
 using System.Security.Policy;
 using System.Windows.Forms;
 
-using static KeyMagic.Sources.Matrix;
-using static KeyMagic.Sources.Overall;
-
 namespace KeyMagic.Sources
 {
+    public enum ArtLang
+    {
+        Unknown = 0,
+        DE = 1,
+        FR = 2,
+        IT = 3,
+        EN = 4,
+    }
+
+    public enum Crc16Mode
+    {
+        Standard = 0xA001,
+    }
+
     public enum KwdModExpStatus
     {
         None,
@@ -27,6 +38,7 @@ namespace KeyMagic.Sources
         Export_Err = 9,
 
         Cancelled = 10,
+        Pending = 11,
     }
 
     public enum KwdModImpStatus
@@ -557,6 +569,7 @@ namespace KeyMagic.Sources
         RecSave,
         RecNext,
         RecPrev,
+        ScreenShot_Data,
     }
 
     public enum MainActionFlag
@@ -625,6 +638,8 @@ namespace KeyMagic.Sources
         Con_Match_None,
         Con_Match_AllExisting,
         Con_Match_All,
+        NoSynch,
+        SynchFlexible,
 
 
     }
@@ -682,6 +697,7 @@ namespace KeyMagic.Sources
 
         New = 5,
         Reorder,
+        NoOrderType,
     }
 
     public enum PathIndex
@@ -858,7 +874,20 @@ namespace KeyMagic.Sources
         // Multiline
         TrimStrChar = 0x0040,
         TrimStrCut = 0x0080,
-        TrimStrNone = 0x0100
+        TrimStrNone = 0x0100,
+        NeverCut = 0x0200,
+        Style_Bold = Font_Bold,
+    }
+
+    [Flags]
+    public enum MyRectangleCorners
+    {
+        None = 0,
+        TopLeft = 1,
+        TopRight = 2,
+        BottomLeft = 4,
+        BottomRight = 8,
+        All = TopLeft | TopRight | BottomLeft | BottomRight,
     }
 
     public enum ProtectType
@@ -886,6 +915,7 @@ namespace KeyMagic.Sources
         Economy = 6,
         Priority = 7,
         Express = 8,
+        NoShipmentType,
     }
 
     public enum SortMode 
@@ -958,6 +988,9 @@ namespace KeyMagic.Sources
         ReleaseNotesLatestFR,
         ReleaseNotesLatestIT,
         ReleaseNotesLatestEN,
+
+        Help,
+        Hosts,
     }
 
     public enum Status
@@ -1041,6 +1074,11 @@ namespace KeyMagic.Sources
         Ord_UserDef_Status1 = 507,
         Ord_UserDef_Status2 = 508,
         Ord_UserDef_Status3 = 509,
+        NotUsed = 2,
+        Key_Planned = 130,
+        Key_Eradicated = 131,
+        Cyl_Planned = 330,
+        Cyl_Eradicated = 331,
     }
 
     public enum StatusType

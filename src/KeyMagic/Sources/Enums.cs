@@ -54,6 +54,11 @@ namespace KeyMagic.Sources
         Suiting_Possible = 2,
         Assigne_Possible = 4,
         Suiting_Duplicate = 8,
+        Suiting_ColorFree = 16,
+        Suiting_EmptyColor = 32,
+        IsFrozen = 64,
+        IsNoElec = 128,
+        Faked_Suiting = 256,
     }
 
     // ------------------------------------------------------------------
@@ -176,6 +181,8 @@ namespace KeyMagic.Sources
         Possible_ES_G = 0x12205E,
         Possible_SpecPerm = 0x13205F,
         Possible_G = 0x132060,
+        Elem_Suiting_1 = 0x042012,
+        Elem_Suiting_2 = 0x042013,
     }
 
     // ------------------------------------------------------------------
@@ -205,6 +212,18 @@ namespace KeyMagic.Sources
         Cyl_Stu_ES_G = 62,
         Cyl_Stu_ES_HG = 63,
         Cyl_Stu_ES_GHS = 64,
+        Key_Stu_ESYN = 44,
+        Key_Stu_ESYN_GHD = 45,
+        Key_Stu_X = 46,
+        Key_Stu_XX = 47,
+        Key_Stu_CC__ = 48,
+        Cyl_Stu_PlusPlusX = 65,
+        Cyl_Stu_MinusMinusX = 66,
+        Cyl_Stu_MinusMinusMinusMinusMinus = 67,
+        EHand_Ele_Free = 80,
+        Mot_Stu_Free = 81,
+        MkSuiting = 90,
+        MkSuitingClon = 91,
     }
 
     // ------------------------------------------------------------------
@@ -234,6 +253,42 @@ namespace KeyMagic.Sources
         KeyLink_CUPS,
         Conventional,
         Conventional_E,
+        Closing,
+        Computed,
+        ComputedAndStored,
+        Customer,
+        Cylinder,
+        D,
+        DK,
+        Electronical,
+        FreeDimension,
+        GeoMK,
+        K,
+        KD,
+        Key_Stu,
+        MainKey,
+        MasterKeySystem,
+        Mechanical,
+        Normal,
+        NumlockType,
+        Opening,
+        PetTur1,
+        PetTur3,
+        PetTur3_Bat,
+        Pos_C,
+        Pos_K,
+        Series,
+        Stored,
+        Stu,
+        SuitingAdaptive,
+        SuitingExact,
+        Suiting_Plan_YNN,
+        Suiting_Plan_YNN_ABCDE,
+        Transponder,
+        Undefined,
+        Unknown,
+        YNG_C,
+        YNG_K,
     }
 
     // ------------------------------------------------------------------
@@ -286,6 +341,12 @@ namespace KeyMagic.Sources
         CylNormal = Cyl | Normal,
         CylM = Cyl | M,
         CylZ = Cyl | Z,
+        KeySuiting = KeyNormal,
+        CylSuiting = CylNormal,
+        Cyl_ABCD = 256,
+        Cyl_ABCDE = 512,
+        RotA = Cyl_ABCD,
+        RotB = Cyl_ABCDE,
     }
 
     // ------------------------------------------------------------------

@@ -7,5 +7,6 @@ namespace KeyMagic.Sources
         New,
         Upd,
         Ignored,
+        Undefined = Unknown,
     }
 }

@@ -23,5 +23,6 @@ namespace KeyMagic.Sources
 
         QueryWebPage_ReadyToStart,  
         Terminate, 
+        Analyse_Done,
     }
 }

@@ -22,6 +22,7 @@ namespace KeyMagic.Sources
         FormatError,
         BaseError,
         NoID,
+        Used,
     }
 
     public enum ImpErrKwd

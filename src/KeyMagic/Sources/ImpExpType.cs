@@ -46,6 +46,10 @@ namespace KeyMagic.Sources
 
         List_Pers,
         List_Order,
+        Exos_Doc_V2,
+        Exos_Doc_V3,
+        Exos_SecondKey,
+        Exos_SecondKey_CompLin,
     }
 
     public enum ImpExpVers

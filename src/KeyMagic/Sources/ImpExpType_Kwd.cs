@@ -27,6 +27,21 @@ namespace KeyMagic.Sources
         CheckElecAgainstMech            = 0x00004000,
         CheckOnlyOrder                  = 0x00008000,
         IgnoreNotConnectedEpos          = 0x00010000,
+
+        Enable                          = 0x00020000,
+        Record                          = 0x00040000,
+        Header                          = 0x00080000,
+        Required                        = 0x00100000,
+        Dependend                       = 0x00200000,
+        Merge_Dependend                 = 0x00400000,
+        Merge_Master                    = 0x00800000,
+        ClearMasterGuid                 = 0x01000000,
+        MustBeAbove                     = 0x02000000,
+        MustBeBelow                     = 0x04000000,
+        Dispatch                        = 0x08000000,
+        Key_Epos                        = 0x10000000,
+        Reorder_Item                    = 0x20000000,
+        Disp_Other                      = 0x40000000,
     }
 
     public enum KwdExpQueryMode
@@ -80,6 +95,8 @@ namespace KeyMagic.Sources
         SideA                           = 0x00001000,
         SideB                           = 0x00002000,
         ClearArticle                    = 0x00004000,
+        Dependend                       = 0x00008000,
+        Pers_FromOrder                  = 0x00010000,
     }
 
     [Flags]
@@ -115,6 +132,11 @@ namespace KeyMagic.Sources
         Article_AddAsterisk = 0x00000200, 
 
         ClearArticle        = 0x00000400, 
+
+        ClearStatus         = 0x00000800,
+        CreateMissingKey    = 0x00001000,
+        CreateMissingCyl    = 0x00002000,
+        Export              = 0x00004000,
     }
 
     public enum KwdExpAddMode
@@ -130,6 +152,7 @@ namespace KeyMagic.Sources
     public enum KwdDelimiter
     {
         Unknown = 0,
+        None = Unknown,
 
         Pipe        = (int)'|',
         Tab         = (int)'\t',
@@ -149,6 +172,9 @@ namespace KeyMagic.Sources
         IsVirtual                   = 0x00000020,
         IsFakedCylSuiting           = 0x00000040,
         IsFirstVisible              = 0x00000080,
+        IsSetSF                     = 0x00000100,
+        IsProtectedMatrix           = 0x00000200,
+        IsHG_Col                    = 0x00000400,
     }
 
     public enum HG_ItemTextType

@@ -37,6 +37,7 @@ namespace KeyMagic.Sources
         Title = 0,
         Module,
         Module_Foreign,
+        Con,
     }
     public enum GridColID_ImpOpt
     {

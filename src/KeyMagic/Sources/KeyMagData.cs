@@ -16,7 +16,11 @@ namespace KeyMagic.Sources
 	{
 		Unknown = 0x00000000,
 		TwoGrid_Add,
-		TwoGrid_Rem
+		TwoGrid_Rem,
+		Add,
+		Rem,
+		AddKeyToPers,
+		RemoveKeyFromPers,
 	}
 	public enum AddrFormatType
 	{
@@ -387,13 +391,20 @@ namespace KeyMagic.Sources
 		MechElec_A_EQUAL_B,
 		MechElec_A_NOT_EQUAL_B,
 
-		PleaseSelect = 100
+		PleaseSelect = 100,
+		TypeAMech = 10,
+		TypeBMech = 11,
+		TypeAPrepBoth = 12,
+		TypeZNAMech = 13,
+		TypeZNAPreA = 14,
+		TypeZNAPreB = 15,
 	}
 	public enum DestFldType
 	{
 		None = 0x00000000,
 		Unique,
-		Assigne
+		Assigne,
+		Ignore,
 	}
 	public enum DictType
 	{
@@ -493,7 +504,10 @@ namespace KeyMagic.Sources
 		Table = 50,
 		Matrix = 60,
 		Struct = 70,
-		Address = 80
+		Address = 80,
+		Text_1 = 25,
+		Text_2 = 26,
+		Text_3 = 27,
 	}
 	public enum DocuType
 	{
@@ -523,7 +537,9 @@ namespace KeyMagic.Sources
 		Order_2,
 
 		Matrix = 400,
-		Struct
+		Struct,
+		Order = 302,
+		OrderCallback = 303,
 	}
 	public enum EposMediaType
 	{
@@ -555,14 +571,17 @@ namespace KeyMagic.Sources
 		SAM54_LegicPrime,
 		SAM59_LegicPrime,
 		SAM64_LegicPrime,
-		User_AllTechnologies
+		User_AllTechnologies,
+		None = Undefined,
+		NA = -1,
 	}
 	public enum EposStatus
 	{
 		Unknown = 0x00000000,
 		Active,
 		NotActive,
-		Deleted
+		Deleted,
+		Locked,
 	}
 	public enum Event
 	{
@@ -607,7 +626,11 @@ namespace KeyMagic.Sources
 		Sett_Proj_User_Sort_Favorite,
 		Sett_Proj_User_Grid,
 		Sett_Proj_User_KeyLink,
-		UserDefSort
+		UserDefSort,
+		Cyl,
+		Key,
+		Refresh1,
+		RefreshList1,
 	}
 	public enum EventResult
 	{
@@ -666,7 +689,26 @@ namespace KeyMagic.Sources
 		Hint_Suiting_Unused = 0x00000004,
 		Hint_Cross_HasAny = 0x00000005,
 		Hint_Mech_ContainedInElec = 0x00000006,
-		Hint_Elec_ContainedInMech = 0x00000007
+		Hint_Elec_ContainedInMech = 0x00000007,
+		Err_LockSys_Missing = Err | 0x00000040,
+		Err_Suiting_NotValid = Err | 0x00000041,
+		Err_Quantity_NotOne = Err | 0x00000042,
+		Err_Epos_NotActive = Err | 0x00000043,
+		Err_Article_NotValid = Err | 0x00000044,
+		Err_Multiple_LockSys = Err | 0x00000045,
+		Err_StuYN_Dimension = Err | 0x00000046,
+		Err_No_Symelor_LockSys = Err | 0x00000047,
+		Err_No_Mech_LockSys = Err | 0x00000048,
+		Err_Suiting_NOK = Err | 0x00000049,
+		Err_Suiting_Notdefined = Err | 0x0000004A,
+		Err_ID_Fld_NotUnique = Err | 0x0000004B,
+		Err_LicWithoutOrderRight = Err | 0x0000004C,
+		Err_OrderType_NotNew = Err | 0x0000004D,
+		Err_OrderType_NotReorder = Err | 0x0000004E,
+		Err_OrderNo_Missing = Err | 0x0000004F,
+		Err_ShippingAddr = Err | 0x00000050,
+		Err_ContainedInElec = Err | 0x00000051,
+		Err_ContainedInMech = Err | 0x00000052,
 	}
 	public enum Exp_BaseTest
 	{
@@ -715,6 +757,10 @@ namespace KeyMagic.Sources
 		X_PossibleID = 0x0000000000000002,
 		X_BaseGuid = 0x0000000000000004,
 		X_Never_Upd = 0x0000000000000008,
+		Read_Skip = 0x0000000000000010,
+		Write_Skip = 0x0000000000000020,
+		Sync_Md5_Skip = 0x0000000000000040,
+		ImpAddFix = 0x0000000000000080,
 
 		I_Std = 0x0000000000000100,
 		I_Std_Mech = 0x0000000000000200,
@@ -722,9 +768,15 @@ namespace KeyMagic.Sources
 		I_Never = 0x0000000000000800,
 		I_Mask = 0x0000000000000F00,
 
+		ImpRstNul = 0x0000000000001000,
+		ImpRstDef = 0x0000000000002000,
+		ImpRstFalse = 0x0000000000004000,
+
 		E_Std = 0x0000000000008000,
 		E_Spec = 0x0000000000010000,
 		E_Mask = 0x0000000000018000,
+
+		ExpAddFix = 0x0000000000020000,
 
 		T_Bool_Empty = 0x0000000000200000,
 		T_RidAndNo = 0x0000000000400000,
@@ -747,7 +799,22 @@ namespace KeyMagic.Sources
 		T_Ref_FK = 0x0000008000000000,
 		T_Ref_OrderItem = 0x0000010000000000,
 		T_Str_Cont = 0x0000020000000000,
-		T_Mask = 0x000003FFFFE00000
+		T_Mask = 0x000003FFFFE00000,
+
+		Set1 = 0x0000040000000000,
+		Set2 = 0x0000080000000000,
+		SetAll = 0x0000100000000000,
+		SetMod1 = 0x0000200000000000,
+		SetMod2 = 0x0000400000000000,
+		SetModNul = 0x0000800000000000,
+		SetModDef1 = 0x0001000000000000,
+		SetModDef2 = 0x0002000000000000,
+		SetModBoth1 = 0x0004000000000000,
+		SetModSpec9 = 0x0008000000000000,
+		SetModSpec10 = 0x0010000000000000,
+		SetModSpec12 = 0x0020000000000000,
+		SetModSpec20 = 0x0040000000000000,
+		SetModSpec217 = 0x0080000000000000
 	}
 	public enum FldValueListType
 	{
@@ -866,7 +933,8 @@ namespace KeyMagic.Sources
 		HorSplitB = 0x00000010,
 		WindowState = 0x00000020,
 		WindowState_Max_Allowed = 0x00000040,
-		Ctrl_HorSplit1 = 0x00000080
+		Ctrl_HorSplit1 = 0x00000080,
+		WindowState_Min_Allowed = 0x00000100,
 	}
 	public enum FormWndState
 	{
@@ -881,7 +949,10 @@ namespace KeyMagic.Sources
 		NoDbgInfo = 0x00000001,
 		Plural = 0x00000002,
 		AppendDots = 0x00000004,
-		ShortForm = 0x00000008
+		ShortForm = 0x00000008,
+		PL = Plural,
+		RemoveDctSeparator_ABC = 0x00000010,
+		ShowAsDefaultItem = 0x00000020,
 	}
 	public enum GraphUnit
 	{
@@ -933,7 +1004,8 @@ namespace KeyMagic.Sources
 		Cnt_Error,
 		Cnt_Hint,
 		Fld,
-		Fld_Error
+		Fld_Error,
+		Fld_Hint,
 	}
 	public enum GridColID_ExpOpt
 	{

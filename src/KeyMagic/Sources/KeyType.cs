@@ -10,5 +10,6 @@ namespace KeyMagic.Sources
         MechElec_Suiting_No,
 
         PleaseSelect = 100,
+        Nonspecific = 5,
     }
 }

@@ -847,7 +847,22 @@ namespace KeyMagic.Sources
         EP_FK_LockSys = 230003,
         EP_MediaType = 230004,
         EP_Note = 230005,
-        EP_GUID = 230006
+        EP_GUID = 230006,
+        C_FK_IAK_SuitingProdModelMech = 60023,
+        C_FK_IAK_SuitingProdModelElec = 60024,
+        O_Shipping_F_PostCode = 80094,
+        J_Key_UserLabel = 100184,
+        J_Cyl_UserLabel = 100185,
+        JK_Key_Design = 200089,
+        JK_Key_UserLabel = 200090,
+        JK_Suiting_Unique = 200091,
+        JD_Cyl_Design = 210094,
+        JD_Cyl_UserLabel = 210095,
+        JD_Suiting_Unique = 210096,
+        JS_FK_Sender = 220035,
+        JS_FK_Recipient = 220036,
+        EP_FK_HL_HintText_Mech = 230007,
+        EP_FK_HL_HintText_Elec = 230008,
 
     }
 }

@@ -47,7 +47,7 @@ namespace KeyMagic.Sources
 					switch ( MyDefines.m_ProgVariant )
 					{
 						default: Type = LicType.New_Professional; break;
-						case MyDefines.ProgVariant.Standard: Type = LicType.New_Standard; break;
+						case ProgVariant.Standard: Type = LicType.New_Standard; break;
 					}
 					MyLicCode LicCode;
 					LicResult OkEns;

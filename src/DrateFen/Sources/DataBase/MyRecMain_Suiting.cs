@@ -4,7 +4,6 @@ using System.Linq;
 using CommonClasses;
 using CommonControls;
 using VistaDB.DDA;
-using VistaDB.Engine.Internal.Scripting;
 using System.Windows.Forms;
 using KeyMagic.Sources.Dialogs;
 

@@ -64,6 +64,12 @@ namespace KeyMagic.Sources.DataBase
         ForceContMemb = 512,
         IsTimeStamp = 1024,
         IsNote = 2048,
+        Search = 4096,
+        Suspend_UpdateMask = 8192,
+        Auto_SortUpdate = 16384,
+        IsGuid = 32768,
+        IsContainer = IsCont_Master,
+        IsTimestamp = IsTimeStamp,
     }
 
     // ------------------------------------------------------------------

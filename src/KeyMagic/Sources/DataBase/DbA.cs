@@ -1,4 +1,5 @@
 using CommonClasses;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Article, KeyMagic.Sources.DataBase.FldID_Article>;
 using System;
 
 namespace KeyMagic.Sources.DataBase {

@@ -7,9 +7,11 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
+using VistaDB;
 using VistaDB.DDA;
 using VistaDB.Provider;
 using static KeyMagic.Sources.MyStatusStrip;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
 {

@@ -1746,7 +1746,7 @@ namespace KeyMagic.Sources.DataBase
             /// <param name="IdHash"></param>
             /// <param name="Worker"></param>
             /// <returns></returns>
-            public MyList<MyGridRowBase> LoadList_ByPrimaryId(MyTblB Tbl, MyHashSet<int> IdHash, IMyWorker Worker)
+            public MyList<MyGridRowBase> LoadList_ByPrimaryId(MyTblB Tbl, MyHashSet<int> IdHash, IMyWorker Worker = null)
             {
                 return ExecuteReader_List_ById(Tbl, IdHash, SqlFormat("SELECT {0}.* FROM {0} WHERE {0}.{1} IN({2})", Tbl, Tbl.p_PrimaryKey, IdListToken), Worker);
             }

@@ -129,9 +129,9 @@ namespace KeyMagic.Sources.DataBase {
     KeyLink
   };
 
-  public enum RecFlag { None = 0, SideA = 1, SideB = 2, Suiting = 4, Valid = 8 };
+  public enum RecFlag { None = 0, SideA = 1, SideB = 2, Suiting = 4, Valid = 8, KeySuiting = Suiting | SideA, SuitingSideA = Suiting | SideA, SuitingSideB = Suiting | SideB, QueryB = Suiting | SideA, QueryC = Suiting | SideB };
 
-  public enum TblFlag { None = 0, IsInDb = 1, HasView = 2, IsMain = 4, IsRecCache_Master = 8, NoReload_OnUpdate = 32 };
+  public enum TblFlag { None = 0, IsInDb = 1, HasView = 2, IsMain = 4, IsRecCache_Master = 8, IsInMainMenu = 16, NoReload_OnUpdate = 32, HasOpenCnt = 64, HasInsDel = 128, IsHidden = 256 };
 
   public enum TblID_AppData : int {
     Undefined,
@@ -203,7 +203,11 @@ namespace KeyMagic.Sources.DataBase {
     Article_Changed = 4,
     Epos_Changed = 8,
 
-    No_Event = 16
+    No_Event = 16,
+
+    NoSqlTransaction = 32,
+    CalcFld = 64,
+    RelatedSuitingValues = 128
 
   }
 
@@ -232,6 +236,7 @@ namespace KeyMagic.Sources.DataBase {
 
   public enum LoginMode {
     LoginRequired,
-    WithoutLogin
+    WithoutLogin,
+    NoLogin = WithoutLogin
   }
 }

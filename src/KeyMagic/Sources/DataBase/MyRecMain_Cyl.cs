@@ -5,7 +5,7 @@ using KeyMagic.Sources.DataBase;
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using static KeyMagic.Sources.DataBase.MyDbM_Cluster;
+using static KeyMagic.Sources.DataBase.DbM_Cluster;
 using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase

@@ -4,6 +4,7 @@ using KeyMagic.Properties;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase {
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using static KeyMagic.Sources.DataBase.DbM_Common;
 using static KeyMagic.Sources.DataBase.MyRecMain_LockSys;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
 {
@@ -161,7 +162,6 @@ namespace KeyMagic.Sources.DataBase
         public override MyRecB GetForeignRec(MyFldB ForeignFld, CommonClasses.IMyWorker Worker) 
         {
             switch (ForeignFld.p_FldID) {
-            case FldID_Main.JourCyl_Cyl_LockSys_VirtDesc:
             case FldID_Main.JourCyl_Cyl_LockSys_VirtDisp:
             case FldID_Main.JourCyl_LockSys_VirtDisp:
                 {

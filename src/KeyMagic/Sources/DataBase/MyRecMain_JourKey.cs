@@ -111,7 +111,7 @@ namespace KeyMagic.Sources.DataBase
             switch (ForeignFld.p_FldID)
             {
                 case FldID_Main.Key_FK_LockSys_ID:
-                case FldID_Main.Key_FK_KeySuiting_ID:
+                case FldID_Main.Key_FK_Suiting_ID:
                     Rec_Key = base.GetForeignRec(MyFldMain.Get(FldID_Main.JourKey_FK_Key_ID), Worker);
                     if (Rec_Key == null)
                         return null;

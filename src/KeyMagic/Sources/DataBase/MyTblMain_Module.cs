@@ -8,6 +8,7 @@ using CommonControls;
 using KeyMagic.Properties;
 using System.Windows.Forms;
 using System.Drawing;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
 {
@@ -536,8 +537,8 @@ namespace KeyMagic.Sources.DataBase
 
                     FldID = FldMain.p_FldID;
                     if (FldID == FldID_Main.LockSys_Feature
-                        || FldID == FldID_Main.KeySuiting_LockSysID || FldID == FldID_Main.KeySuiting_SuitingID
-                        || FldID == FldID_Main.CylSuiting_LockSysID || FldID == FldID_Main.CylSuiting_SuitingID
+                        || FldID == FldID_Main.KeySuiting_FK_LockSys_ID || FldID == FldID_Main.KeySuiting_ID
+                        || FldID == FldID_Main.CylSuiting_FK_LockSys_ID || FldID == FldID_Main.CylSuiting_ID
                        )
                     {
                       continue;

@@ -1,0 +1,7 @@
+namespace CommonClasses
+{
+    public interface IMyWorker
+    {
+        bool p_IsCancellationPending { get; }
+    }
+}

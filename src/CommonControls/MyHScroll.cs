@@ -1,0 +1,10 @@
+namespace CommonControls
+{
+    public class MyHScroll : MyScrollBase
+    {
+        public MyHScroll()
+            : base(ScrollCtrlStyle.HorScroll)
+        {
+        }
+    }
+}

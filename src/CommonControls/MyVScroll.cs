@@ -1,0 +1,10 @@
+namespace CommonControls
+{
+    public class MyVScroll : MyScrollBase
+    {
+        public MyVScroll()
+            : base(ScrollCtrlStyle.VerScroll)
+        {
+        }
+    }
+}
