@@ -13,12 +13,21 @@ namespace CommonClasses
         {
         }
 
+        public MyHashSet(params T[] Items) : base(Items)
+        {
+        }
+
         public bool TryAdd(T Item)
         {
             return Add(Item);
         }
 
         public void AddRange(IEnumerable<T> Items)
+        {
+            UnionWith(Items);
+        }
+
+        public void AddRange(params T[] Items)
         {
             UnionWith(Items);
         }

@@ -12,6 +12,11 @@ namespace CommonClasses
         {
         }
 
+        public MyList(IComparer<T> Comparer)
+        {
+            p_Comparer = Comparer;
+        }
+
         public MyList(IEnumerable<T> Items) : base(Items ?? Enumerable.Empty<T>())
         {
         }
@@ -83,6 +88,14 @@ namespace CommonClasses
             if (i < 0) i = ~i;
             Insert(i, Item);
             return i;
+        }
+
+        public bool BinarySearchExt(T Item, out int Index)
+        {
+            Index = BinarySearch(Item, p_Comparer);
+            if (Index >= 0) return true;
+            Index = ~Index;
+            return false;
         }
 
         public int Modify(int Index, T Item)

@@ -882,7 +882,6 @@ namespace KeyMagic.Sources
     [Flags]
     public enum MyRectangleCorners
     {
-        None = 0,
         TopLeft = 1,
         TopRight = 2,
         BottomLeft = 4,

@@ -28,7 +28,7 @@ namespace KeyMagic.Sources.DataBase
         {
             MyDictionary<System.Guid, MyRecAppData_Address> dictP = new MyDictionary<System.Guid, MyRecAppData_Address>();
             var lstP = DbP_Cluster.GetList_Addr();
-            foreach (var p in lstP)
+            foreach (MyRecAppData_Address p in lstP)
             {
                 dictP.TryAdd(p.p_Guid, p);
             }

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using VistaDB;
 using VistaDB.DDA;
 using VistaDB.Provider;
-using static KeyMagic.Sources.MyStatusStrip;
+using static CommonControls.MyStatusStrip;
 using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
@@ -831,7 +831,7 @@ namespace KeyMagic.Sources.DataBase
          MyLockSys_Cache.Clear();
          foreach (MyGridRowBase rec in LoadList_All(MyTblMain.p_LockSys))
          {
-             MyLockSys_Cache.OnEvent_Ins((MyRecB)rec);
+             MyLockSys_Cache.OnEvent_Ins((MyRecB)rec, InsFlag.None);
          }
 
          MyUniqueSuiting.Populate();

@@ -316,7 +316,7 @@ namespace KeyMagic.Sources.DataBase
 			}
 			else if (!IsLoaded)
 			{
-				ForceLoadCommon(DbM_Cluster.M.LoadList_KeyOrCylOrOrder_ByLockSys(MyTblMain.p_Key, m_rec_locksys.p_ID, can_use_joker: true), DbM_Cluster.M.LoadList_KeyOrCylOrOrder_ByLockSys(MyTblMain.p_Cyl, m_rec_locksys.p_ID, can_use_joker: true), DbM_Cluster.M.LoadList_Suiting_ByLockSys(m_rec_locksys.p_ID), DbM_Cluster.M.LoadList_Equal(MyTblMain.p_Epos, MyRecMain_Epos.Fld_LockSys_ID, m_rec_locksys.p_ID));
+				ForceLoadCommon(DbM_Cluster.M.LoadList_KeyOrCylOrOrder_ByLockSys(MyTblMain.p_Key, m_rec_locksys.p_ID, true, null), DbM_Cluster.M.LoadList_KeyOrCylOrOrder_ByLockSys(MyTblMain.p_Cyl, m_rec_locksys.p_ID, true, null), DbM_Cluster.M.LoadList_Suiting_ByLockSys(m_rec_locksys.p_ID), DbM_Cluster.M.LoadList_Equal(MyTblMain.p_Epos, MyRecMain_Epos.Fld_LockSys_ID, m_rec_locksys.p_ID, null));
 			}
 			else if (!m_locksys_compare.IsEqual(lcmp))
 			{
@@ -624,7 +624,7 @@ namespace KeyMagic.Sources.DataBase
 					if (foundYnc != null)
 					{
 						MyCont_Struct.ToStuObj(TblID_Main.CylSuiting, objFixYnc, p_Struct, MyCont_Struct.m_Empty, out var obj);
-						if (stu_yn.IsValid_Obj(obj) == MyStu.IsValid_Result__Obj.Ok)
+						if (stu_yn.IsValid_Obj(obj) == StuValidCode.OK)
 						{
 							long ync = obj.GetValue_Long(StuElemType.Elem_YNC_or_Pos) - 1;
 							if (ync < foundYnc.GetLength(0) && ync >= 0)
@@ -642,7 +642,7 @@ namespace KeyMagic.Sources.DataBase
 					if (foundYncHg != null)
 					{
 						MyCont_Struct.ToStuObj(TblID_Main.CylSuiting, objFixYncHg, p_Struct, MyCont_Struct.m_Empty, out var obj);
-						if (stu_yn.IsValid_Obj(obj) == MyStu.IsValid_Result__Obj.Ok)
+						if (stu_yn.IsValid_Obj(obj) == StuValidCode.OK)
 						{
 							long hg = obj.GetValue_Long(StuElemType.Elem_HG) - 1;
 							long ync = obj.GetValue_Long(StuElemType.Elem_YNC_or_Pos) - 1;

@@ -296,7 +296,7 @@ namespace KeyMagic.Sources.DataBase
             if (MyUserSort.IsValid(p_SortKey) == false)
             {
                 MyEnvironment.ShowDebugMsgBox("User defined sort key not valid");
-                p_SortKey = MyTblMain.p_Cyl.EnsureSortKey_Last();
+                p_SortKey = MyTblMain.p_Cyl.EnsureSortKey_Last(0);
             }
             _Fix_Values();
         }
@@ -612,7 +612,7 @@ namespace KeyMagic.Sources.DataBase
             get
             {
                 MyCellInfo c = GetCellInfo(Fld_Desc_VirtDispA, null);
-                return c.ParamAs<MyStuCellInfoParam>().m_ValidCode == MyStuCellInfoParam.ValidCode.Dependency_OK && String.IsNullOrEmpty(c.m_Text1) == false;
+                return c.ParamAs<MyStuCellInfoParam>().m_ValidCode == StuValidCode.OK && String.IsNullOrEmpty(c.m_Text1) == false;
             }
         }
         public bool IsValid_VirtDescB
@@ -622,7 +622,7 @@ namespace KeyMagic.Sources.DataBase
                 if (GetTypeInfo().m_HasSideB == true)
                 {
                     MyCellInfo c = GetCellInfo(Fld_Desc_VirtDispB, null);
-                    return c.ParamAs<MyStuCellInfoParam>().m_ValidCode == MyStuCellInfoParam.ValidCode.Dependency_OK && String.IsNullOrEmpty(c.m_Text1) == false;
+                    return c.ParamAs<MyStuCellInfoParam>().m_ValidCode == StuValidCode.OK && String.IsNullOrEmpty(c.m_Text1) == false;
                 }
                 return true;
             }

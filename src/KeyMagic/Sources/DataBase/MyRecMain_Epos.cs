@@ -82,7 +82,7 @@ namespace KeyMagic.Sources.DataBase {
 			return new MyComboBoxItem(
 				Value: this,
 				Text: GetText_Disp(Fld_Desc),
-				Image: p_Image_ForComboBox
+				Img: p_Image_ForComboBox
 				);
 		}
 

@@ -234,7 +234,7 @@ namespace KeyMagic.Sources.DataBase
         {
             PlaceHolder[] Arr;
 
-            Arr = MyPlaceHolderInfo.GetPlaceHolder<MyRecMain_Person>();
+            Arr = MyPlaceHolderInfo.GetPlaceHolder<MyRecMain_Person>().ToArray();
             foreach (PlaceHolder ph in Arr)
             {
                 SetPlaceHolderText(ph, addrFrom.GetPlaceHolderText(ph));

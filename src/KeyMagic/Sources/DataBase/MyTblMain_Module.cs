@@ -9,6 +9,7 @@ using KeyMagic.Properties;
 using System.Windows.Forms;
 using System.Drawing;
 using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
+using DbMain = KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources.DataBase
 {
@@ -338,7 +339,7 @@ namespace KeyMagic.Sources.DataBase
 
     #region GetList
 
-    static MyList<T1> _NewList<T1, T2>(IEnumerable<FldID_Main> Enumerable)
+    static MyList<T1> _NewList<T1, T2>(params FldID_Main[] Enumerable)
     {
       MyList<T1> List = new MyList<T1>();
       if (Enumerable != null)
