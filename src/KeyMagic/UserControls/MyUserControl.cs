@@ -33,7 +33,9 @@ namespace KeyMagic.UserControls {
     IsMech = 4096,
     IsElec = 8192,
 
-    ComboBox_Btn = 16384
+    ComboBox_Btn = 16384,
+
+    IsLockTypeMask = 32768
   }
 
   public delegate void Handler_Action(MaskTag Tag, Control c, MyMaskFldInfo FldInfo, object Param);

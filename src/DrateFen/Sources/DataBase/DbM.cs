@@ -1536,7 +1536,7 @@ namespace KeyMagic.Sources.DataBase
 
         public MyList<MyGridRowBase> LoadList_JourKey_ByKey(int KeyID, IMyWorker Worker)
         {
-            return LoadList_Equal(MyTblMain.p_JourKey, MyRecMain_JourKey.Fld_Key_ID, KeyID, Worker);
+            return LoadList_Equal(MyTblMain.p_JourKey, MyRecMain_JourKey.Fld_JourKey_Key_ID, KeyID, Worker);
         }
 
         public MyList<MyGridRowBase> LoadList_JourCyl_ByCylList(MyList<MyGridRowBase> CylList, IMyWorker Worker)

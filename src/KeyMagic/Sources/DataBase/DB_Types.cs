@@ -73,4 +73,12 @@ namespace KeyMagic.Sources.DataBase
     }
 
     // ------------------------------------------------------------------
+
+    public enum MinMaxRange
+    {
+        MinKeyStatus = (int)Status.Key_Projected,
+        MaxKeyStatus = (int)Status.Key_Produced,
+    }
+
+    // ------------------------------------------------------------------
 }

@@ -20,6 +20,7 @@ namespace KeyMagic.Sources.DataBase
         public static MyFldMain Fld_SuitingA_ID;
         public static MyFldMain Fld_SuitingB_ID;
         public static MyFldMain Fld_Order_ID;
+        public static MyFldMain Fld_Build_ID;
         public static MyFldMain Fld_StructA;
         public static MyFldMain Fld_StructB;
         public static MyFldMain Fld_ElecDescA;
@@ -49,6 +50,7 @@ namespace KeyMagic.Sources.DataBase
             Fld_SuitingA_ID = MyFldMain.Get(FldID_Main.Cyl_FK_SuitingA_ID);
             Fld_SuitingB_ID = MyFldMain.Get(FldID_Main.Cyl_FK_SuitingB_ID);
             Fld_Order_ID = MyFldMain.Get(FldID_Main.Cyl_FK_Order_ID);
+            Fld_Build_ID = MyFldMain.Get(FldID_Main.Cyl_FK_Build_ID);
             Fld_StructA = MyFldMain.Get(FldID_Main.Cyl_SubCont_StructA);
             Fld_StructB = MyFldMain.Get(FldID_Main.Cyl_SubCont_StructB);
             Fld_ElecDescA = MyFldMain.Get(FldID_Main.Cyl_ElecDescA);

@@ -14,6 +14,8 @@ namespace KeyMagic.Sources.DataBase
     {
         public override TblID_Main p_TblID { get { return TblID_Main.JourOrd; } }
 
+        public static MyFldMain Fld_Order_ID = MyFldMain.Get(FldID_Main.JourOrd_FK_Order_ID);
+
         public MyRecMain_JourOrd(MyDbB Db, object[] SqlValues) : base(Db, SqlValues) { }
 
         public override object Value_Init(MyFldB Fld)
@@ -74,6 +76,7 @@ namespace KeyMagic.Sources.DataBase
         public static MyFldMain Fld_Cyl_RoomDescA, Fld_Cyl_RoomDescB, Fld_Cyl_ElecDescA, Fld_Cyl_ElecDescB, Fld_Build_RoomDescA, Fld_Build_RoomDescB;
         public static MyFldMain Fld_CylSuiting_TypeA, Fld_CylSuiting_TypeB;
         public static MyFldMain Fld_Cyl_LockSys_ID;
+        public static MyFldMain Fld_Cyl_ID;
 
         static MyRecMain_JourCyl() {
             Fld_Cyl_ElecDescA = MyFldMain.Get(FldID_Main.JourCyl_Cyl_ElecDescA);
@@ -87,6 +90,7 @@ namespace KeyMagic.Sources.DataBase
             Fld_CylSuiting_TypeB = MyFldMain.Get(FldID_Main.JourCyl_CylSuiting_TypeB);
             
             Fld_Cyl_LockSys_ID = MyFldMain.Get(FldID_Main.Cyl_FK_LockSys_ID);
+            Fld_Cyl_ID = MyFldMain.Get(FldID_Main.JourCyl_FK_Cyl_ID);
         }
 
         public MyRecMain_JourCyl(MyDbB Db, object[] SqlValues) : base(Db, SqlValues) { }

@@ -13,6 +13,7 @@ namespace KeyMagic.Sources.DataBase
     {
         public static MyFldMain Fld_JourKey_Key_ID;
         public static MyFldMain Fld_JourKey_KeySuiting_Type;
+        public static MyFldMain Fld_Person_ID;
 
         private static MyFldMain m_Fld_ElecDesc;
 
@@ -21,6 +22,7 @@ namespace KeyMagic.Sources.DataBase
             m_Fld_ElecDesc = MyFldMain.Get(FldID_Main.JourKey_Key_ElecDesc);
             Fld_JourKey_Key_ID = MyFldMain.Get(FldID_Main.JourKey_FK_Key_ID);
             Fld_JourKey_KeySuiting_Type = MyFldMain.Get(FldID_Main.JourKey_KeySuiting_Type);
+            Fld_Person_ID = MyFldMain.Get(FldID_Main.JourKey_FK_Person_ID);
         }
 
         public override TblID_Main p_TblID

@@ -19,6 +19,7 @@ namespace KeyMagic.Sources.DataBase
         public static MyFldMain Fld_LockSys_ID;
         public static MyFldMain Fld_Suiting_ID;
         public static MyFldMain Fld_Order_ID;
+        public static MyFldMain Fld_Person_ID;
         public static MyFldMain Fld_Epos_ID;
         public static MyFldMain Fld_Struct; // SubCont_Struct
         public static MyFldMain Fld_ElecDesc;
@@ -43,6 +44,7 @@ namespace KeyMagic.Sources.DataBase
             Fld_LockSys_ID = MyFldMain.Get(FldID_Main.Key_FK_LockSys_ID);
             Fld_Suiting_ID = MyFldMain.Get(FldID_Main.Key_FK_Suiting_ID);
             Fld_Order_ID = MyFldMain.Get(FldID_Main.Key_FK_Order_ID);
+            Fld_Person_ID = MyFldMain.Get(FldID_Main.Key_FK_Person_ID);
             Fld_Epos_ID = MyFldMain.Get(FldID_Main.Key_FK_Epos_ID);
             Fld_Epos_VirtDisp = MyFldMain.Get(FldID_Main.Key_Epos_VirtDisp);
             Fld_Struct = MyFldMain.Get(FldID_Main.Key_SubCont_Struct);
