@@ -46,6 +46,11 @@ namespace CommonClasses
             AddRange(sorted);
         }
 
+        public new MyList<T> FindAll(Predicate<T> Match)
+        {
+            return new MyList<T>(base.FindAll(Match));
+        }
+
         public T TryGetOrDefault(int Index)
         {
             return Index >= 0 && Index < Count ? this[Index] : default(T);

@@ -4591,7 +4591,12 @@ namespace CommonControls
             ToggleSel = 16,
             SelRange = 32,
             MoveUp = 64,
-            MoveDown = 128
+            MoveDown = 128,
+            SelectAll = 256,
+            MakeFirstRow = 512,
+            ScrollToRow = 1024,
+            SetCursor = 2048,
+            ShowCursor = 4096
         }
 
         public class MyMouseHit

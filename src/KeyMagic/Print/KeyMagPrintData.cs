@@ -9,6 +9,8 @@ namespace KeyMagic.Print
 
 		Project_Settings = 0x00000001,
 		Program_Settings = 0x00000002,
+		Default          = Project_Settings,
+		AdminTemplate    = Program_Settings,
 		Print            = 0x00000003
 	}
 	public enum MouseHitPos

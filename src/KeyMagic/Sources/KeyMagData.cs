@@ -757,10 +757,10 @@ namespace KeyMagic.Sources
 		X_PossibleID = 0x0000000000000002,
 		X_BaseGuid = 0x0000000000000004,
 		X_Never_Upd = 0x0000000000000008,
-		Read_Skip = 0x0000000000000010,
+		Read_Skip = I_Never,
 		Write_Skip = 0x0000000000000020,
 		Sync_Md5_Skip = 0x0000000000000040,
-		ImpAddFix = 0x0000000000000080,
+		ImpAddFix = X_Never_Upd,
 
 		I_Std = 0x0000000000000100,
 		I_Std_Mech = 0x0000000000000200,
@@ -801,20 +801,20 @@ namespace KeyMagic.Sources
 		T_Str_Cont = 0x0000020000000000,
 		T_Mask = 0x000003FFFFE00000,
 
-		Set1 = 0x0000040000000000,
-		Set2 = 0x0000080000000000,
-		SetAll = 0x0000100000000000,
-		SetMod1 = 0x0000200000000000,
-		SetMod2 = 0x0000400000000000,
-		SetModNul = 0x0000800000000000,
-		SetModDef1 = 0x0001000000000000,
-		SetModDef2 = 0x0002000000000000,
-		SetModBoth1 = 0x0004000000000000,
-		SetModSpec9 = 0x0008000000000000,
-		SetModSpec10 = 0x0010000000000000,
-		SetModSpec12 = 0x0020000000000000,
-		SetModSpec20 = 0x0040000000000000,
-		SetModSpec217 = 0x0080000000000000
+		Set1 = I_Std | E_Std,
+		Set2 = I_Std | E_Std,
+		SetAll = I_Never | E_Spec,
+		SetMod1 = I_Std | E_Std | X_PossibleID,
+		SetMod2 = I_Std | E_Std,
+		SetModNul = I_Std | E_Std,
+		SetModDef1 = I_Std | E_Std,
+		SetModDef2 = I_Never | E_Std,
+		SetModBoth1 = I_Std | E_Std,
+		SetModSpec9 = I_Std | E_Std,
+		SetModSpec10 = I_Std | E_Std,
+		SetModSpec12 = I_Std | E_Std,
+		SetModSpec20 = I_Std | E_Std,
+		SetModSpec217 = I_Std | E_Std
 	}
 	public enum FldValueListType
 	{

@@ -199,7 +199,7 @@ namespace KeyMagic.Sources
 						return EventResult.Cancel;
 
 					MyStuObj obj = m_stu_yn.NewObj_FromDisp(TblActive.p_TblID, text);
-					if (obj == null || m_stu_yn.IsValid_Obj(obj) != StuObjValidCode.Valid)
+					if (obj == null || m_stu_yn.IsValid_Obj(obj) != StuValidCode.Valid)
 						return EventResult.Cancel;
 
 					MyCont_Struct struct_suiting, struct_key_or_cyl;
@@ -364,7 +364,7 @@ namespace KeyMagic.Sources
 		//-----------------------------------------------------------------------------------------
 		private void Add(MyList<MyGridRowBase> list, MyStuObj obj, StuCellInfoParamFlag flag)
 		{
-			if ((flag & StuCellInfoParamFlag.Faked_Display) == StuCellInfoParamFlag.Faked_Display || m_stu_yn.IsValid_Obj(obj) == StuObjValidCode.Valid)
+			if ((flag & StuCellInfoParamFlag.Faked_Display) == StuCellInfoParamFlag.Faked_Display || m_stu_yn.IsValid_Obj(obj) == StuValidCode.Valid)
 			{
 				MyCellInfo cell_info = m_stu_yn.New_CellInfo(obj, flag);
 				list.Add(new MyGridRow_Stu(this, cell_info));
@@ -647,7 +647,7 @@ namespace KeyMagic.Sources
 					MyCellInfo cell_info = rec.GetCellInfo_Stu(RecFlag.Suiting);
 					MyStuCellInfoParam param = (MyStuCellInfoParam)cell_info.m_Param;
 					MyStuObj obj = param.m_Obj;
-					if (param.m_ValidCode == StuObjValidCode.Valid &&
+					if (param.m_ValidCode == StuValidCode.Valid &&
 						(!IsOverview || struct_locksys.DispFiltered(m_stu_yn, DispFilter.Grid2, obj.m_Fix.m_Type, (int)obj.GetValue_Long(StuElemType.Elem_HG), (int)obj.GetValue_Long(StuElemType.Elem_G))))
 						if (set.TryAdd(cell_info.m_Text1))
 							list_b.Add(new MyGridRow_Stu(this, cell_info));

@@ -3,7 +3,7 @@ using CommonClasses;
 using KeyMagic.Sources.DataBase;
 namespace KeyMagic.Sources
 {
-	public class MyDdaImport: DbM.MyDDA
+	public class MyDdaImport: MyDbMaster<TblID_Main, FldID_Main>.MyDDA
 	{
 		static MyDictionary<int,MyRecMain_SortKey> dictSortKey;
 		static MyDictionary<int,MyRecMain_Matrix> dictMatrix;
@@ -11,10 +11,10 @@ namespace KeyMagic.Sources
 			: base( db )
 		{
 			dictSortKey = new MyDictionary<int,MyRecMain_SortKey>();
-			foreach ( DbM.MyRecB r in db.LoadList_All( MyTblMain.p_SortKey ) )
+			foreach ( MyDbMaster<TblID_Main, FldID_Main>.MyRecB r in db.LoadList_All( MyTblMain.p_SortKey ) )
 				TryAddSortKey( (MyRecMain_SortKey)r );
 			dictMatrix = new MyDictionary<int,MyRecMain_Matrix>();
-			foreach ( DbM.MyRecB r in db.LoadList_All( MyTblMain.p_Matrix ) )
+			foreach ( MyDbMaster<TblID_Main, FldID_Main>.MyRecB r in db.LoadList_All( MyTblMain.p_Matrix ) )
 				TryAddMatrix( (MyRecMain_Matrix)r );
 		}
 		static void TryAddSortKey( MyRecMain_SortKey recSortKey )
@@ -35,7 +35,7 @@ namespace KeyMagic.Sources
 			dictSortKey = null;
 			dictMatrix = null;
 		}
-		public static void OnDbEvent( DbEventID id, DbM.MyRecB rec )
+		public static void OnDbEvent( DbEventID id, MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec )
 		{
 			if ( inSaveBlock )
 				return;

@@ -543,11 +543,11 @@ namespace KeyMagic.Sources
                 switch (this.p_State)
                 {
                     case ImpExpState.Analyse_ReadyToStart:
-                        this.p_Form.Worker_Start(Exp.Job_Analyse);
+                        this.p_Form.Worker_Start(Exp.Job_Analyse, 0, false, null);
                         break;
 
                     case ImpExpState.Export_ReadyToStart:
-                        this.p_Form.Worker_Start(Exp.Job_Export);
+                        this.p_Form.Worker_Start(Exp.Job_Export, 0, false, null);
                         break;
                 }
             }
@@ -556,16 +556,16 @@ namespace KeyMagic.Sources
                 switch (this.p_State)
                 {
                     case ImpExpState.Load_ReadyToStart:
-                        this.p_Form.Worker_Start(Imp.Job_Load);
+                        this.p_Form.Worker_Start(Imp.Job_Load, 0, false, null);
                         break;
 
                     case ImpExpState.Analyse_ReadyToStart:
-                        this.p_Form.Worker_Start(Imp.Job_Analyse);
+                        this.p_Form.Worker_Start(Imp.Job_Analyse, 0, false, null);
                         break;
 
                     case ImpExpState.Import_ReadyToStart:
                         Program.MainForm.p_LayoutHandler.OnChangeLayout(LayoutID.Proj_Modules);
-                        this.p_Form.Worker_Start(Imp.Job_Import);
+                        this.p_Form.Worker_Start(Imp.Job_Import, 0, false, null);
                         break;
                 }
             }
@@ -598,7 +598,7 @@ namespace KeyMagic.Sources
 
         public MyImpExpResult DoJob(
             ImpExpJob Job,
-            Threading.MyForm_Worker Worker,
+            KeyMagic.Threading.MyForm_Worker Worker,
             long MinWait
         )
         {
@@ -654,7 +654,7 @@ namespace KeyMagic.Sources
             ImpExpStage Stage,
             ImpExpJob Job,
             long MinWait,
-            Threading.MyForm_Worker Worker
+            KeyMagic.Threading.MyForm_Worker Worker
         )
         {
             this.p_Form.ThreadSave(() =>

@@ -1174,7 +1174,7 @@ namespace KeyMagic.Sources
                                     {
                                         return (string.Empty);
                                     }
-                                    ValID = LocRecJourCyl.GetValue(Fld);
+                                    ValID = LocRecJourCyl.GetValue<object>(Fld);
                                     break;
                                 case KwdFid.J_KeySuiting_SuitingType:
                                     MyRecMain_JourKey LocRecJourKey = Rec.m_Rec1 as MyRecMain_JourKey;
@@ -1182,7 +1182,7 @@ namespace KeyMagic.Sources
                                     {
                                         return (string.Empty);
                                     }
-                                    ValID = LocRecJourKey.GetValue(Fld);
+                                    ValID = LocRecJourKey.GetValue<object>(Fld);
                                     break;
                                 default:
                                     MyEnvironment.ShowDebugMsgBox();
@@ -1198,7 +1198,7 @@ namespace KeyMagic.Sources
                     default:
                         {
                             if (Fld == null) { return (string.Empty); }
-                            ValID = Rec.m_Rec1.GetValue(Fld);
+                            ValID = Rec.m_Rec1.GetValue<object>(Fld);
 
                             switch (InfoFid.KwdFid)
                             {

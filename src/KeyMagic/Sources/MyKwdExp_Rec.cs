@@ -1,4 +1,5 @@
 using CommonClasses;
+using CommonControls;
 using KeyMagic.Sources.DataBase;
 using System;
 using System.Collections.Generic;

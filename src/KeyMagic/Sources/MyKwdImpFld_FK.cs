@@ -346,7 +346,7 @@ namespace KeyMagic.Sources
             return rec;
         }
         // Rekursiver Ablauf! falls Foreign-Datensatz angelegt werden muss, wird zuerst der Datensatz der Foreign-Tabelle für jedes Modul endgültig fertiggestellt!
-        public MyRecB Get_ForeignRec(MyRecB LockSys, MySuitingUnique suiting_unique)
+        public MyRecB Get_ForeignRec(MyRecB LockSys, MySuitingUnique suiting_unique = null)
         {
             // falls einer der 4 folgenden Punkte zutrifft, brauchen wir keine weiteren Untersuchungen machen
             // (siehe auch Basefor Vcl_No_Match_None Error

@@ -935,10 +935,47 @@ namespace KeyMagic.Sources
 
         private void _Add(KeyMagic.Sources.KwdFid kwdfid, CommonClasses.MyDictionary<KeyMagic.Sources.KwdRid, KeyMagic.Sources.DataBase.MyFldMain> Dict, FldFlag Flag, params ImpExpVers[] Vers)
         {
-            var Info = new MyKwdInfoFid(kwdfid, Dict, Flag);
+            var Info = new MyKwdInfoFid(kwdfid, Dict, _FldType(kwdfid, Dict, Flag));
             foreach (KeyMagic.Sources.ImpExpVers Ver in Vers)
             {
                 m_Dict_Fld[Ver].Add(kwdfid, Info);
+            }
+        }
+
+        private static FldFlag _FldType(KwdFid kwdfid, CommonClasses.MyDictionary<KwdRid, DataBase.MyFldMain> Dict, FldFlag Flag)
+        {
+            if ((Flag & FldFlag.T_Mask) != 0) return Flag;
+            string Name = kwdfid.ToString();
+            if ((Flag & FldFlag.E_Mask) == FldFlag.E_Spec) return Flag | FldFlag.T_Spec;
+            if (Dict == null || Dict.Count == 0)
+            {
+                Flag = (Flag & ~FldFlag.I_Mask) | FldFlag.I_Never;
+                if (Name.EndsWith("_RID")) return Flag | (((Flag & FldFlag.ImpAddFix) != 0) ? FldFlag.T_RidAndNo : FldFlag.T_Rid);
+                if (Name.StartsWith("H_ID_")) return Flag | FldFlag.T_HdrID;
+                if (Name.Contains("_FK_OrderItem")) return Flag | FldFlag.T_Ref_OrderItem;
+                if (Name.Contains("_NotInUse_") || Name.Contains("_Exos_")) return Flag | FldFlag.T_Empty;
+                return Flag | FldFlag.T_Str;
+            }
+            DataBase.MyFldMain Fld = null;
+            foreach (var KvP in Dict) { Fld = KvP.Value; break; }
+            if (Fld.p_FldID.ToString().Contains("Article")) return Flag | FldFlag.T_Article;
+            switch (Fld.p_TypeClass)
+            {
+                case DataBase.FldTypeClass.Bool: return Flag | FldFlag.T_Bool_Empty;
+                case DataBase.FldTypeClass.Int: return Flag | FldFlag.T_Int;
+                case DataBase.FldTypeClass.Int_Enum: return Flag | FldFlag.T_Map;
+                case DataBase.FldTypeClass.Int_ForeignKey: return Flag | FldFlag.T_Ref_FK;
+                case DataBase.FldTypeClass.Int_PrimaryKey: return Flag | FldFlag.T_Ref_Base1;
+                case DataBase.FldTypeClass.Guid: return Flag | FldFlag.T_Guid | FldFlag.X_BaseGuid | FldFlag.X_PossibleID;
+                case DataBase.FldTypeClass.Float:
+                case DataBase.FldTypeClass.Double: return Flag | FldFlag.T_Float;
+                case DataBase.FldTypeClass.Container:
+                case DataBase.FldTypeClass.Container_Compressed: return Flag | FldFlag.T_Str_Cont;
+                case DataBase.FldTypeClass.DateTime:
+                case DataBase.FldTypeClass.DateTime_Auto:
+                case DataBase.FldTypeClass.Timestamp: return Flag | (Name.EndsWith("_Time") ? FldFlag.T_Time : FldFlag.T_Date);
+                case DataBase.FldTypeClass.DateTime_EmptyAllowed: return Flag | (Name.EndsWith("_Time") ? FldFlag.T_TimeEmpty : FldFlag.T_DateEmpty);
+                default: return Flag | FldFlag.T_Str;
             }
         }
 

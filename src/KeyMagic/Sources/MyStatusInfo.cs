@@ -422,7 +422,7 @@ namespace KeyMagic.Sources
                     if (row1 == null) return null;
                     DataBase.IMyRecMain_KeyOrCyl rec = (DataBase.IMyRecMain_KeyOrCyl)row1;
                     MyStuCellInfoParam temp_param = rec.GetCellInfo_Stu(m_flag).ParamAs<MyStuCellInfoParam>();
-                    if (temp_param.m_ValidCode == DataBase.Validity_Stu.Valid && temp_param.m_Obj != null)
+                    if (temp_param.m_ValidCode == StuValidCode.Valid && temp_param.m_Obj != null)
                     {
                         return new MyGridRow_Stu(Data, m_stu_yn.New_CellInfo(temp_param.m_Obj, temp_param.m_Flag));
                     }
@@ -451,7 +451,7 @@ namespace KeyMagic.Sources
                 if (row1 == null) return null;
                 DataBase.IMyRecMain_KeyOrCyl rec = (DataBase.IMyRecMain_KeyOrCyl)row1;
                 MyStuCellInfoParam temp_param = rec.GetCellInfo_Stu(m_flag).ParamAs<MyStuCellInfoParam>();
-                if (temp_param.m_ValidCode == DataBase.Validity_Stu.Valid && temp_param.m_Obj != null)
+                if (temp_param.m_ValidCode == StuValidCode.Valid && temp_param.m_Obj != null)
                 {
                     return new MyGridRow_Stu(Data, m_stu_yn.New_CellInfo(temp_param.m_Obj, temp_param.m_Flag));
                 }
@@ -723,7 +723,7 @@ namespace KeyMagic.Sources
             for (long index = ynindex + 1; index <= cnt_free; ++index)
             {
                 newobj.SetValue(StuElemType.Elem_YNC_or_Pos, index);
-                if (m_stu_yn.IsValid_Obj(newobj) == DataBase.Validity_Stu.Valid)
+                if (m_stu_yn.IsValid_Obj(newobj) == StuValidCode.Valid)
                 {
                     MyGridRow_Stu row = new MyGridRow_Stu(Data, m_stu_yn.New_CellInfo(newobj, StuCellInfoParamFlag.IsNoElec | StuCellInfoParamFlag.IsFrozen));
                     return new MyList<Tuple<int, MyGridRow_Stu>>(new Tuple<int, MyGridRow_Stu>(r + 1, row));

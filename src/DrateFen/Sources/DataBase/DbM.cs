@@ -1146,12 +1146,12 @@ namespace KeyMagic.Sources.DataBase
         #region >Key<
         public MyRecMain_Key LoadRec_Key_Top_ByLockSys(int LockSysID)
         {
-            return LoadRec_Equal_First<MyRecMain_Key>(MyRecMain_Key.Fld_LockSys_ID, LockSysID);
+            return LoadRec_Equal_First<MyRecMain_Key>(MyRecMain_Key.Fld_LockSys_ID.p_FldID, LockSysID);
         }
 
         public bool HasAny_Key_ByLockSys(MyRecMain_LockSys locksys)
         {
-            return HasRec_Equal(MyTblMain.p_Key, MyRecMain_Key.Fld_LockSys_ID, locksys.p_ID);
+            return HasRec_Equal(MyTblMain.p_Key, MyRecMain_Key.Fld_LockSys_ID.p_FldID, locksys.p_ID);
         }
 
         public MyRecMain_Key LoadRec_Key_WithLockSys_ByOrder(MyRecMain_Order Order, IMyWorker Worker)
@@ -1268,12 +1268,12 @@ namespace KeyMagic.Sources.DataBase
         #region >Cyl<
         public MyRecMain_Cyl LoadRec_Cyl_Top_ByLockSys(int LockSysID)
         {
-            return LoadRec_Equal_First<MyRecMain_Cyl>(MyRecMain_Cyl.Fld_LockSys_ID, LockSysID);
+            return LoadRec_Equal_First<MyRecMain_Cyl>(MyRecMain_Cyl.Fld_LockSys_ID.p_FldID, LockSysID);
         }
 
         public bool HasAny_Cyl_ByLockSys(MyRecMain_LockSys locksys)
         {
-            return HasRec_Equal(MyTblMain.p_Cyl, MyRecMain_Cyl.Fld_LockSys_ID, locksys.p_ID);
+            return HasRec_Equal(MyTblMain.p_Cyl, MyRecMain_Cyl.Fld_LockSys_ID.p_FldID, locksys.p_ID);
         }
 
         public MyRecMain_Cyl LoadRec_Cyl_WithLockSys_ByOrder(MyRecMain_Order Order, IMyWorker Worker)
@@ -1457,7 +1457,7 @@ namespace KeyMagic.Sources.DataBase
         #region >Order<
         public MyRecMain_Order LoadRec_Order_Top_ByLockSys(int LockSysID)
         {
-            return LoadRec_Equal_First<MyRecMain_Order>(MyRecMain_Order.Fld_LockSys_ID, LockSysID);
+            return LoadRec_Equal_First<MyRecMain_Order>(MyRecMain_Order.Fld_LockSys_ID.p_FldID, LockSysID);
         }
 
         public MyList<MyGridRowBase> LoadList_Order_ByLockSys(int LockSysID, bool Connected, IMyWorker Worker)

@@ -4,6 +4,7 @@ namespace KeyMagic.Sources.DataBase
     public enum FldID_Main
     {
         Undefined_Undefined,
+        Undefined = Undefined_Undefined,
 
 
         // System

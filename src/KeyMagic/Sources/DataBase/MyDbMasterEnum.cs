@@ -39,6 +39,8 @@ namespace KeyMagic.Sources.DataBase {
     SubContainer,
     Timestamp,
     Double,
+    Date,
+    Time,
   }
 
   public enum FldMain_Alignment : int {
@@ -103,6 +105,7 @@ namespace KeyMagic.Sources.DataBase {
 
   public enum MyListType {
     Unknown,
+    Default = Unknown,
 
     SortActive,
     SortFavorite,
@@ -155,6 +158,7 @@ namespace KeyMagic.Sources.DataBase {
   public enum TblID_Main : int {
 
     Undefined,
+    Unknown = Undefined,
 
     System,
     User,
@@ -217,7 +221,8 @@ namespace KeyMagic.Sources.DataBase {
     MxID_Recycle = 1,
     MxID_AllreadySet = 2,
 
-    No_Event = 4
+    No_Event = 4,
+    Suiting_Local = 8
 
   }
 

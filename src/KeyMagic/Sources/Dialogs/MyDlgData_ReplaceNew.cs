@@ -587,10 +587,10 @@ namespace KeyMagic.Sources.Dialogs
 					delegate(MyFldInfo_RepNew A, MyFldInfo_RepNew B)
 					{
 						int AKind;
-						if (A.m_Fld.p_FldID == FldID_Main.Fld_PleaseSelect) { AKind = 0; } else if (A.m_Fld.p_TblID == this.m_Tbl.p_TblID) { AKind = 1; } else { AKind = 2; }
+						if (A.m_Fld.p_FldID == FldID_Main.NoTbl_PleaseSelect) { AKind = 0; } else if (A.m_Fld.p_TblID == this.m_Tbl.p_TblID) { AKind = 1; } else { AKind = 2; }
 
 						int BKind;
-						if (B.m_Fld.p_FldID == FldID_Main.Fld_PleaseSelect) { BKind = 0; } else if (B.m_Fld.p_TblID == this.m_Tbl.p_TblID) { BKind = 1; } else { BKind = 2; }
+						if (B.m_Fld.p_FldID == FldID_Main.NoTbl_PleaseSelect) { BKind = 0; } else if (B.m_Fld.p_TblID == this.m_Tbl.p_TblID) { BKind = 1; } else { BKind = 2; }
 
 						int rc = AKind.CompareTo(BKind);
 

@@ -75,11 +75,14 @@ namespace KeyMagic.Sources.Dialogs {
     Unknown,
 
     QueryInput_Init, QueryInput,
+    QueryInput_Confirm, QueryInput_Processing,
 
     Worker_Start,
+    Worker_ProcessStarted,
     Worker_Step,
     Worker_Canceled,
-    Worker_Success
+    Worker_Success,
+    Worker_Succeeded
   }
 
   #region Version 2
@@ -137,6 +140,8 @@ namespace KeyMagic.Sources.Dialogs {
     Complete_Full,
     Complete_Before,
     Complete_After,
+    Complete_LTrim,
+    Complete_RTrim,
 
     SearchAndReplace,
 
@@ -146,7 +151,8 @@ namespace KeyMagic.Sources.Dialogs {
 
     Fld_Copy,
     Fld_Move,
-    Fld_Swap
+    Fld_Swap,
+    Fld_Switch
 
   }
 

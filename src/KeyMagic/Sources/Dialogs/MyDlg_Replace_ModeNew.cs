@@ -278,7 +278,7 @@ namespace KeyMagic.Sources.Dialogs
             };
         }
 
-        public override MyList<(MyLabel lFldA, Control cbFldA)> List_DynCtrls
+        public override MyList<(MyLabel, Control)> List_DynCtrls
         {
             get
             {
@@ -478,7 +478,7 @@ namespace KeyMagic.Sources.Dialogs
             }
         }
 
-        public override MyList<(MyLabel lFldA, Control cbFldA)> List_DynCtrls => new MyList<(MyLabel lFldA, Control cbFldA)>(m_List_DynCtrls, base.List_DynCtrls);
+        public override MyList<(MyLabel, Control)> List_DynCtrls => new MyList<(MyLabel lFldA, Control cbFldA)>(m_List_DynCtrls, base.List_DynCtrls);
 
         public override void InitCtrls()
         {

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using static CommonClasses.MyStrID;
 
 namespace KeyMagic.Sources.Dialogs
 {
