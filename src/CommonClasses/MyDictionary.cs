@@ -64,6 +64,11 @@ namespace CommonClasses
             return TryGetValue(Key, out V v) && Match(v);
         }
 
+        public MyList<K> GetKeys(Func<K, bool> Match)
+        {
+            return new MyList<K>(Keys.Where(Match));
+        }
+
         public MyList<T> GetValues<T>(Predicate<T> Match)
         {
             return new MyList<T>(Values.OfType<T>().Where(x => Match(x)));

@@ -37,6 +37,11 @@ namespace CommonClasses
             UnionWith(Items);
         }
 
+        public void TryAddRange(params T[] Items)
+        {
+            UnionWith(Items);
+        }
+
         public bool TryRem(T Item)
         {
             return Remove(Item);

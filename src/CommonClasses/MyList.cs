@@ -95,6 +95,16 @@ namespace CommonClasses
             return i;
         }
 
+        public int Add(T Item, bool AllowDuplicate)
+        {
+            if (!AllowDuplicate)
+            {
+                int i = p_Comparer == null ? IndexOf(Item) : BinarySearch(Item, p_Comparer);
+                if (i >= 0) return i;
+            }
+            return Add(Item);
+        }
+
         public bool BinarySearchExt(T Item, out int Index)
         {
             Index = BinarySearch(Item, p_Comparer);

@@ -4596,7 +4596,11 @@ namespace CommonControls
             MakeFirstRow = 512,
             ScrollToRow = 1024,
             SetCursor = 2048,
-            ShowCursor = 4096
+            ShowCursor = 4096,
+            InsertBelow = 8192,
+            CallEvent = 16384,
+            EnsureVisible = ScrollToRow,
+            All = MoveIntoViewMiddle | ClearSel | SetSel | CallEvent
         }
 
         public class MyMouseHit

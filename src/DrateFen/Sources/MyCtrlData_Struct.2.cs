@@ -113,7 +113,7 @@ namespace KeyMagic.Sources
                                     else
                                     {
                                         MyStuObjFix fix = m_stu_yn.m_Dict_Info[TblID_Main.CylSuiting][StuObjType.Cyl_Stu_ES_G];
-                                        if (m_stu_yn.Has_ES_G && m_stu_yn.IsValid_Elem(fix, StuElemType.Elem_HG, hgrow) == RetFlag.Nothing)
+                                        if (m_stu_yn.Has_ES_G && m_stu_yn.IsValid_Elem(fix, StuElemType.Elem_HG, hgrow) == StuValidCode.OK)
                                         {
                                             if (m_is_level_g)
                                             {
@@ -188,7 +188,7 @@ namespace KeyMagic.Sources
                                     if (m_stu_yn.Has_ES_HG)
                                     {
                                         MyStuObjFix fix = m_stu_yn.m_Dict_Info[TblID_Main.CylSuiting][StuObjType.Cyl_Stu_ES_HG];
-                                        if (m_stu_yn.IsValid_Elem(fix, StuElemType.Elem_HG, hgrow) == RetFlag.Nothing)
+                                        if (m_stu_yn.IsValid_Elem(fix, StuElemType.Elem_HG, hgrow) == StuValidCode.OK)
                                         {
                                             if (esrow == -1)
                                             {

@@ -103,7 +103,7 @@ namespace KeyMagic.Sources
 
 		#region on Convert Action to MainAction
 
-		static MainAction _FnctKey2MainAction(KeyMagic.FnctKey Key)
+		static MainAction _FnctKey2MainAction(KeyMagic.Sources.FnctKey Key)
 		{
 			MyCont_User_Template Template = DbM_Cluster.M.p_Rec_User.p_Container.p_Template;
 
@@ -175,8 +175,8 @@ namespace KeyMagic.Sources
 			else if (ActionObj.GetType() == typeof(MyFldMain)) {
 				Result = _Fld2MainAction((MyFldMain)ActionObj);
 			}
-			else if (ActionObj.GetType() == typeof(KeyMagic.FnctKey)) {
-				Result = _FnctKey2MainAction((KeyMagic.FnctKey)ActionObj);
+			else if (ActionObj.GetType() == typeof(KeyMagic.Sources.FnctKey)) {
+				Result = _FnctKey2MainAction((KeyMagic.Sources.FnctKey)ActionObj);
 			}
 
 			if (MyEnvironment.p_ShowDebugMsgBox && Result == MainAction.Unknown) {

@@ -10,6 +10,7 @@ namespace KeyMagic.Print
 		TotalPages = 0x00000001,
 		IsPreview = 0x00000002,
 		MxLinePerRow = 0x00000004,
-		MxNextPageRecs = 0x00000008
+		MxNextPageRecs = 0x00000008,
+		Init_MxAnchor_PrintLastpageRight_PrintFarthestDownToBottom = 0x00000010
 	}
 }

@@ -11,7 +11,14 @@ namespace KeyMagic.Print
 		Program_Settings = 0x00000002,
 		Default          = Project_Settings,
 		AdminTemplate    = Program_Settings,
-		Print            = 0x00000003
+		Print            = 0x00000003,
+		Test             = Project_Settings,
+		Test_New         = Project_Settings,
+		Test_Changed     = Program_Settings,
+		Setting_Frame    = Project_Settings,
+		Setting_Layout   = Program_Settings,
+		PrepareKeys      = Project_Settings,
+		ReportDoc        = Program_Settings
 	}
 	public enum MouseHitPos
 	{

@@ -25,6 +25,10 @@ namespace KeyMagic.Print
 
 		DrawOnPaperOrPreview = 0x00000002,
 
-		DrawOnLayout = 0x00000003
+		DrawOnLayout = 0x00000003,
+
+		DrawOnPage = DrawOnPaperOrPreview,
+		Draw = DrawOnPaperOrPreview,
+		CalcMetrics = CalculateOnly
 	}
 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using CommonClasses;
 using KeyMagic.Sources;
+using DataBase = KeyMagic.Sources.DataBase;
 
 using Doc = KeyMagic.Print.MyPrintDoc;
 using PrintObj = KeyMagic.Print.MyPrintObj;

@@ -6,6 +6,7 @@ using System.Text;
 using CommonClasses;
 
 using KeyMagic.Sources;
+using DataBase = KeyMagic.Sources.DataBase;
 
 namespace KeyMagic.Print
 {

@@ -304,6 +304,7 @@ namespace KeyMagic.Sources
     public enum StuValidCode
     {
         OK,
+        Valid = OK,
         Err_Empty,
         Err_CharSet,
         Err_Len,

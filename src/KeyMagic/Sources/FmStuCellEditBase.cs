@@ -14,7 +14,7 @@ namespace KeyMagic.Sources
 		public MyRecMain_Suiting	m_Suiting;
 		public StuCellInfoParamFlag	m_Flag;
 
-		public MyStuCellInfoParam(StuObjType ObjType, MyStuObj Obj, StuValidCode ValidCode, StuCellInfoParamFlag Flag)
+		public MyStuCellInfoParam(StuObjType ObjType, MyStuObj Obj, StuValidCode ValidCode, StuCellInfoParamFlag Flag = StuCellInfoParamFlag.None)
 		{
 			m_ObjType = ObjType;
 			m_Obj = Obj;

@@ -806,14 +806,14 @@ namespace KeyMagic.Sources
 		SetAll = I_Never | E_Spec,
 		SetMod1 = I_Std | E_Std | X_PossibleID,
 		SetMod2 = I_Std | E_Std,
-		SetModNul = I_Std | E_Std,
+		SetModNul = I_Std | E_Std | T_Str_Cont,
 		SetModDef1 = I_Std | E_Std,
 		SetModDef2 = I_Never | E_Std,
 		SetModBoth1 = I_Std | E_Std,
-		SetModSpec9 = I_Std | E_Std,
+		SetModSpec9 = I_Std_Mech | E_Std,
 		SetModSpec10 = I_Std | E_Std,
 		SetModSpec12 = I_Std | E_Std,
-		SetModSpec20 = I_Std | E_Std,
+		SetModSpec20 = I_Std_Elec | E_Std,
 		SetModSpec217 = I_Std | E_Std
 	}
 	public enum FldValueListType

@@ -10,6 +10,7 @@ using KeyMagic.Sources.Journal;
 using KeyMagic.Sources.Threading;
 using KeyMagic.Threading;
 using static KeyMagic.Sources.DataBase.DbM;
+using static KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 
 namespace KeyMagic.Sources {
     public class MyAddOrRem {
@@ -465,7 +466,7 @@ namespace KeyMagic.Sources {
                     foreach (IMyRecMain_KeyOrCyl row in All.Where(x => x.p_IsRowSelected)) {
                         Selected.TryAdd(row.GetSuitingID(rec_flag));
                     }
-                    using (MyHashSet<int> hashOfKeyOrCyl = DbM_Cluster.M.LoadHash_Expanded_KeyOrCylID_BySuitingID(p_GridTbl, Selected, Fld)) {
+                    using (MyHashSet<int> hashOfKeyOrCyl = DbM_Cluster.M.LoadHash_Expanded_KeyOrCylID_BySuitingID(p_GridTbl, Selected, Fld, null)) {
                         foreach (MyGridRowBase row in All) {
                             if (!row.p_IsRowSelected && hashOfKeyOrCyl.Contains(((IMyRecMain_KeyOrCyl)row).p_ID)) {
                                 row.SetRowSelect(p_GridRem);

@@ -52,8 +52,8 @@ namespace KeyMagic.Sources
                         {
                             var rec_cyl = (MyRecMain_Cyl)rec;
                             ret.Add(rec_cyl);
-                            var has_a = flag.IsFlagSet(RecFlag.SideA);
-                            var has_b = flag.IsFlagSet(RecFlag.SideB);
+                            var has_a = flag.HasFlag(RecFlag.SideA);
+                            var has_b = flag.HasFlag(RecFlag.SideB);
                             rec_cyl.IsMxCylSideA = false;
                             rec_cyl.IsMxCylSideB = false;
                             switch (pred_mode)

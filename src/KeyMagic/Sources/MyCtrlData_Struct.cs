@@ -150,7 +150,7 @@ namespace KeyMagic.Sources
 
                 case GridAction.SelectionChanged:
                 {
-                    OnGrid1Enter(isGrid1a: isGrid1a, edit_activate: true);
+                    OnGrid1Enter(isGrid1a, true);
                     break;
                 }
 
@@ -198,7 +198,7 @@ namespace KeyMagic.Sources
                     break;
 
                 case GridAction.LeftMouseBtnClick_Anywhere:
-                    OnGrid1Enter(isGrid1a: isGrid1a, edit_activate: true);
+                    OnGrid1Enter(isGrid1a, true);
                     break;
             }
 
@@ -480,7 +480,7 @@ namespace KeyMagic.Sources
                                 {
                                     var r2 = r as MyRecMain_Key;
                                     return r2 != null &&
-                                           r2.m_SuitingUniqueID == s1.p_Suiting_Unique_ID;
+                                           r2.GetSuitingID(RecFlag.SideA) == s1.p_ID;
                                 });
                                 foreach (MyRecMain_Key r2 in rows)
                                 {

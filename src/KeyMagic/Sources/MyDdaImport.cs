@@ -75,7 +75,7 @@ namespace KeyMagic.Sources
 			if ( tbl.p_IsKeyOrCyl )
 				lockSysID = 0;
 			FldID_Main FldID = ( (DbM)this.Db ).GetSortKeyFld( tbl );
-			if ( FldID == FldID_Main.Undefined )
+			if ( FldID == FldID_Main.Undefined_Undefined )
 			{
 				MyEnvironment.ShowDebugMsgBox( "SortKeyFld undefined" );
 				return string.Empty;

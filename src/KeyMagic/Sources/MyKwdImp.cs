@@ -52,7 +52,7 @@ namespace KeyMagic.Sources {
             }) {
                 MyKwdModImp Mod = new MyKwdModImp(this, Rid, DlgData);
                 m_Dict_Rid2ModImp.Add(Rid, Mod);
-                if (Mod.m_Info.m_Tbl.p_TblID != TblID_Main.Unknown) {
+                if (Mod.m_Info.m_Tbl.p_TblID != TblID_Main.Undefined) {
                     m_Dict_Tbl2ModImp.Add(Mod.m_Info.m_Tbl, Mod);
                 }
             }

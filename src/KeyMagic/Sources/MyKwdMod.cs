@@ -956,6 +956,8 @@ namespace KeyMagic.Sources
                 if (Name.Contains("_NotInUse_") || Name.Contains("_Exos_")) return Flag | FldFlag.T_Empty;
                 return Flag | FldFlag.T_Str;
             }
+            if (Name.EndsWith("_Time") || (Name.EndsWith("_Date") && Enum.IsDefined(typeof(KwdFid), Name.Substring(0, Name.Length - 5) + "_Time")))
+                Flag = (Flag & ~FldFlag.I_Mask) | FldFlag.I_Never;
             DataBase.MyFldMain Fld = null;
             foreach (var KvP in Dict) { Fld = KvP.Value; break; }
             if (Fld.p_FldID.ToString().Contains("Article")) return Flag | FldFlag.T_Article;
@@ -965,7 +967,7 @@ namespace KeyMagic.Sources
                 case DataBase.FldTypeClass.Int: return Flag | FldFlag.T_Int;
                 case DataBase.FldTypeClass.Int_Enum: return Flag | FldFlag.T_Map;
                 case DataBase.FldTypeClass.Int_ForeignKey: return Flag | FldFlag.T_Ref_FK;
-                case DataBase.FldTypeClass.Int_PrimaryKey: return Flag | FldFlag.T_Ref_Base1;
+                case DataBase.FldTypeClass.Int_PrimaryKey: return Flag | (((Flag & FldFlag.ImpRstDef) != 0) ? FldFlag.T_Ref_Base2 : FldFlag.T_Ref_Base1);
                 case DataBase.FldTypeClass.Guid: return Flag | FldFlag.T_Guid | FldFlag.X_BaseGuid | FldFlag.X_PossibleID;
                 case DataBase.FldTypeClass.Float:
                 case DataBase.FldTypeClass.Double: return Flag | FldFlag.T_Float;

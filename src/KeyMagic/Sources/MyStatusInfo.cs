@@ -950,7 +950,7 @@ namespace KeyMagic.Sources
                     if (Data.GridActive.TryFindIndex(elem.m_rec_key_or_cyl.p_ID, out int index1))
                     {
                         MyGrid.SelFlag flag = (i == 0) ? MyGrid.SelFlag.MoveIntoViewMiddle : MyGrid.SelFlag.None;
-                        Data.GridActive.UpdRow(index1, elem.m_rec_key_or_cyl, flag);
+                        Data.GridActive.UpdRow(index1, (MyGridRowBase)elem.m_rec_key_or_cyl, flag);
                     }
                 }
             }

@@ -14,5 +14,10 @@ namespace KeyMagic.Sources
             m_Len = Len;
             m_Has = Has;
         }
+
+        public bool p_Pattern_Fix
+        {
+            get { return m_Pattern == StuElemType.Pattern_Zero || m_Pattern == StuElemType.Pattern_Dash || m_Pattern == StuElemType.Pattern_X; }
+        }
     }
 }

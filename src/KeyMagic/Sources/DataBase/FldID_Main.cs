@@ -4,7 +4,6 @@ namespace KeyMagic.Sources.DataBase
     public enum FldID_Main
     {
         Undefined_Undefined,
-        Undefined = Undefined_Undefined,
 
 
         // System

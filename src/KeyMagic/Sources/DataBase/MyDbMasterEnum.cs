@@ -101,7 +101,7 @@ namespace KeyMagic.Sources.DataBase {
 
   public enum MxExpInfo { OK, NoCross, NoCross_Changeable };
 
-  public enum LoadRecFlag { None = 0, Load_One = 1, Load_Two = 2, Load_SideA = 4, Load_SideB = 8 };
+  public enum LoadRecFlag { None = 0, Load_One = 1, Load_Two = 2, Load_SideA = 4, Load_SideB = 8, ToDict_All_Internal = 16 };
 
   public enum MyListType {
     Unknown,
@@ -158,7 +158,6 @@ namespace KeyMagic.Sources.DataBase {
   public enum TblID_Main : int {
 
     Undefined,
-    Unknown = Undefined,
 
     System,
     User,

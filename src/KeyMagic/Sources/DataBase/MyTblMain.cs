@@ -199,7 +199,7 @@ namespace KeyMagic.Sources.DataBase
             return TblID == TblID_Main.KeySuiting ? p_CylSuiting : p_KeySuiting;
         }
 
-        public static MyTblMain KeyOrCyl2Suiting(TblID_Main TblID)
+        public static MyTblMain_Module KeyOrCyl2Suiting(TblID_Main TblID)
         {
             return TblID == TblID_Main.Key ? p_KeySuiting : p_CylSuiting;
         }

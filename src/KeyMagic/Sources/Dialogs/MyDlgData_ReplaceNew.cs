@@ -607,7 +607,7 @@ namespace KeyMagic.Sources.Dialogs
 
 			this.m_Rows = new MyList<MyGridRowBase>();
 
-			foreach (MyRecMain_Module rec in this.m_Grid.GetSelected())
+			foreach (MyDbMaster<TblID_Main, FldID_Main>.MyRecB rec in this.m_Grid.GetSelected())
 			{
 				this.m_Rows.Add(new MyGridRow_RepNew(this, rec, this.m_Rows.Count));
 				if (this.m_Tbl.p_TblID == TblID_Main.Key)

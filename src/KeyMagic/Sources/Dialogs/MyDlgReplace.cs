@@ -59,6 +59,7 @@ namespace KeyMagic.Sources.Dialogs {
 
   public enum ReplaceLayoutMode {
     Unknown,
+    Empty,
 
     Complete_TextBox,
     Complete_ComboBox_SuitingType,

@@ -1,8 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using static KeyMagic.CommonControls.MyCommonTools;
-using static KeyMagic.Sources.DataBase.MyMainDatabase;
-using static KeyMagic.Sources.CommonTools.MyStd;
 
 namespace KeyMagic.Sources.Dialogs
 {

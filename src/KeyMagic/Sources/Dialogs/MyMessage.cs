@@ -14,7 +14,10 @@ namespace KeyMagic.Sources.Dialogs {
     BtnInfo_YES_no = 16,
     BtnInfo_YES_no_cancel = 32,
 
-    BtnInfo_Cancel = 64
+    BtnInfo_Cancel = 64,
+
+    Ok = BtnInfo_OK,
+    OkCancel = BtnInfo_OK_cancel
   };
 
   [Flags]
@@ -30,6 +33,7 @@ namespace KeyMagic.Sources.Dialogs {
     BtnInfo_OK_cancel = 16,
     BtnInfo_ok_CANCEL = 32,
     BtnInfo_YES_no_cancel = 64,
+    BtnYes_NO_Cancel = 128,
 
     TextAligne_TopLeft = 1024,
     TextAligne_TopCenter = 2048,

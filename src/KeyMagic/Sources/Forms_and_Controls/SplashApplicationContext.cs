@@ -17,7 +17,7 @@ namespace KeyMagic.Sources.Forms_and_Controls
 
         protected override void OnMainFormClosed(object sender, EventArgs e)
         {
-            if (sender == m_Splash && m_Splash.p_State == StartUpState.Success && m_Main != null && !m_Main.IsDisposed)
+            if (MainForm == m_Splash && m_Splash.p_State == StartUpState.Success && m_Main != null && !m_Main.IsDisposed)
             {
                 MainForm = m_Main;
                 m_Main.Show();

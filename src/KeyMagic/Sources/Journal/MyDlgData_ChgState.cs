@@ -5,6 +5,7 @@ using KeyMagic.Sources.Dialogs;
 using KeyMagic.Sources.Printing;
 using CommonControls;
 using KeyMagic.Sources.DataBase;
+using MyDbMaster = KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>;
 using CommonClasses;
 using KeyMagic.Properties;
 
