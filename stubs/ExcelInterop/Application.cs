@@ -1,0 +1,18 @@
+// Stands in for Excel's interop (Microsoft.Office.Interop.Excel): the application object, without Office.
+namespace Microsoft.Office.Interop.Excel
+{
+    public class Application
+    {
+        public Workbooks Workbooks { get; }
+
+        public Application()
+        {
+            Workbooks = new Workbooks();
+        }
+
+        public void Quit()
+        {
+            Workbooks.Clear();
+        }
+    }
+}
