@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace CoolPrintPreview
@@ -14,6 +15,7 @@ namespace CoolPrintPreview
     #region Members
 
     const int MARGIN = 4;
+    const int PREVIEW_DPI = 150;
 
     PrintDocument m_Document;
     ZoomMode m_ZoomMode;
@@ -144,24 +146,69 @@ namespace CoolPrintPreview
 
     public void RefreshPreview()
     {
+      SetPages(m_Document == null ? null : RenderPages(m_Document));
+    }
+
+    public static List<Image> RenderPages(PrintDocument Document)
+    {
       List<Image> Pages = new List<Image>();
-      if (m_Document != null)
+      PrintController SavedController = Document.PrintController;
+      PageSettings Settings = Document.DefaultPageSettings;
+      Size Paper;
+      Rectangle MarginBounds;
+      try
       {
-        PrintController SavedController = m_Document.PrintController;
-        try
-        {
-          PreviewPrintController Controller = new PreviewPrintController();
-          m_Document.PrintController = Controller;
-          m_Document.Print();
-          foreach (PreviewPageInfo Info in Controller.GetPreviewPageInfo())
-            Pages.Add(Info.Image);
-        }
-        finally
-        {
-          m_Document.PrintController = SavedController;
-        }
+        Paper = Settings.Landscape ? new Size(Settings.PaperSize.Height, Settings.PaperSize.Width) : new Size(Settings.PaperSize.Width, Settings.PaperSize.Height);
+        Margins m = Settings.Margins;
+        MarginBounds = new Rectangle(m.Left, m.Top, Math.Max(Paper.Width - m.Left - m.Right, 1), Math.Max(Paper.Height - m.Top - m.Bottom, 1));
       }
-      SetPages(Pages);
+      catch (InvalidPrinterException)
+      {
+        MarginBounds = Settings.Bounds;
+        Paper = new Size(MarginBounds.Width + 2 * MarginBounds.X, MarginBounds.Height + 2 * MarginBounds.Y);
+      }
+      Rectangle PageBounds = new Rectangle(Point.Empty, Paper);
+
+      BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic;
+      MethodInfo OnBeginPrint = typeof(PrintDocument).GetMethod("OnBeginPrint", Flags);
+      MethodInfo OnPrintPage = typeof(PrintDocument).GetMethod("OnPrintPage", Flags);
+      MethodInfo OnEndPrint = typeof(PrintDocument).GetMethod("OnEndPrint", Flags);
+      try
+      {
+        Document.PrintController = new PreviewPrintController();
+        PrintEventArgs PrintArgs = new PrintEventArgs();
+        OnBeginPrint.Invoke(Document, new object[] { PrintArgs });
+        if (PrintArgs.Cancel)
+          return Pages;
+        bool More = true;
+        while (More && Pages.Count < 10000)
+        {
+          Bitmap Bmp = new Bitmap(Math.Max(Paper.Width * PREVIEW_DPI / 100, 1), Math.Max(Paper.Height * PREVIEW_DPI / 100, 1));
+          Bmp.SetResolution(PREVIEW_DPI, PREVIEW_DPI);
+          PrintPageEventArgs PageArgs;
+          using (Graphics g = Graphics.FromImage(Bmp))
+          {
+            g.Clear(Color.White);
+            g.PageUnit = GraphicsUnit.Inch;
+            g.PageScale = 0.01f;
+            PageArgs = new PrintPageEventArgs(g, MarginBounds, PageBounds, Settings);
+            OnPrintPage.Invoke(Document, new object[] { PageArgs });
+          }
+          if (PageArgs.Cancel)
+          {
+            Bmp.Dispose();
+            break;
+          }
+          Pages.Add(Bmp);
+          More = PageArgs.HasMorePages;
+        }
+        OnEndPrint.Invoke(Document, new object[] { PrintArgs });
+      }
+      finally
+      {
+        Document.PrintController = SavedController;
+      }
+      return Pages;
     }
 
     public void SetPages(IEnumerable<Image> Pages)

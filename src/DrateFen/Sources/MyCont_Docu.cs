@@ -546,6 +546,8 @@ namespace KeyMagic.Sources {
                     return DocuClassType.Letter;
                 case DocuType.Order_1:
                 case DocuType.Order_2:
+                case DocuType.Order:
+                case DocuType.OrderCallback:
                     return DocuClassType.Order;
                 case DocuType.Matrix:
                 case DocuType.Struct:
@@ -604,6 +606,8 @@ namespace KeyMagic.Sources {
 
                 case DocuType.Order_1:
                 case DocuType.Order_2:
+                case DocuType.Order:
+                case DocuType.OrderCallback:
                     return new MyList<DocuObjTblType>(DocuObjTblType.Order, DocuObjTblType.Key, DocuObjTblType.Cyl);
 
                 case DocuType.Letter_1:
@@ -766,6 +770,8 @@ namespace KeyMagic.Sources {
                         case DocuType.Letter_7: strID = StrID.DocLetter7; break;
                         case DocuType.Order_1: strID = StrID.DocOrder1; break;
                         case DocuType.Order_2: strID = StrID.DocOrder2; break;
+                        case DocuType.Order: strID = StrID.DocOrder1; break;
+                        case DocuType.OrderCallback: strID = StrID.DocOrder2; break;
                         case DocuType.Matrix: strID = StrID.KeyPlan; break;
                         case DocuType.Struct: strID = StrID.Struct; break;
                     }

@@ -64,7 +64,7 @@ namespace KeyMagic.Print
 
         private String _ReplacePlaceHolder_Title(DocuObjDrawMode Mode, IMyDocuTbl DocuTbl, MyTblRecList TblRecs)
         {
-            String lTitle = DocuTbl.p_Dict_Title[m_Doc.p_TempCult.p_Cult];
+            String lTitle = DocuTbl.p_Dict_Title.TryGetOrDefault(m_Doc.p_TempCult.p_Cult) ?? String.Empty;
             if (Mode == DocuObjDrawMode.DrawOnPaperOrPreview)
             {
                 foreach (PlaceHolder ph in MyTools.GetEnumValues<PlaceHolder>(delegate (PlaceHolder ph) { return MyPlaceHolderInfo.GetClass(ph) == PlaceHolderClass.TblTitle; }))

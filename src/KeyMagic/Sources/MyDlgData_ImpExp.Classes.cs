@@ -299,7 +299,7 @@ namespace KeyMagic.Sources
 
         public bool IsExcelInstalled()
         {
-            Type ExcelType = Type.GetTypeFromProgID("Excel.Application");
+            Type ExcelType = Type.GetType("Microsoft.Office.Interop.Excel.Application, Microsoft.Office.Interop.Excel");
             if (null == ExcelType)
             {
                 return false;

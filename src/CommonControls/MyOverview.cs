@@ -1,0 +1,6 @@
+namespace CommonControls
+{
+    public class MyOverview : MyGrid
+    {
+    }
+}
