@@ -50,7 +50,7 @@ namespace KeyMagic.Sources
                     break;
 
                 case MxLoadDataType.Order:
-                    m_recLockSys = DbM_Cluster.M.LoadRec_LockSys_ByOrder((MyRecMain_Order)m_list[0]);
+                    m_recLockSys = DbM_Cluster.M.LoadRec_LockSys_ByOrder((MyRecMain_Order)m_list[0], null);
                     break;
 
                 case MxLoadDataType.Key_Filtered:
