@@ -54,6 +54,11 @@ namespace CommonClasses
             return Remove(Key);
         }
 
+        public bool TryRemove(K Key, out V Value)
+        {
+            return TryGetValue(Key, out Value) && Remove(Key);
+        }
+
         public V TryGetOrDefault(K Key)
         {
             return TryGetValue(Key, out V v) ? v : default(V);
