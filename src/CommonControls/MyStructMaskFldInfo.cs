@@ -7,6 +7,7 @@ using KeyMagic.Properties;
 using KeyMagic.Sources;
 using KeyMagic.Sources.Article;
 using KeyMagic.Sources.DataBase;
+using KeyMagic.UserControls;
 
 namespace CommonControls
 {

@@ -1,0 +1,96 @@
+using System.Drawing;
+using System.Windows.Forms;
+using CommonClasses;
+using CommonControls;
+using KeyMagic.UserControls;
+
+namespace KeyMagic.Sources
+{
+    public class MyDlg_OpenProj : MyForm
+    {
+        #region Controls
+
+        private Panel           m_Panel_Ctrl;
+        private Panel           m_Panel_Btn;
+        private Button          m_Btn_OK;
+        private Button          m_Btn_Cancel;
+
+        #endregion
+
+        #region static ShowDlg
+
+        public static DialogResult ShowDlg(MyDlgData_OpenProj Data)
+        {
+            using (MyDlg_OpenProj Dlg = new MyDlg_OpenProj(Data))
+            {
+                return Dlg.ShowDialog(Program.MainForm);
+            }
+        }
+
+        #endregion
+
+        public MyDlg_OpenProj(MyDlgData_OpenProj Data)
+        : base(Data)
+        {
+            InitDialog(FormID.ProjOpen, Properties.Resources.New_16x16, MyCult.GetStr(StrID.Open), null, null,
+                       m_Btn_OK, m_Btn_Cancel, null, null, null,
+                       new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Ctrl }, null),
+                       LayoutID.OpenProj_General);
+        }
+
+        public override void OnMyInitComponents()
+        {
+            m_Panel_Ctrl    = new Panel();
+            m_Panel_Btn     = new Panel();
+            m_Btn_OK        = new Button();
+            m_Btn_Cancel    = new Button();
+
+            SuspendLayout();
+
+            m_Panel_Ctrl.Dock       = DockStyle.Fill;
+            m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
+
+            m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
+            m_Btn_OK.Location       = new Point(280, 8);
+            m_Btn_OK.Size           = new Size(100, 26);
+            m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
+            m_Btn_OK.Name           = "m_Btn_OK";
+            m_Btn_OK.UseVisualStyleBackColor = true;
+
+            m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
+            m_Btn_Cancel.Location   = new Point(390, 8);
+            m_Btn_Cancel.Size       = new Size(100, 26);
+            m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
+            m_Btn_Cancel.Name       = "m_Btn_Cancel";
+            m_Btn_Cancel.DialogResult = DialogResult.Cancel;
+            m_Btn_Cancel.UseVisualStyleBackColor = true;
+
+            m_Panel_Btn.Dock        = DockStyle.Bottom;
+            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Name        = "m_Panel_Btn";
+            m_Panel_Btn.Controls.Add(m_Btn_OK);
+            m_Panel_Btn.Controls.Add(m_Btn_Cancel);
+
+            ClientSize      = new Size(500, 260);
+            MinimumSize     = new Size(400, 240);
+            StartPosition   = FormStartPosition.CenterParent;
+            ShowInTaskbar   = false;
+            MinimizeBox     = false;
+            MaximizeBox     = false;
+            Controls.Add(m_Panel_Ctrl);
+            Controls.Add(m_Panel_Btn);
+            Name            = "MyDlg_OpenProj";
+
+            p_AcceptBtn     = m_Btn_OK;
+            p_CancelBtn     = m_Btn_Cancel;
+
+            ResumeLayout(false);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            p_LayoutHandler.OnClose();
+            base.OnFormClosed(e);
+        }
+    }
+}
