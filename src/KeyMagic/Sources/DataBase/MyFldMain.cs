@@ -336,7 +336,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.JourCyl_FK_Cyl_ID:
                 case FldID_Main.JourCyl_FK_Build_ID:
                 case FldID_Main.JourOrd_FK_Order_ID:
-                    Fld = new MyFldMain(FldID, FldFlag.Search | FldFlag.IsForeignKey | FldFlag.IsCont_Member | FldFlag.IsInDb, FldTypeClass.Int_ForeignKey, typeof(int), 0); break;
+                    Fld = new MyFldMain(FldID, FldFlag.Search | FldFlag.IsForeignKey | FldFlag.IsInDb, FldTypeClass.Int_ForeignKey, typeof(int), 0); break;
 
                 case FldID_Main.LockSys_Container:
                 case FldID_Main.Build_Container:
@@ -352,11 +352,11 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.JourOrd_Container:
                 case FldID_Main.Epos_Container:
                 case FldID_Main.Address_Container:
-                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Member | FldFlag.Suspend_UpdateMask, FldTypeClass.Container, typeof(MyDbMaster<TblID_Main, FldID_Main>.MyContB), null); break;
+                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Master | FldFlag.Suspend_UpdateMask, FldTypeClass.Container, typeof(MyDbMaster<TblID_Main, FldID_Main>.MyContB), null); break;
 
                 case FldID_Main.System_Container:
                 case FldID_Main.User_Container:        
-                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Member | FldFlag.Suspend_UpdateMask, FldTypeClass.Container_Compressed, typeof(MyDbMaster<TblID_Main, FldID_Main>.MyContB), null); break;
+                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Master | FldFlag.Suspend_UpdateMask, FldTypeClass.Container_Compressed, typeof(MyDbMaster<TblID_Main, FldID_Main>.MyContB), null); break;
 
                 case FldID_Main.Matrix_Data:
                     Fld = new MyFldMain(FldID, FldFlag.IsInDb, FldTypeClass.ByteArray, typeof(MyLockSysMatrix), null); break;
@@ -378,7 +378,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.JourOrd_GUID:
                 case FldID_Main.Epos_GUID:
                 case FldID_Main.Address_GUID:
-                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Member, FldTypeClass.Guid, typeof(Guid), Guid.Empty); break;
+                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsGuid, FldTypeClass.Guid, typeof(Guid), Guid.Empty); break;
 
                 case FldID_Main.System_Timestamp:
                 case FldID_Main.SortKey_Timestamp:
@@ -400,7 +400,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.Epos_Timestamp:
                 case FldID_Main.Address_Timestamp:
                     Fld = new MyFldMain(FldID,
-                          FldFlag.IsInDb | FldFlag.IsCont_Member | FldFlag.Suspend_UpdateMask | FldFlag.Auto_SortUpdate,
+                          FldFlag.IsInDb | FldFlag.IsTimeStamp | FldFlag.Suspend_UpdateMask | FldFlag.Auto_SortUpdate,
                           FldTypeClass.Timestamp, typeof(long), 0L);
                     break;
 
@@ -419,7 +419,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.KeySuiting_MxID_K:
                 case FldID_Main.KeySuiting_MxID_C:
                 case FldID_Main.CylSuiting_MxID_K:
-                case FldID_Main.CylSuiting_MxID_C:               Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsCont_Member, FldTypeClass.Int, typeof(int), -1); break;
+                case FldID_Main.CylSuiting_MxID_C:               Fld = new MyFldMain(FldID, FldFlag.IsInDb, FldTypeClass.Int, typeof(int), -1); break;
                 case FldID_Main.Suiting_Type:
                 case FldID_Main.KeySuiting_Type:
                 case FldID_Main.CylSuiting_Type:                 Fld = new MyFldMain(FldID, FldFlag.IsInDb, FldTypeClass.Int_Enum, typeof(SuitingType),SuitingType.Undefined); break;
