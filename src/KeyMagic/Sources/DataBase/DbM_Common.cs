@@ -120,49 +120,49 @@ namespace KeyMagic.Sources.DataBase
                case TblID_Main.LockSys:
                {
                   recType = typeof(MyRecMain_LockSys);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
                   break;
                }
                case TblID_Main.Build:
                {
                   recType = typeof(MyRecMain_Build);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
                   break;
                }
                case TblID_Main.Person:
                {
                   recType = typeof(MyRecMain_Person);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
                   break;
                }
                case TblID_Main.Order:
                {
                   recType = typeof(MyRecMain_Order);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt;
                   break;
                }
                case TblID_Main.Key:
                {
                   recType = typeof(MyRecMain_Key);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.Cyl:
                {
                   recType = typeof(MyRecMain_Cyl);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.Suiting:
                {
                   recType = typeof(MyRecMain_Suiting);
-                  tblFlag = TblFlag.IsMain | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.Matrix:
                {
                   recType = typeof(MyRecMain_Matrix);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsHidden;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsHidden;
                   break;
                }
                case TblID_Main.Image:
@@ -193,19 +193,19 @@ namespace KeyMagic.Sources.DataBase
                case TblID_Main.JourKey:
                {
                   recType = typeof(MyRecMain_JourKey);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.JourCyl:
                {
                   recType = typeof(MyRecMain_JourCyl);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.JourOrd:
                {
                   recType = typeof(MyRecMain_JourOrd);
-                  tblFlag = TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.IsInMainMenu | TblFlag.HasOpenCnt | TblFlag.HasInsDel;
                   break;
                }
                case TblID_Main.JourCommon:
@@ -216,7 +216,7 @@ namespace KeyMagic.Sources.DataBase
                case TblID_Main.Epos:
                {
                   recType = typeof(MyRecMain_Epos);
-                  tblFlag = TblFlag.IsMain | TblFlag.HasInsDel;
+                  tblFlag = TblFlag.IsInDb | TblFlag.IsMain | TblFlag.HasInsDel;
                   break;
                }
 
