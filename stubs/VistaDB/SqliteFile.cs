@@ -212,6 +212,8 @@ namespace VistaDB
             {
                 case null:
                     return DBNull.Value;
+                case string str when str.IndexOf('\0') >= 0:
+                    return "\u0001NUL:" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(str));
                 case bool b:
                     return b ? 1L : 0L;
                 case Guid g:
@@ -246,6 +248,8 @@ namespace VistaDB
         {
             if (Value == null || Value is DBNull)
                 return DBNull.Value;
+            if (Value is string enc && enc.StartsWith("\u0001NUL:", StringComparison.Ordinal))
+                return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(enc.Substring(5)));
 
             string type = DeclaredType ?? string.Empty;
             if (type.StartsWith(SqlTranslator.TypePrefix, StringComparison.OrdinalIgnoreCase))

@@ -318,7 +318,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.KeySuiting_FK_LockSys_ID:
                 case FldID_Main.CylSuiting_FK_LockSys_ID:
                 case FldID_Main.Epos_FK_LockSys_ID:
-                    Fld = new MyFldMain(FldID, FldFlag.Search | FldFlag.IsForeignKey | FldFlag.IsInDb, FldTypeClass.Int_ForeignKey, typeof(int), 0); break;
+                    Fld = new MyFldMain(FldID, FldFlag.Search | FldFlag.IsForeignKey | FldFlag.OnDeleteCascade | FldFlag.IsInDb, FldTypeClass.Int_ForeignKey, typeof(int), 0); break;
 
                 case FldID_Main.Order_FK_LockSys_ID:
                 case FldID_Main.Key_FK_LockSys_ID:

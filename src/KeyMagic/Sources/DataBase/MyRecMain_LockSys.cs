@@ -37,6 +37,15 @@ namespace KeyMagic.Sources.DataBase
 
         public MyRecMain_LockSys(MyDbB Db, object[] SqlValues) : base(Db, SqlValues) { }
 
+        public override void InsertRecPost(InsFlag flag)
+        {
+            ((DbM_Common)m_Db).NewRec_SortKey(p_ID).InsertRec();
+            MyRecMain_Matrix matrix = m_Db.NewRec<MyRecMain_Matrix>();
+            matrix.p_LockSysID = p_ID;
+            matrix.InsertRec();
+            base.InsertRecPost(flag);
+        }
+
         public override bool Value_Validate(MyFldB Fld, object Value)
         {
             if (Fld.p_FldID == FldID_Main.LockSys_Info)

@@ -240,8 +240,8 @@ namespace KeyMagic.Sources.Dialogs
 				m_Stu = value;
 				switch (m_Stu.PlanningType)
 				{
-				case StuPlanningType.Conventional:
-				case StuPlanningType.Conventional_E:
+				case StuPlanningType.KeyLink:
+				case StuPlanningType.KeyLink_CUPS:
 					
 					{
 						MyStu_YN myStu_YN2 = (MyStu_YN)m_Stu;
@@ -249,8 +249,8 @@ namespace KeyMagic.Sources.Dialogs
 						m_Len_Total_Requested = myStu_YN2.Len_Total;
 						break;
 					}
-				case StuPlanningType.KeyLink:
-				case StuPlanningType.KeyLink_CUPS:
+				case StuPlanningType.Conventional:
+				case StuPlanningType.Conventional_E:
 					m_Len_Total_Requested = 0L;
 					break;
 				default:
