@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using CommonClasses;
 using KeyMagic.Sources;
 using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Forms_and_Controls;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -37,6 +39,66 @@ namespace KeyMagic.Tests
         private static void _AssertOK(MyDbResult Res)
         {
             Assert.True(Res.IsSuccess, Res.m_Result + ": " + Res.m_Msg);
+        }
+
+        private void _OpenAppAndCustData()
+        {
+            string zip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/appdata/keymag/appdata_1.0.0.0_1.0.1.0.zip");
+            ZipFile.ExtractToDirectory(zip, m_Root);
+            _AssertOK(DbP_Cluster.Sys_Open_MultiprocessReadOnly(_File("appdata_1.0.0.0_1.0.1.0.dksdb")));
+            _AssertOK(DbP_Cluster.Cus_CreateOrOpen(_File("custdata.dksdb")));
+            Assert.True(MainForm.Login(null));
+        }
+
+        private MyRecMain_LockSys _NewProjectWithLockSys()
+        {
+            _OpenAppAndCustData();
+            MyRecAppData_Template template = DbP_Cluster.LoadRec_Template(DbP_Cluster.User_LoggedIn.p_Template_Guid);
+            _AssertOK(DbM_Cluster.M.CreateAndOpen_ExclusiveReadWrite(_File("project.dkdb"), template.p_Container.p_AllUser_Template, template.p_Container.p_User_Template));
+
+            MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
+            lockSys.InsertRec();
+            return lockSys;
+        }
+
+        [Fact]
+        public void NewProject_KeysCylsAndSuitings_ReadBackByDbMQueries()
+        {
+            MyRecMain_LockSys lockSys = _NewProjectWithLockSys();
+            DbM dbm = DbM_Cluster.M;
+            dbm.NewRec_Suiting(lockSys.p_ID, SuitingType.KeyNormal).InsertRec();
+            MyRecMain_Key key = dbm.NewRec_Key(lockSys.p_ID);
+            key.p_Desc = "Main door";
+            key.p_Quantity = 3;
+            key.InsertRec();
+            dbm.NewRec_Cyl(lockSys.p_ID).InsertRec();
+
+            MyRecMain_Key loaded = dbm.LoadRec_Key_Top_ByLockSys(lockSys.p_ID);
+            Assert.Equal(key.p_ID, loaded.p_ID);
+            Assert.Equal("Main door", loaded.p_Desc);
+            Assert.Equal(3, loaded.p_Quantity);
+            Assert.NotNull(dbm.LoadRec_Cyl_Top_ByLockSys(lockSys.p_ID));
+            Assert.Null(dbm.LoadRec_Cyl_Top_ByLockSys(lockSys.p_ID + 1));
+            Assert.Single(dbm.LoadList_Suiting_ByLockSys(MyTblMain.p_KeySuiting, lockSys.p_ID));
+            Assert.Empty(dbm.LoadList_Suiting_ByLockSys(MyTblMain.p_CylSuiting, lockSys.p_ID));
+        }
+
+        [Fact]
+        public void DeleteLockSys_RefusedWhileKeysHangOnIt_ThenTakesItsOwnRowsAlong()
+        {
+            MyRecMain_LockSys lockSys = _NewProjectWithLockSys();
+            DbM dbm = DbM_Cluster.M;
+            MyRecMain_Key key = dbm.NewRec_Key(lockSys.p_ID);
+            key.InsertRec();
+
+            lockSys.DeleteRec();
+            Assert.NotNull(dbm.LoadRec_ByPrimaryId<MyRecMain_LockSys>(lockSys.p_ID));
+
+            key.DeleteRec();
+            lockSys.DeleteRec();
+            Assert.Null(dbm.LoadRec_ByPrimaryId<MyRecMain_LockSys>(lockSys.p_ID));
+            Assert.False(dbm.HasRec_Equal(MyTblMain.p_SortKey, FldID_Main.SortKey_FK_LockSys_ID, lockSys.p_ID, null));
+            Assert.True(dbm.HasRec_IsNull(MyTblMain.p_SortKey, FldID_Main.SortKey_FK_LockSys_ID));
         }
 
         [Fact]

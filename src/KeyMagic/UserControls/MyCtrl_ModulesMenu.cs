@@ -77,7 +77,7 @@ namespace KeyMagic.UserControls
                 m_Btns[i].Enabled = MyMainAction.IsEnabled(MainAction.ProjectChgLayout, new object[] { m_Modules[i] });
                 m_Lbls[i].Font = MyAppearance.Font_Label;
                 m_Lbls[i].ForeColor = MyAppearance.Color_TextForeColor;
-                m_Lbls[i].Text = Lay.p_Tbl == null ? string.Empty : MyCount.GetDispText(Lay.p_Tbl);
+                m_Lbls[i].Text = Lay.p_Tbl == null ? string.Empty : MyCount.GetDispText(Lay.p_Tbl.p_IsJour ? MyTblMain.p_JourCommon : Lay.p_Tbl);
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using CommonClasses;
 using KeyMagic.Sources.Article;
 
@@ -23,7 +24,7 @@ namespace KeyMagic.Sources.DataBase
         {
             p_FormState = new MyDictionary<FormID, MyCont_FormState>();
             p_LruFile = new MyList<string>();
-            p_Path = new MyList<string>();
+            p_Path = new MyList<string>(Enumerable.Repeat(string.Empty, (int)PathIndex.Max_Path));
         }
         #endregion
 
