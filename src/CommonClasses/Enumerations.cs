@@ -448,9 +448,9 @@ namespace CommonClasses
     public enum SysClass
     {
         Symelor,
-        WithStu,
-        WithoutStu,
-        Other,
+        WithStu = Symelor,
+        WithoutStu = Other,
+        Other = 3,
         Unknown,
     }
 

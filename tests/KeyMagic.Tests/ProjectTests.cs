@@ -49,6 +49,7 @@ namespace KeyMagic.Tests
         {
             Application.Idle -= _OnIdle;
             Program.MainForm.Dispose();
+            MyEvent.p_ProgramEventHandler = null;
             DbM_Cluster.Close();
             MyDb_Cluster.Close();
             DbP_Cluster.User_LoggedIn = null;

@@ -152,7 +152,7 @@ namespace KeyMagic.Sources
 
     public  void  LoadRecord(IMyWorker Worker)
       {
-      KwdModExpStatus NewStatus         =  KwdModExpStatus.Analyse_Running;
+      KwdModExpStatus NewStatus         =  KwdModExpStatus.Cancelled;
       KwdExpRecFlag   FlagExp           =  KwdExpRecFlag.Export | KwdExpRecFlag.Unique_Test;
       KwdExpRecFlag   FlagOther         =  KwdExpRecFlag.Export_Other | KwdExpRecFlag.Unique_Test;
       KwdExpRecFlag   FlagExpMechElec   =  FlagExp   | KwdExpRecFlag.Unique_Test_MechElec;
@@ -946,6 +946,7 @@ namespace KeyMagic.Sources
             MyEnvironment.ShowDebugMsgBox();
             break;
           }
+        NewStatus   =  KwdModExpStatus.Analyse_OK;
         }
       catch
         {
@@ -2595,7 +2596,7 @@ namespace KeyMagic.Sources
 
         MyKwdExp_Rec      Rec     =  list[i];
         if(i > 0)
-          sb.AppendLine();
+          sb.Append("\r\n");
 
         FormatLine(Rec, sb);
 
@@ -2679,7 +2680,7 @@ namespace KeyMagic.Sources
       if(MyKwd.speedUp)
         DDA.ExecuteBlock();
 
-      writer.WriteLine(sb.ToString());
+      writer.Write(sb.Append("\r\n").ToString());
       return  MyImpExpResult.m_Res_OK;
       }
     #endregion

@@ -46,7 +46,7 @@ namespace KeyMagic.Sources
 
         GenerateZeroItems  = 0x00100000,
         SetZeroItemsNotProtected = 0x00200000,
-        NoReadOnly = 0x00400000,
-        NoWaste = 0x00800000,
+        NoReadOnly = Kwd,
+        NoWaste = Imp,
     }
 }

@@ -28,8 +28,8 @@ namespace KeyMagic.Sources
         CheckOnlyOrder                  = 0x00008000,
         IgnoreNotConnectedEpos          = 0x00010000,
 
-        Enable                          = 0x00020000,
-        Record                          = 0x00040000,
+        Enable                          = Export,
+        Record                          = Disp_Grid,
         Header                          = 0x00080000,
         Required                        = 0x00100000,
         Dependend                       = 0x00200000,

@@ -14,7 +14,7 @@ namespace KeyMagic.Sources {
     public class MyKwdImp : MyKwd, IMyImp, IMyImpExp, IDisposable {
         public MyDlgData_Import m_DlgData;
         public MySortedDictionary<KwdRid, MyKwdModImp> m_Dict_Rid2ModImp;
-        public MySortedDictionary<MyTblMain, MyKwdModImp> m_Dict_Tbl2ModImp;
+        public MyDictionary<MyTblMain, MyKwdModImp> m_Dict_Tbl2ModImp;
         public MyKwdRecImp_Header m_Rec_Header;
         public char m_Delimiter = '?';
         public MyKwdRecImp_LockSys m_LockSys_Master;
@@ -30,7 +30,7 @@ namespace KeyMagic.Sources {
         public MyKwdImp(MyDlgData_Import DlgData) {
             m_DlgData = DlgData;
             m_Dict_Rid2ModImp = new MySortedDictionary<KwdRid, MyKwdModImp>();
-            m_Dict_Tbl2ModImp = new MySortedDictionary<MyTblMain, MyKwdModImp>();
+            m_Dict_Tbl2ModImp = new MyDictionary<MyTblMain, MyKwdModImp>();
             m_Rec_Header = null;
             m_Step = ImpExpStep.Unknown;
             m_Result = MyImpExpResult.m_Res_Unknown;

@@ -942,7 +942,7 @@ namespace KeyMagic.Sources
             }
         }
 
-        private static FldFlag _FldType(KwdFid kwdfid, CommonClasses.MyDictionary<KwdRid, DataBase.MyFldMain> Dict, FldFlag Flag)
+        private FldFlag _FldType(KwdFid kwdfid, CommonClasses.MyDictionary<KwdRid, DataBase.MyFldMain> Dict, FldFlag Flag)
         {
             if ((Flag & FldFlag.T_Mask) != 0) return Flag;
             string Name = kwdfid.ToString();
@@ -950,7 +950,7 @@ namespace KeyMagic.Sources
             if (Dict == null || Dict.Count == 0)
             {
                 Flag = (Flag & ~FldFlag.I_Mask) | FldFlag.I_Never;
-                if (Name.EndsWith("_RID")) return Flag | (((Flag & FldFlag.ImpAddFix) != 0) ? FldFlag.T_RidAndNo : FldFlag.T_Rid);
+                if (Name.EndsWith("_RID")) return Flag | (((Flag & FldFlag.ImpAddFix) != 0 && kwdfid != KwdFid.H_RID) ? FldFlag.T_RidAndNo : FldFlag.T_Rid);
                 if (Name.StartsWith("H_ID_")) return Flag | FldFlag.T_HdrID;
                 if (Name.Contains("_FK_OrderItem")) return Flag | FldFlag.T_Ref_OrderItem;
                 if (Name.Contains("_NotInUse_") || Name.Contains("_Exos_")) return Flag | FldFlag.T_Empty;
@@ -958,6 +958,7 @@ namespace KeyMagic.Sources
             }
             if (Name.EndsWith("_Time") || (Name.EndsWith("_Date") && Enum.IsDefined(typeof(KwdFid), Name.Substring(0, Name.Length - 5) + "_Time")))
                 Flag = (Flag & ~FldFlag.I_Mask) | FldFlag.I_Never;
+            if (m_Kwd.m_Dict_Mapper.ContainsKey(kwdfid)) return Flag | FldFlag.T_Map;
             DataBase.MyFldMain Fld = null;
             foreach (var KvP in Dict) { Fld = KvP.Value; break; }
             if (Fld.p_FldID.ToString().Contains("Article")) return Flag | FldFlag.T_Article;

@@ -378,7 +378,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldID_Main.JourOrd_GUID:
                 case FldID_Main.Epos_GUID:
                 case FldID_Main.Address_GUID:
-                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsGuid, FldTypeClass.Guid, typeof(Guid), Guid.Empty); break;
+                    Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.IsUnique | FldFlag.IsGuid, FldTypeClass.Guid, typeof(Guid), Guid.Empty); break;
 
                 case FldID_Main.System_Timestamp:
                 case FldID_Main.SortKey_Timestamp:

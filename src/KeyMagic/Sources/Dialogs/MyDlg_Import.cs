@@ -9,6 +9,7 @@ namespace KeyMagic.Sources.Dialogs
     {
         #region Controls
 
+        private SplitContainer  m_VerSplit;
         private Panel           m_Panel_Main;
         private Panel           m_Panel_Btn;
         private Button          m_Btn_OK;
@@ -39,6 +40,7 @@ namespace KeyMagic.Sources.Dialogs
         : base(Data)
         {
             Data.p_Form = this;
+            BindDialogCtrls(m_VerSplit);
             InitDialog(FormID.Import, MyImageResource.GetImage(ImgID.Import_16x16), MyCult.GetStr_Format("{0} - {1}", StrID.Import, Data.p_FileNameOnly), null, null,
                        m_Btn_OK, m_Btn_Cancel, m_StatusStrip, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Main }, null),
@@ -47,6 +49,7 @@ namespace KeyMagic.Sources.Dialogs
 
         public override void OnMyInitComponents()
         {
+            m_VerSplit      = new SplitContainer();
             m_Panel_Main    = new Panel();
             m_Panel_Btn     = new Panel();
             m_Btn_OK        = new Button();
@@ -57,6 +60,12 @@ namespace KeyMagic.Sources.Dialogs
 
             m_Panel_Main.Dock       = DockStyle.Fill;
             m_Panel_Main.Name       = "m_Panel_Main";
+
+            m_VerSplit.Dock             = DockStyle.Fill;
+            m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.SplitterDistance = 150;
+            m_VerSplit.Name             = "m_VerSplit";
+            m_VerSplit.Panel2.Controls.Add(m_Panel_Main);
 
             m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
             m_Btn_OK.Location       = new Point(460, 8);
@@ -87,7 +96,7 @@ namespace KeyMagic.Sources.Dialogs
             StartPosition   = FormStartPosition.CenterParent;
             ShowInTaskbar   = false;
             MinimizeBox     = false;
-            Controls.Add(m_Panel_Main);
+            Controls.Add(m_VerSplit);
             Controls.Add(m_Panel_Btn);
             Controls.Add(m_StatusStrip);
             Name            = "MyDlg_Import";
