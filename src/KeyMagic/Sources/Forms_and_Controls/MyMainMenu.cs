@@ -374,6 +374,9 @@ namespace KeyMagic.Sources.Forms_and_Controls
         {
             _instance.GetType();
 
+            if (MyEnvironment.MainForm == null || MyEnvironment.MainForm.IsDisposed)
+                return;
+
             MenuStrip MainMenu = MyEnvironment.MainForm.MainMenuStrip;
             MainMenu.Renderer = new MyMainMenuRenderer();
             MainMenu.Items.Clear();

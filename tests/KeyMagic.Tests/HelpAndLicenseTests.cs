@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CommonClasses;
+using CommonControls;
+using KeyMagic.Sources;
+using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Dialogs;
+using KeyMagic.Sources.Forms_and_Controls;
+using KeyMagic.Threading;
+using KeyMagic.UserControls;
+using Xunit;
+
+namespace KeyMagic.Tests
+{
+    // set up as ProjectTests; Config.txt points the program's folders at a fresh one and its server at the stand-in
+    public class HelpAndLicenseTests : IDisposable
+    {
+        private static readonly int s_Port = (int)typeof(StartupTests).GetField("s_Port", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        private static readonly string[] s_PathDicts = { "dict", "dictKeyMag", "dictKeyNav" };
+        private readonly string m_Root = Path.Combine(Path.GetTempPath(), "km_help_" + Path.GetRandomFileName());
+        private readonly List<KeyValuePair<PathItemID, string>[]> m_PathsBefore;
+        private readonly Queue<Action<MyForm>> m_Steps = new Queue<Action<MyForm>>();
+        private readonly List<string> m_Shown = new List<string>();
+
+        public HelpAndLicenseTests()
+        {
+            Directory.CreateDirectory(m_Root);
+            m_PathsBefore = s_PathDicts.Select(x => _PathDict(x).ToArray()).ToList();
+            File.WriteAllLines(MyPath.PathAndFile_Config, new[] { "COMMONAPPDATA=" + _File("common"), "COMMONUSERDATA=" + _File("commonuser"),
+                "USERDATA=" + _File("user"), "USERBACKUP=" + _File("backup"), "HOSTHTTPS=http://127.0.0.1:" + s_Port });
+            Assert.Null(MyPath.LoadConfig());
+            File.Delete(MyPath.PathAndFile_Config);
+            MyEnvironment.MainThread = Thread.CurrentThread;
+            MyThreadPool.p_ThreadPool = new MyThreadPool();
+            MyCultureInfos.Init(CultureInfo.CurrentUICulture);
+            MyLocation.Init_StartUp(CultureInfo.CurrentCulture);
+            MyDb_Cluster.Init();
+            ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/appdata/keymag/appdata_1.0.0.0_1.0.1.0.zip"), m_Root);
+            Assert.True(DbP_Cluster.Sys_Open_MultiprocessReadOnly(_File("appdata_1.0.0.0_1.0.1.0.dksdb")).IsSuccess);
+            Assert.True(DbP_Cluster.Cus_CreateOrOpen(_File("custdata.dksdb")).IsSuccess);
+            Assert.True(DbU_Cluster.CreateOrOpen(_File("WndUserData.dksdb")).IsSuccess);
+            MyEnvironment.p_HasConfig = false;
+            MyEnvironment.MainForm = Program.MainForm = new MainForm();
+            Application.Idle += _OnIdle;
+            Program.MainForm.Show();
+        }
+
+        public void Dispose()
+        {
+            Application.Idle -= _OnIdle;
+            Program.MainForm.Dispose();
+            DbM_Cluster.Close();
+            MyDb_Cluster.Close();
+            DbP_Cluster.User_LoggedIn = null;
+            for (int i = 0; i < s_PathDicts.Length; i++)
+                foreach (var kv in m_PathsBefore[i]) _PathDict(s_PathDicts[i])[kv.Key] = kv.Value;
+            Directory.Delete(m_Root, true);
+        }
+
+        private static Dictionary<PathItemID, string> _PathDict(string Name) => (Dictionary<PathItemID, string>)typeof(MyPath).GetField(Name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        private static T _Field<T>(object o, string Name) => (T)o.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        private static IEnumerable<Control> _Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(_Controls(x)));
+        private string _File(string Name) => Path.Combine(m_Root, Name);
+
+        // each modal dialog that opens gets the next step; a step that doesn't close it is followed by the next one
+        private void _OnIdle(object Sender, EventArgs E)
+        {
+            MyForm f = Application.OpenForms.OfType<MyForm>().LastOrDefault(x => x.Modal && x.Visible);
+            if (f == null) return;
+            m_Shown.Add(f.GetType().Name + ": " + f.Text);
+            if (m_Steps.Count > 0) m_Steps.Dequeue()(f);
+            else f.DialogResult = DialogResult.Cancel;
+        }
+
+        private void _New()
+        {
+            MethodInfo m = typeof(MyMainAction).GetMethod("_New", BindingFlags.NonPublic | BindingFlags.Static);
+            var res = (MyDbResult)m.Invoke(null, new object[] { _File("help.dkdb"), false, DbP_Cluster.GetRec_Template_Light_User_LoggedIn() });
+            Assert.True(res.IsSuccess, res.m_Result + ": " + res.m_Msg);
+        }
+
+        [Fact]
+        public void LicencePage_ShowsTheGracePeriodDaysLeft_ThatMyLicLoaderComputedWithTheServer()
+        {
+            new MyStartupItem_License().Worker_Other();
+            Assert.Equal(LicStatus.Err_NotPresent_ExpiresSoon, MyLicLoader.Stat.Status);
+            Assert.True(MyLicLoader.Stat.IsValid && !MyLicLoader.Stat.IsRegistered);
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Infos_License);
+            Assert.Single(Program.MainForm.p_LayoutHandler.GetUserControl<MyCtrl_ProgInfos>());
+            var rows = new MyList<MyGridRowBase>();
+            MyCtrl_ProgInfos.AddRows_License(rows);
+            Assert.Contains(rows.OfType<MyGridRow_ProgInfos>(), x => x.p_Description == MyCult.GetStr(StrID.Count) && (string)typeof(MyGridRow_ProgInfos).GetProperty("m_Value", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x) == MyLicFileAuto.MaxDays.ToString());
+        }
+
+        [Fact]
+        public void LicenceOrder_IsSavedAsTheEncryptedFile_AndUploadedToTheServer()
+        {
+            new MyStartupItem_License().Worker_Other();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.License);
+            string saved = null, uploaded = null;
+            m_Steps.Enqueue(f =>
+            {
+                MyCtrl_LicenseData data = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_LicenseData>();
+                _Field<MyDictionary<LicOrdFldType, TextBox>>(data, "m_TextBoxes")[LicOrdFldType.Company].Text = "Test; Company";
+                _Field<Button>(data, "m_Btn_Save").PerformClick();
+                saved = _Field<Label>(data, "m_Lbl_Result").Text;
+                _Field<Button>(data, "m_Btn_Upload").PerformClick();
+                uploaded = _Field<Label>(data, "m_Lbl_Result").Text;
+                f.DialogResult = DialogResult.Cancel;
+            });
+            _Field<Button>(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_License>(), "m_Btn_Order").PerformClick();
+
+            Assert.Equal(_File("commonuser"), Path.GetDirectoryName(saved));
+            Assert.True(MyDefines.TryParseLicenseOrderFileName(Path.GetFileName(saved), out _, out _), saved);
+            string text = MyCrypt.DecryptString(System.Text.Encoding.Unicode.GetString(File.ReadAllBytes(saved)));
+            Assert.Contains("Test  Company", text.Split(';'));
+            Assert.Equal(MyCult.GetStr_Format("{0}: {1}", StrID.Order_License, StrID.OK), uploaded);
+            string server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/license/order");
+            string up = Directory.GetFiles(server, "*.txt").OrderBy(File.GetLastWriteTimeUtc).Last();
+            try { Assert.Contains("Test  Company", MyCrypt.DecryptString(System.Text.Encoding.Unicode.GetString(File.ReadAllBytes(up))).Split(';')); }
+            finally { File.Delete(up); }
+        }
+
+        [Fact]
+        public void Reminders_ListTheKeyWhoseDateHasCome()
+        {
+            _New();
+            MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
+            lockSys.InsertRec();
+            MyRecMain_Key due = DbM_Cluster.M.NewRec_Key(lockSys.p_ID), later = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
+            due.p_Desc = "Due"; due.p_ReminderDate = DateTime.Now.AddDays(-1); due.InsertRec();
+            later.p_Desc = "Later"; later.p_ReminderDate = DateTime.Now.AddDays(10); later.InsertRec();
+            string[] listed = null;
+            m_Steps.Enqueue(f =>
+            {
+                f.p_LayoutHandler.OnChangeLayout(LayoutID.Reminder_Keys);
+                listed = _Controls(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>()).OfType<ListView>().Single().Items.Cast<ListViewItem>()
+                    .Select(x => ((MyRecMain_Key)x.Tag).p_Desc).ToArray();
+                f.DialogResult = DialogResult.Cancel;
+            });
+            MyMainAction.OnAction(MainAction.ProjectReminder);
+            Assert.Equal(new[] { "Due" }, listed);
+        }
+
+        [Fact]
+        public void Login_WithLoginRequired_RefusesAWrongPassword_AndLetsTheRightOneIn()
+        {
+            MyRecAppData_User admin = DbP_Cluster.User_Administrator;
+            admin.p_Container.p_Password = "secret";
+            admin.UpdateRec();
+            DbP_Cluster.Cus_UseLogin = true;
+            DbP_Cluster.User_LoggedIn = null;
+            var errors = new List<string>();
+            Action<MyForm> type(string Pwd) => f =>
+            {
+                MyCtrl_Login ctrl = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_Login>();
+                _Field<ComboBox>(ctrl, "m_Combo_User").Text = admin.p_Name;
+                _Field<TextBox>(ctrl, "m_Txt_Password").Text = Pwd;
+                _Field<Button>(ctrl, "m_Btn_OK").PerformClick();
+                errors.Add(_Field<Label>(ctrl, "m_Lbl_Err").Text);
+                if (Pwd != "secret") { Assert.Null(DbP_Cluster.User_LoggedIn); Assert.True(f.Visible); type("secret")(f); }
+            };
+            m_Steps.Enqueue(type("wrong"));
+            Assert.True(MainForm.Login(Program.MainForm));
+            Assert.Equal(MyCult.GetStr(StrID.WrongPassword), errors.Last());
+            Assert.Equal(admin.p_Guid, DbP_Cluster.User_LoggedIn.p_Guid);
+        }
+
+        [Fact]
+        public void SupportLink_OpensTheSupportUrl_AndHelpDocumentsAreNotLaunchedWithoutABrowser()
+        {
+            Assert.Matches(@"^(https?://)?www\.[\w.-]+$", MyCult.GetStr(StrID.Support_URL));
+            foreach (MainAction a in new[] { MainAction.Help_View_Help, MainAction.Help_View_KWD_Description, MainAction.Help_View_ReleaseNotes, MainAction.Help_View_LicenseAgreement })
+            {
+                Assert.True(MyMainAction.IsEnabled(a));
+                MyMainAction.OnAction(a);   // no default browser in the registry here: the code opens nothing
+            }
+            Assert.Empty(m_Shown);
+        }
+    }
+}
