@@ -548,9 +548,9 @@ namespace CommonClasses
         Loc_1 = 0x100,
         Loc_2 = 0x200,
         Loc_3 = 0x400,
-        Location_Switzerland = Loc_1 | Loc_3,
-        Location_Other = Loc_2 | Loc_3,
-        Location_Mask = Loc_1 | Loc_2 | Loc_3,
+        Location_Switzerland = Loc_1,
+        Location_Other = Loc_2,
+        Location_Mask = Loc_1 | Loc_2,
     }
 
     [Flags]
