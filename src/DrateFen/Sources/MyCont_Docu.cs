@@ -152,6 +152,20 @@ namespace KeyMagic.Sources {
             return MyValidation.Validate_ByValue_String(Value, MIN_DESC_LEN, MAX_DESC_LEN);
         }
 
+        public override void Load_Step2() {
+            // objects read by Item_Load wait in m_List_DocuObj: file them under their position
+            foreach (IMyDocuObj Obj in m_List_DocuObj) {
+                if (!p_Dict_Obj.TryGetValue(Obj.p_Pos, out MyList<IMyDocuObj> List)) {
+                    p_Dict_Obj.Add(Obj.p_Pos, List = new MyList<IMyDocuObj>());
+                }
+                List.Add(Obj);
+            }
+            m_List_DocuObj.Clear();
+            m_CurrentDocObj = null;
+            m_CurrentTbl = null;
+            m_CurrentSubTbl = null;
+        }
+
         public void ClearDocuObj() {
             foreach (MyList<IMyDocuObj> List in this.p_Dict_Obj.Values) {
                 List.Clear();

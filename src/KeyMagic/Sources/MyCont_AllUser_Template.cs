@@ -69,7 +69,10 @@ namespace KeyMagic.Sources
             if (m_List_Docu != null)
             {
                 foreach (MyCont_Docu Docu in m_List_Docu)
+                {
+                    Docu.Load_Step2();
                     _AddDocu(Docu);
+                }
                 m_List_Docu.Clear();
                 m_List_Docu = null;
             }
