@@ -92,6 +92,9 @@ namespace KeyMagic.Sources
 				case MyMainAction.FileType.KWD:
 					p_Import = new MyKwdImp(this);
 					return true;
+				case MyMainAction.FileType.Excel:
+					p_Import = new MyImport_Excel(this);
+					return true;
 			}
 
 			p_Import = null;

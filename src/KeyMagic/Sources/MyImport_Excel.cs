@@ -901,7 +901,7 @@ Add_Error(ImpErrExcel.Err_LimitReached, recordsToAdd);
 return MyImpExpResult.m_Res_Error;
 }
 }
-return new MyImpExpResult(ImpExpResult.OK, HasAnyRowError() ? ImpExpState.Analyse_Done : ImpExpState.Import_Running);
+return new MyImpExpResult(ImpExpResult.OK, HasAnyRowError() ? ImpExpState.Analyse_Done : ImpExpState.Import_ReadyToStart);
 }
 
 private MyImpExpResult Import(MyForm_Worker Worker)
