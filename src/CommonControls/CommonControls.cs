@@ -453,12 +453,6 @@ namespace CommonControls
         {
             if (e.Index >= 0 && base.Items[e.Index] is MyComboBoxItem myComboBoxItem)
             {
-                if ((e.State & DrawItemState.ComboBoxEdit) == DrawItemState.ComboBoxEdit)
-                {
-                    Refresh();
-                    return;
-                }
-
                 ComboBoxDrawFlag comboBoxDrawFlag = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? ComboBoxDrawFlag.Selected : ComboBoxDrawFlag.None;
                 if ((m_Flags & ComboBoxFlag.OnError1) == ComboBoxFlag.OnError1)
                 {
