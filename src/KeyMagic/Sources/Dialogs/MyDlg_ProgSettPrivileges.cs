@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
@@ -8,21 +7,8 @@ using KeyMagic.UserControls;
 
 namespace KeyMagic.Sources.Dialogs
 {
-    public class MyDlg_ProgSettPrivileges : MyForm
+    public class MyDlg_ProgSettPrivileges : MyDlg_ProgSettList
     {
-        #region Controls
-
-        private SplitContainer  m_Split;
-        private Panel           m_Panel_Tree;
-        private Panel           m_Panel_Ctrl;
-        private Panel           m_Panel_Btn;
-        private Button          m_Btn_Add;
-        private Button          m_Btn_Remove;
-        private Button          m_Btn_OK;
-        private Button          m_Btn_Cancel;
-
-        #endregion
-
         private MyList<MyRecAppData_Privilege>       m_List      = new MyList<MyRecAppData_Privilege>();
         private MyList<MyRecAppData_Privilege>       m_List_Del  = new MyList<MyRecAppData_Privilege>();
         private MyHashSet<MyRecAppData_Privilege>    m_Hash_New  = new MyHashSet<MyRecAppData_Privilege>();
@@ -53,77 +39,13 @@ namespace KeyMagic.Sources.Dialogs
                        LayoutID.SettProg_Privilege_System_Parent);
         }
 
-        public override void OnMyInitComponents()
-        {
-            m_Split         = new SplitContainer();
-            m_Panel_Tree    = new Panel();
-            m_Panel_Ctrl    = new Panel();
-            m_Panel_Btn     = new Panel();
-            m_Btn_Add       = new Button();
-            m_Btn_Remove    = new Button();
-            m_Btn_OK        = new Button();
-            m_Btn_Cancel    = new Button();
-
-            SuspendLayout();
-
-            m_Panel_Tree.Dock   = DockStyle.Fill;
-            m_Panel_Ctrl.Dock   = DockStyle.Fill;
-            m_Split.Dock        = DockStyle.Fill;
-            m_Split.Panel1.Controls.Add(m_Panel_Tree);
-            m_Split.Panel2.Controls.Add(m_Panel_Ctrl);
-
-            m_Btn_Add.Location      = new Point(8, 8);
-            m_Btn_Add.Size          = new Size(100, 26);
-            m_Btn_Add.Text          = MyCult.GetStr(StrID.Add);
-            m_Btn_Add.UseVisualStyleBackColor = true;
-            m_Btn_Add.Click        += new EventHandler(_OnAddClick);
-
-            m_Btn_Remove.Location   = new Point(118, 8);
-            m_Btn_Remove.Size       = new Size(100, 26);
-            m_Btn_Remove.Text       = MyCult.GetStr(StrID.Remove);
-            m_Btn_Remove.UseVisualStyleBackColor = true;
-            m_Btn_Remove.Click     += new EventHandler(_OnRemoveClick);
-
-            m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_OK.Location       = new Point(560, 8);
-            m_Btn_OK.Size           = new Size(100, 26);
-            m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
-            m_Btn_OK.UseVisualStyleBackColor = true;
-
-            m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_Cancel.Location   = new Point(670, 8);
-            m_Btn_Cancel.Size       = new Size(100, 26);
-            m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
-            m_Btn_Cancel.DialogResult = DialogResult.Cancel;
-            m_Btn_Cancel.UseVisualStyleBackColor = true;
-
-            m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
-            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_OK, m_Btn_Cancel });
-
-            ClientSize      = new Size(780, 480);
-            MinimumSize     = new Size(500, 300);
-            StartPosition   = FormStartPosition.CenterParent;
-            ShowInTaskbar   = false;
-            MinimizeBox     = false;
-            Controls.Add(m_Split);
-            Controls.Add(m_Panel_Btn);
-            Name            = "MyDlg_ProgSettPrivileges";
-
-            p_VerSplit1     = m_Split;
-            p_AcceptBtn     = m_Btn_OK;
-            p_CancelBtn     = m_Btn_Cancel;
-
-            ResumeLayout(false);
-        }
-
         #region Tree
 
         public override void OnCreateTree()
         {
             TreeView Tree = p_TreeCtrl.p_TreeView;
-            Tree.BeforeSelect -= _OnTreeBeforeSelect;
-            Tree.BeforeSelect += _OnTreeBeforeSelect;
+            Tree.BeforeSelect -= OnTreeBeforeSelect;
+            Tree.BeforeSelect += OnTreeBeforeSelect;
             Tree.BeginUpdate();
             Tree.Nodes.Clear();
 
@@ -142,11 +64,6 @@ namespace KeyMagic.Sources.Dialogs
             Tree.EndUpdate();
         }
 
-        private void _OnTreeBeforeSelect(object sender, TreeViewCancelEventArgs e)
-        {
-            if (!p_LayoutHandler.OnReadData()) e.Cancel = true;
-        }
-
         public override bool IsTreeNodeEqual(MyLayout A, MyLayout B)
         {
             if (A == null || B == null || A.p_ID != B.p_ID) return false;
@@ -156,7 +73,7 @@ namespace KeyMagic.Sources.Dialogs
             return ItemA.p_Rec == ItemB.p_Rec;
         }
 
-        private void _OnAddClick(object sender, EventArgs e)
+        protected override void OnAddClick(object sender, EventArgs e)
         {
             if (!p_LayoutHandler.OnReadData()) return;
 
@@ -178,7 +95,7 @@ namespace KeyMagic.Sources.Dialogs
             p_TreeCtrl.p_TreeView.SelectedNode = MyUserControl.CreateAndAddTreeNodes(p_TreeCtrl.p_TreeView, m_Node_Custom.Nodes, LayoutID.SettProg_Privilege_Custom, new MyProgSett_PrivilegeItem(NewRec));
         }
 
-        private void _OnRemoveClick(object sender, EventArgs e)
+        protected override void OnRemoveClick(object sender, EventArgs e)
         {
             TreeNode Node = p_TreeCtrl.p_TreeView.SelectedNode;
             MyLayout Lay = Node == null ? null : Node.Tag as MyLayout;
@@ -199,12 +116,6 @@ namespace KeyMagic.Sources.Dialogs
             base.OnAcceptBtnClick();
             if (DialogResult == DialogResult.OK)
                 DbP_Cluster.Synch_Privilege(new MyList<MyRecAppData_Privilege>((System.Collections.Generic.IEnumerable<MyRecAppData_Privilege>)m_List.FindAll(x => x.p_IsCustom)), m_List_Del);
-        }
-
-        protected override void OnFormClosed(FormClosedEventArgs e)
-        {
-            p_LayoutHandler.OnClose();
-            base.OnFormClosed(e);
         }
     }
 }

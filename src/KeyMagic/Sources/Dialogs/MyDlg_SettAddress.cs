@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
@@ -8,21 +7,8 @@ using KeyMagic.UserControls;
 
 namespace KeyMagic.Sources.Dialogs
 {
-    public class MyDlg_SettAddress : MyForm
+    public class MyDlg_SettAddress : MyDlg_ProgSettList
     {
-        #region Controls
-
-        private SplitContainer  m_Split;
-        private Panel           m_Panel_Tree;
-        private Panel           m_Panel_Ctrl;
-        private Panel           m_Panel_Btn;
-        private Button          m_Btn_Add;
-        private Button          m_Btn_Remove;
-        private Button          m_Btn_OK;
-        private Button          m_Btn_Cancel;
-
-        #endregion
-
         private TreeNode                        m_Node_Other;
 
         #region static ShowDlg
@@ -55,77 +41,13 @@ namespace KeyMagic.Sources.Dialogs
                        LayoutID.Sett_Prog_Address_Fix_Parent);
         }
 
-        public override void OnMyInitComponents()
-        {
-            m_Split         = new SplitContainer();
-            m_Panel_Tree    = new Panel();
-            m_Panel_Ctrl    = new Panel();
-            m_Panel_Btn     = new Panel();
-            m_Btn_Add       = new Button();
-            m_Btn_Remove    = new Button();
-            m_Btn_OK        = new Button();
-            m_Btn_Cancel    = new Button();
-
-            SuspendLayout();
-
-            m_Panel_Tree.Dock   = DockStyle.Fill;
-            m_Panel_Ctrl.Dock   = DockStyle.Fill;
-            m_Split.Dock        = DockStyle.Fill;
-            m_Split.Panel1.Controls.Add(m_Panel_Tree);
-            m_Split.Panel2.Controls.Add(m_Panel_Ctrl);
-
-            m_Btn_Add.Location      = new Point(8, 8);
-            m_Btn_Add.Size          = new Size(100, 26);
-            m_Btn_Add.Text          = MyCult.GetStr(StrID.Add);
-            m_Btn_Add.UseVisualStyleBackColor = true;
-            m_Btn_Add.Click        += new EventHandler(_OnAddClick);
-
-            m_Btn_Remove.Location   = new Point(118, 8);
-            m_Btn_Remove.Size       = new Size(100, 26);
-            m_Btn_Remove.Text       = MyCult.GetStr(StrID.Remove);
-            m_Btn_Remove.UseVisualStyleBackColor = true;
-            m_Btn_Remove.Click     += new EventHandler(_OnRemoveClick);
-
-            m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_OK.Location       = new Point(560, 8);
-            m_Btn_OK.Size           = new Size(100, 26);
-            m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
-            m_Btn_OK.UseVisualStyleBackColor = true;
-
-            m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_Cancel.Location   = new Point(670, 8);
-            m_Btn_Cancel.Size       = new Size(100, 26);
-            m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
-            m_Btn_Cancel.DialogResult = DialogResult.Cancel;
-            m_Btn_Cancel.UseVisualStyleBackColor = true;
-
-            m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
-            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_OK, m_Btn_Cancel });
-
-            ClientSize      = new Size(780, 480);
-            MinimumSize     = new Size(500, 300);
-            StartPosition   = FormStartPosition.CenterParent;
-            ShowInTaskbar   = false;
-            MinimizeBox     = false;
-            Controls.Add(m_Split);
-            Controls.Add(m_Panel_Btn);
-            Name            = "MyDlg_SettAddress";
-
-            p_VerSplit1     = m_Split;
-            p_AcceptBtn     = m_Btn_OK;
-            p_CancelBtn     = m_Btn_Cancel;
-
-            ResumeLayout(false);
-        }
-
         #region Tree
 
         public override void OnCreateTree()
         {
             TreeView Tree = p_TreeCtrl.p_TreeView;
-            Tree.BeforeSelect -= _OnTreeBeforeSelect;
-            Tree.BeforeSelect += _OnTreeBeforeSelect;
+            Tree.BeforeSelect -= OnTreeBeforeSelect;
+            Tree.BeforeSelect += OnTreeBeforeSelect;
             Tree.BeginUpdate();
             Tree.Nodes.Clear();
 
@@ -141,18 +63,13 @@ namespace KeyMagic.Sources.Dialogs
             Tree.EndUpdate();
         }
 
-        private void _OnTreeBeforeSelect(object sender, TreeViewCancelEventArgs e)
-        {
-            if (!p_LayoutHandler.OnReadData()) e.Cancel = true;
-        }
-
         public override bool IsTreeNodeEqual(MyLayout A, MyLayout B)
         {
             if (A == null || B == null || A.p_ID != B.p_ID) return false;
             return A.FindParam<MyCtrlSetAddrData>() == B.FindParam<MyCtrlSetAddrData>();
         }
 
-        private void _OnAddClick(object sender, EventArgs e)
+        protected override void OnAddClick(object sender, EventArgs e)
         {
             if (!p_LayoutHandler.OnReadData()) return;
 
@@ -163,7 +80,7 @@ namespace KeyMagic.Sources.Dialogs
             p_TreeCtrl.p_TreeView.SelectedNode = MyUserControl.CreateAndAddTreeNodes(p_TreeCtrl.p_TreeView, m_Node_Other.Nodes, LayoutID.Sett_Prog_Address_Other, p_Data, NewItem);
         }
 
-        private void _OnRemoveClick(object sender, EventArgs e)
+        protected override void OnRemoveClick(object sender, EventArgs e)
         {
             TreeNode Node = p_TreeCtrl.p_TreeView.SelectedNode;
             MyLayout Lay = Node == null ? null : Node.Tag as MyLayout;
@@ -181,12 +98,6 @@ namespace KeyMagic.Sources.Dialogs
             base.OnAcceptBtnClick();
             if (DialogResult == DialogResult.OK)
                 p_Data.Save();
-        }
-
-        protected override void OnFormClosed(FormClosedEventArgs e)
-        {
-            p_LayoutHandler.OnClose();
-            base.OnFormClosed(e);
         }
     }
 }
