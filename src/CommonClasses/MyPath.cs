@@ -234,6 +234,10 @@ namespace CommonClasses
                         {
                             MyPath.dict[PathItemID.Host_Https] = split[1].Trim();
                         }
+                        else if (key == "HOSTSMTP")
+                        {
+                            MyPath.dict[PathItemID.Host_Smtp] = split[1].Trim();
+                        }
                         else if (dict.TryGetValue(key, out var pathItem))
                         {
                             // Werte des Pfades setzen

@@ -4,7 +4,11 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CommonClasses;
@@ -23,6 +27,7 @@ namespace KeyMagic.Tests
     public class HelpAndLicenseTests : IDisposable
     {
         private static readonly int s_Port = (int)typeof(StartupTests).GetField("s_Port", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        private static readonly string s_MailHost = "127.0.13." + new Random().Next(2, 250);
         private static readonly string[] s_PathDicts = { "dict", "dictKeyMag", "dictKeyNav" };
         private readonly string m_Root = Path.Combine(Path.GetTempPath(), "km_help_" + Path.GetRandomFileName());
         private readonly List<KeyValuePair<PathItemID, string>[]> m_PathsBefore;
@@ -34,7 +39,7 @@ namespace KeyMagic.Tests
             Directory.CreateDirectory(m_Root);
             m_PathsBefore = s_PathDicts.Select(x => _PathDict(x).ToArray()).ToList();
             File.WriteAllLines(MyPath.PathAndFile_Config, new[] { "COMMONAPPDATA=" + _File("common"), "COMMONUSERDATA=" + _File("commonuser"),
-                "USERDATA=" + _File("user"), "USERBACKUP=" + _File("backup"), "HOSTHTTPS=http://127.0.0.1:" + s_Port });
+                "USERDATA=" + _File("user"), "USERBACKUP=" + _File("backup"), "HOSTHTTPS=http://127.0.0.1:" + s_Port, "HOSTSMTP=" + s_MailHost });
             Assert.Null(MyPath.LoadConfig());
             File.Delete(MyPath.PathAndFile_Config);
             MyEnvironment.MainThread = Thread.CurrentThread;
@@ -129,6 +134,36 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
+        public void LicenceOrder_IsSentByMail_ToTheServersMailTarget()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            new Thread(() => global::WebServer.Program.Main(new[] { m_Root, port.ToString(), s_MailHost })) { IsBackground = true }.Start();
+            Assert.True(SpinWait.SpinUntil(() => { try { new TcpClient(s_MailHost, 587).Close(); return true; } catch { return false; } }, 5000));
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => c.Subject == "CN=localhost";   // the stand-in's own certificate
+            new MyStartupItem_License().Worker_Other();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.License);
+            string sent = null;
+            m_Steps.Enqueue(f =>
+            {
+                MyCtrl_LicenseData data = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_LicenseData>();
+                _Field<MyDictionary<LicOrdFldType, TextBox>>(data, "m_TextBoxes")[LicOrdFldType.Company].Text = "Mail Company";
+                _Field<Button>(data, "m_Btn_Mail").PerformClick();
+                sent = _Field<Label>(data, "m_Lbl_Result").Text;
+                f.DialogResult = DialogResult.Cancel;
+            });
+            try { _Field<Button>(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_License>(), "m_Btn_Order").PerformClick(); }
+            finally { ServicePointManager.ServerCertificateValidationCallback = null; }
+
+            Assert.Equal(MyCult.GetStr_Format("{0}: {1}", StrID.EMail, StrID.OK), sent);
+            string mail = File.ReadAllText(Directory.GetFiles(_File("mail")).Single());
+            Assert.Contains("To: info@vendor.example", mail);
+            var attached = Regex.Match(mail, @"filename=(\S+)\s+([A-Za-z0-9+/=\s]+)--");
+            Assert.True(MyDefines.TryParseLicenseOrderFileName(attached.Groups[1].Value, out _, out _), mail);
+            Assert.Contains("Mail Company", MyCrypt.DecryptString(Encoding.Unicode.GetString(Convert.FromBase64String(attached.Groups[2].Value))).Split(';'));
+        }
+
+        [Fact]
         public void Reminders_ListTheKeyWhoseDateHasCome()
         {
             _New();
@@ -171,6 +206,36 @@ namespace KeyMagic.Tests
             Assert.True(MainForm.Login(Program.MainForm));
             Assert.Equal(MyCult.GetStr(StrID.WrongPassword), errors.Last());
             Assert.Equal(admin.p_Guid, DbP_Cluster.User_LoggedIn.p_Guid);
+        }
+
+        [Fact]
+        public void UpdateCheck_ReportsTheNewerSetupOfTheServerIndex_AndFetchesTheSetup()
+        {
+            new MyStartup();   // as at the start, the index is read once before the program shows
+            Assert.True(SpinWait.SpinUntil(() => MyStartup.GetUpdInfo(StartupItemType.Setup).UpdItemSrc.IsValid, 15000));
+            DbP_Cluster.Cus_Updates = true;
+            string available = null;
+            Action<MyForm> click(bool Read) => f =>
+            {
+                MyCtrl_Update ctrl = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_Update>();
+                if (Read) available = _Field<Label>(ctrl, "m_Lbl_Available").Text;
+                _Field<Button>(ctrl, "m_Btn_Action").PerformClick();
+                Assert.True(SpinWait.SpinUntil(() => !_Field<MyThreadUI>(ctrl, "m_Thread").IsAlive, 15000));
+            };
+            m_Steps.Enqueue(click(false));
+            m_Steps.Enqueue(click(true));
+            MyMainAction.OnAction(MainAction.Help_CheckForUpdates_Customers);
+            try
+            {
+                Assert.Contains("1.0.1.0 " + MyCult.GetStr(StrID.Available), available);
+                Assert.True(MyUpdate.StartSetup);
+                Assert.StartsWith("KeyMagic pro 1.0.1.0 setup", File.ReadAllText(MyUpdate.PathAndFile_Setup));
+            }
+            finally
+            {
+                File.Delete(MyUpdate.PathAndFile_Setup);
+                typeof(MyUpdate).GetProperty("StartSetup").SetValue(null, false);
+            }
         }
 
         [Fact]
