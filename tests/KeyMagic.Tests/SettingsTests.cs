@@ -10,12 +10,14 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.UserControls;
+using KeyMagic.UserControls.MyProjSettFldDesc;
 using KeyMagic.UserControls.MyProjSettList;
 using KeyMagic.UserControls.MyProjSettSort;
 using KeyMagic.Sources;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.Sources.Forms_and_Controls;
+using KeyMagic.Sources.Printing;
 using KeyMagic.Threading;
 using Xunit;
 
@@ -109,11 +111,12 @@ namespace KeyMagic.Tests
             Assert.True(DbP_Cluster.Cus_UseLogin);
         }
 
-        [Theory, InlineData(MainAction.Sett_Prog_ProgUsers), InlineData(MainAction.Sett_Prog_Addresses), InlineData(MainAction.Sett_Prog_Privileges)]
-        public void ProgUsersAddressesPrivileges_AnAddedOneIsKept(MainAction Action)
+        [Theory, InlineData(MainAction.Sett_Prog_ProgUsers), InlineData(MainAction.Sett_Prog_Addresses), InlineData(MainAction.Sett_Prog_Privileges), InlineData(MainAction.Sett_Prog_Templates)]
+        public void ProgUsersAddressesPrivilegesTemplates_AnAddedOneIsKept(MainAction Action)
         {
             Func<int> count = () => Action == MainAction.Sett_Prog_ProgUsers ? DbP_Cluster.GetList_User(AppDataLoadMode.Refresh_Full).Count
-                : Action == MainAction.Sett_Prog_Addresses ? DbP_Cluster.GetList_Addr_Cus().Count : DbP_Cluster.GetList_Privilege_Light_Cus().Count;
+                : Action == MainAction.Sett_Prog_Addresses ? DbP_Cluster.GetList_Addr_Cus().Count
+                : Action == MainAction.Sett_Prog_Templates ? DbP_Cluster.LoadList_Template().Count : DbP_Cluster.LoadList_Privilege().Count;
             int before = count();
             _Steps(f => { _Click(f, "m_Btn_Add"); _Click(f, "m_Btn_OK"); });
             MyMainAction.OnAction(Action);
@@ -131,7 +134,11 @@ namespace KeyMagic.Tests
                 key = (FnctKey)((MyComboBoxItem)boxes[StrID.New].SelectedItem).p_Value; _Click(f, "m_Btn_OK"); });
             MyMainAction.OnAction(MainAction.Sett_Proj_User_AssignementOfKeys);
             Assert.True(m_Shown.SequenceEqual(new[] { "MyDlg_ProjSettUser" }) && key == DbM_Cluster.M.p_Rec_User.p_Container.p_Template.p_New);
-            Assert.Equal(MainAction.RecNew, typeof(MyMainAction).GetMethod("_FnctKey2MainAction", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { key }));
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.LockSys);
+            // the key pressed in the lock systems' grid
+            Message msg = Message.Create(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>().p_Grid.Handle, 0x100, IntPtr.Zero, IntPtr.Zero);
+            typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainForm, new object[] { msg, Keys.F1 + (key - FnctKey.F1) });
+            Assert.Equal(new[] { "MyDlg_ProjSettUser", "MyDlg_LockSysNewOrChg" }, m_Shown);
         }
 
         [Fact]
@@ -188,6 +195,33 @@ namespace KeyMagic.Tests
             MyMainAction.OnAction(MainAction.Sett_Proj_UserAll_AddressParent);
             var data = new MyDlgData_ProgSettAddress(false); data.Load();
             Assert.NotNull(Assert.Single(data.p_List_Other).p_Logo);
+        }
+
+        [Fact]
+        public void FldAndStatusDesc_ChangedForTheCulture_ShowInTheHeaderAndTheStatusCell()
+        {
+            _New("desc.dkdb");
+            MyFldMain fld = MyDbMaster<TblID_Main, FldID_Main>.MyDbB.GetFldList_All<MyFldMain>().First(x => x.p_IsUserDef && x.p_Tbl.p_TblID == TblID_Main.Key);
+            Status stat = MyTools.GetEnumValues<Status>(Status.Unknown).First(MyFldValues.IsStatus_TextChangeable);
+            _Steps(f => { var data = ((MyForm)f).DataAs<MyDlgData_ProjSettAllUser>().p_AllUserData; var ctrl = _Ctrl<MyCtrl_FldDesc>(f);
+                _Field<MyGrid>(ctrl, "m_Grid").SelectByRows(new MyList<MyGridRowBase>(data.p_DescFldGridDict[MyCultureInfos.Current].p_Rows.First(x => ((MyGridRow_DescFld)x).p_Fld == fld)));
+                _Field<TextBox>(ctrl, "m_TextBox_Desc").Text = "Floor";
+                ((MyGridRow_DescStatus)data.p_DescStatusGridDict[MyCultureInfos.Current].p_Rows.First(x => ((MyGridRow_DescStatus)x).p_Status == stat)).p_Text = "Lent"; _Click(f, "m_Btn_OK"); });
+            MyMainAction.OnAction(MainAction.Sett_Proj_UserAll_FldDesc, MyCultureInfos.Current);
+            Assert.Equal(new[] { "MyDlg_ProjSettAllUser" }, m_Shown);
+            Assert.Equal("Floor", MyGridCol_Main.NewGridCol_List(fld.p_FldID)[0].p_Text);
+            Assert.Equal("Lent", MyFldValues.GetDispText(stat));
+        }
+
+        [Fact]
+        public void ProjOptions_AreSavedInTheProject()
+        {
+            _New("opt.dkdb");
+            Assert.True(DbM_Cluster.M.p_Rec_System.p_Container.p_Template.p_Opt_GenZeroItems);
+            _Steps(f => { _Field<RadioButton>(_Ctrl<MyCtrl_ProjSett_Options>(f), "m_Radio_GenZeroItemsNo").Checked = true; _Click(f, "m_Btn_OK"); });
+            MyMainAction.OnAction(MainAction.Sett_Proj_UserAll_Settings);
+            Assert.Equal(new[] { "MyDlg_ProjSettAllUser" }, m_Shown);
+            Assert.False(DbM_Cluster.M.LoadList_All(MyTblMain.p_System).Cast<MyRecMain_System>().Single().p_Container.p_Template.p_Opt_GenZeroItems);
         }
     }
 }

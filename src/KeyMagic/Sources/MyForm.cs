@@ -264,6 +264,20 @@ namespace KeyMagic.Sources
                             }
                         }
                         return true ;
+                    case Keys.F1: case Keys.F2: case Keys.F3: case Keys.F4: case Keys.F5: case Keys.F6: case Keys.F7: case Keys.F8: case Keys.F9:
+                        if ( p_State.p_FormID == FormID.Main && DbM_Cluster.M.m_IsOpen )
+                        {
+                            Control Source = Control.FromChildHandle ( msg.HWnd ) ;
+                            Control Ctrl = Source ;
+                            while ( Ctrl != null && !( Ctrl is MyUserControl ) ) Ctrl = Ctrl.Parent ;
+                            MainAction Action = MyMainAction.ConvertToMainAction ( FnctKey.F1 + ( keyData - Keys.F1 ) ) ;
+                            if ( Ctrl != null && Action != MainAction.Unknown )
+                            {
+                                ( ( MyUserControl ) Ctrl ).OnContextAction ( Action , Source ) ;
+                                return true ;
+                            }
+                        }
+                        break ;
                     case Keys.Tab:
                         MyGrid.LastTabInfo = new MyLastTabInfo ( true ) ;
                         break ;

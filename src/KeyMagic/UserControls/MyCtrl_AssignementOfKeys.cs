@@ -82,6 +82,7 @@ namespace KeyMagic.UserControls
                 foreach (FnctKey Key in MyTools.GetEnumValues<FnctKey>(FnctKey.Unknown))
                     Box.Items.Add(Key == FnctKey.None ? (object)new MyComboBoxItem(Key, MyCult.GetStr(StrID.FnctKey_None)) : new MyComboBoxItem(Key, Key.ToString()));
                 Box.Format += (s, e) => { MyComboBoxItem Item = e.ListItem as MyComboBoxItem; if (Item != null) e.Value = Item.GetText(0); };
+                Box.FormattingEnabled = true;
             }
         }
 

@@ -91,6 +91,7 @@ namespace KeyMagic.UserControls
             foreach (UserRightID ID in MyTools.GetEnumValues<UserRightID>(UserRightID.Unknown))
                 m_List_Rights.Items.Add(new MyComboBoxItem(ID, GetText(ID)));
             m_List_Rights.Format += (s, e) => { MyComboBoxItem Item = e.ListItem as MyComboBoxItem; if (Item != null) e.Value = Item.GetText(0); };
+            m_List_Rights.FormattingEnabled = true;
         }
 
         public static string GetText(UserRightID ID)

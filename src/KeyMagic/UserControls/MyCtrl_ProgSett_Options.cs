@@ -40,6 +40,7 @@ namespace KeyMagic.UserControls
                 foreach (MyFeature Feature in Pair.Value.Item2.Values)
                     Box.Items.Add(new MyComboBoxItem(Feature, Feature.Text));
                 Box.Format += (sender, e) => { MyComboBoxItem Item = e.ListItem as MyComboBoxItem; if (Item != null) e.Value = Item.GetText(0); };
+                Box.FormattingEnabled = true;
                 m_Panel_Feature.Controls.Add(Label);
                 m_Panel_Feature.Controls.Add(Box);
                 m_Dict_Feature[Pair.Key] = Box;

@@ -74,7 +74,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(780, 42);
             m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_OK, m_Btn_Cancel });
 
             ClientSize      = new Size(780, 480);

@@ -87,6 +87,7 @@ namespace KeyMagic.Sources.Dialogs
             if (SrcRec == null) return;
 
             MyRecAppData_Privilege NewRec = DbP_Cluster.CpyRec(SrcRec);
+            NewRec.p_ID = 0;
             NewRec.p_Guid = Guid.NewGuid();
             NewRec.p_Name = GetNewUniqueName(SrcRec.p_Name, Names);
             m_List.Add(NewRec);

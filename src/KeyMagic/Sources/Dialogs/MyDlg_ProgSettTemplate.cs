@@ -109,7 +109,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(780, 42);
             m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_OK, m_Btn_Cancel });
 
             ClientSize      = new Size(780, 480);
@@ -199,6 +199,7 @@ namespace KeyMagic.Sources.Dialogs
             if (SrcRec == null) return;
 
             MyRecAppData_Template NewRec = DbP_Cluster.CpyRec(SrcRec);
+            NewRec.p_ID = 0;
             NewRec.p_Guid = Guid.NewGuid();
             NewRec.p_Name = GetNewUniqueName(SrcRec.p_Name, Names);
             m_List.Add(NewRec);
