@@ -345,7 +345,7 @@ namespace CommonControls
     UseHeaderX2_W = 0x100000000,
 
     Default = None,
-    Load = LoadCol | LoadComparer | Sort
+    Load = LoadComparer | Sort
   }
 
   public enum GridRowMove

@@ -415,6 +415,7 @@ namespace KeyMagic.Sources
 
             TmpList.Add( _NewModExp( KwdRid.Header, KwdExpQueryMode.None, KwdExpModuleFlag.Enable | KwdExpModuleFlag.Record ));
             TmpList.AddRange( Modules );
+            m_Dict_Rid2ModExp.SortExt(new MyComparer_WithDelegate<MyKwdModExp>((A, B) => ((uint)TmpList.IndexOf(A)).CompareTo((uint)TmpList.IndexOf(B))));
 
             MySortedDictionary<KwdRid, MyKwdModExp> TmpDict = new MySortedDictionary<KwdRid, MyKwdModExp>();
             foreach (MyKwdModExp ME in TmpList)

@@ -29,7 +29,7 @@ namespace KeyMagic.Sources {
 
         public MyKwdImp(MyDlgData_Import DlgData) {
             m_DlgData = DlgData;
-            m_Dict_Rid2ModImp = new MySortedDictionary<KwdRid, MyKwdModImp>();
+            m_Dict_Rid2ModImp = new MySortedDictionary<KwdRid, MyKwdModImp>(new MyComparer_WithDelegate<MyKwdModImp>((A, B) => A.CompareTo(B)));
             m_Dict_Tbl2ModImp = new MyDictionary<MyTblMain, MyKwdModImp>();
             m_Rec_Header = null;
             m_Step = ImpExpStep.Unknown;

@@ -9,6 +9,7 @@ namespace KeyMagic.UserControls
     {
         private CheckedListBox m_List_Mod;
         private MyList<MyKwdModExp> m_Mods;
+        private bool p_ReadCtrlDataLocked { get; set; }
 
         private MyKwdExp p_Exp
         {
@@ -28,6 +29,7 @@ namespace KeyMagic.UserControls
 
             m_List_Mod.Dock         = DockStyle.Fill;
             m_List_Mod.CheckOnClick = true;
+            m_List_Mod.IntegralHeight = false;
             m_List_Mod.Name         = "m_List_Mod";
             m_List_Mod.ItemCheck   += _OnItemCheck;
 
@@ -50,15 +52,17 @@ namespace KeyMagic.UserControls
 
         public override void OnWriteCtrlData()
         {
+            p_ReadCtrlDataLocked = true;
             m_List_Mod.Items.Clear();
             m_Mods = p_Exp == null ? new MyList<MyKwdModExp>() : p_Exp.GetModules_Sorted_ForDlg();
             foreach (MyKwdModExp Mod in m_Mods)
                 m_List_Mod.Items.Add(Mod.m_Info.m_ModDisp, Mod.CheckBox_Set);
+            p_ReadCtrlDataLocked = false;
         }
 
         private void _OnItemCheck(object sender, ItemCheckEventArgs e)
         {
-            if (m_Mods != null && e.Index < m_Mods.Count && m_Mods[e.Index].CheckBox_Disabled)
+            if (!p_ReadCtrlDataLocked && m_Mods != null && e.Index < m_Mods.Count && m_Mods[e.Index].CheckBox_Disabled)
                 e.NewValue = e.CurrentValue;
         }
 

@@ -89,8 +89,8 @@ namespace KeyMagic.UserControls
 
         public override void OnInitCtrls()
         {
-            m_Label_Vers.Text       = MyCult.GetStr(StrID.CharSet);
-            m_Label_Type.Text       = MyCult.GetStr(StrID.ImportType);
+            m_Label_Vers.Text       = MyCult.GetStr(StrID.FileFormat);
+            m_Label_Type.Text       = MyCult.GetStr(StrID.ExportType);
             m_Check_ShowOpt.Text    = MyCult.GetStr(StrID.ShowOpt);
             p_DlgData.m_checkbox_show_opt = m_Check_ShowOpt;
         }
