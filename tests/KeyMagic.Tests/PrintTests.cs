@@ -30,7 +30,7 @@ namespace KeyMagic.Tests
         private readonly string m_Root = Path.Combine(Path.GetTempPath(), "km_print_" + Path.GetRandomFileName());
         private readonly List<string> m_Shown = new List<string>();
         private Action<Form> m_Step;
-        private Form m_LastAnswered;
+        private readonly HashSet<Form> m_Answered = new HashSet<Form>();
 
         public PrintTests()
         {
@@ -59,9 +59,9 @@ namespace KeyMagic.Tests
         private void _Steps(Action<Form> Step) => m_Step = Step;
         private void _OnIdle(object Sender, EventArgs E)
         {
-            Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible && x != m_LastAnswered);
+            Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible && !m_Answered.Contains(x));
             if (f == null) return;
-            m_LastAnswered = f;
+            m_Answered.Add(f);
             m_Shown.Add(f is MyDlg_MsgBoxTiny tiny ? tiny.p_Data.p_Primary : f is MyForm ? f.GetType().Name : string.Join("|", f.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(x => x.GetValue(f)).OfType<string>()));
             Action<Form> step = f is MyForm ? m_Step : null; m_Step = null;
             if (step != null) step(f); else f.DialogResult = DialogResult.Cancel;
@@ -71,6 +71,7 @@ namespace KeyMagic.Tests
         private static void _Click(Form f, string Btn) => _Field<Button>(f, Btn).PerformClick();
         private static IEnumerable<Control> _Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(_Controls(x)));
         private static T _Ctrl<T>(Form f) => _Controls(f).OfType<T>().Single();
+        private static IEnumerable<TreeNode> _Nodes(TreeNodeCollection n) => n.Cast<TreeNode>().SelectMany(x => new[] { x }.Concat(_Nodes(x.Nodes)));
 
         // what Project > New reaches after its file dialog
         private void _New(string Name) => Assert.True(((MyDbResult)typeof(MyMainAction).GetMethod("_New", BindingFlags.NonPublic | BindingFlags.Static)
@@ -111,32 +112,132 @@ namespace KeyMagic.Tests
             Assert.Equal("Courier New; 14pt", ((MyCont_DocuObjTbl)saved.p_Dict_Obj[DocuObjPos.Table][0]).p_List_Tbl[0].p_Font);
         }
 
-        // the preview renders the key list's page; its text can't be read back (libgdiplus leaves pages drawn in millimetre units blank), the records it prints can
-        [Fact]
-        public void KeyList_PrintDialog_PreviewRendersAPageOfTheSelectedKeys()
+        private MyList<MyGridRowBase> _Keys(params string[] Numbers)
         {
-            _New("print.dkdb");
             MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
             lockSys.InsertRec();
-            MyRecMain_Key key = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
-            key.p_Desc = "Front door";
-            key.InsertRec();
-            int pages = 0; MyPrintDoc doc = null;
+            var keys = new MyList<MyGridRowBase>();
+            foreach (string no in Numbers)
+            {
+                MyRecMain_Key key = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
+                key.p_ContNo = no;
+                key.InsertRec();
+                keys.Add(key);
+            }
+            return keys;
+        }
+
+        // the print dialog for the records, its tree on the first document of the class; Show gets its preview's page, Print prints it
+        private void _PrintDlg(IEnumerable<MyGridRowBase> Recs, DocuClassType Class, Action<Image> Show, bool Print = false)
+        {
             _Steps(f =>
             {
-                var preview = _Controls(f).OfType<MyCtrl_Print_Preview>().Single();
-                preview.RenderPreview(true);
-                pages = _Field<CoolPrintPreviewControl>(preview, "m_Preview").PageCount;
-                doc = _Field<MyPrintDoc>(preview, "m_RenderedDoc");
-                _Click(f, "m_Btn_Cancel");
+                TreeView tree = _Controls(f).OfType<TreeView>().First();
+                tree.SelectedNode = _Nodes(tree.Nodes).First(n => n.Nodes.Count == 0 && ((MyLayout)n.Tag).FindParam<MyPrintDoc>()?.p_Docu.p_Class == Class);
+                var preview = _Field<CoolPrintPreviewControl>(_Ctrl<MyCtrl_Print_Preview>(f), "m_Preview");
+                Show?.Invoke(preview.PageImages[0]);
+                _Steps(w => { });
+                _Click(f, Print ? "m_Btn_Print" : "m_Btn_Cancel");
             });
-            MyMainAction.OnAction(MainAction.Print, MyTblMain.p_Key, key);
+            MyMainAction.OnAction(MainAction.Print, MyTblMain.p_Key, new MyList<MyGridRowBase>(Recs));
+        }
+
+        // printed to the system's default printer, CUPS's PDF printer: the text of the file it writes
+        private string _PrintPdf(IEnumerable<MyGridRowBase> Recs, DocuClassType Class)
+        {
+            string dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF"), pdf = null;
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            _PrintDlg(Recs, Class, null, true);
+            for (int i = 0; i < 120 && pdf == null; i++, Thread.Sleep(500))
+                pdf = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf").FirstOrDefault(x => File.GetLastWriteTime(x) > start) : null;
+            Assert.NotNull(pdf);
+            long len;
+            do { len = new FileInfo(pdf).Length; Thread.Sleep(1000); } while (len == 0 || len != new FileInfo(pdf).Length);
+            var pdftotext = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            string text = pdftotext.StandardOutput.ReadToEnd();
+            File.Delete(pdf);
+            return text;
+        }
+
+        private static int _Dark(Image Page) => Enumerable.Range(0, Page.Width / 2).SelectMany(x => Enumerable.Range(0, Page.Height / 2).Select(y => ((Bitmap)Page).GetPixel(x * 2, y * 2))).Count(c => c.GetBrightness() < 0.5);
+
+        [Fact]
+        public void KeyList_OfThreeKeys_PreviewDrawsThePage_AndPrintsTheirNumbersToThePdfPrinter()
+        {
+            _New("print3.dkdb");
+            var keys = _Keys("K-701", "K-702", "K-703");
+            int dark = 0;
+            _PrintDlg(keys, DocuClassType.List, page => dark = _Dark(page));
+            Assert.True(dark > 100);
+            string text = _PrintPdf(keys, DocuClassType.List);
+            Assert.Equal(new[] { "MyDlg_Print", "MyDlg_Print", "MyDlg_Wait" }, m_Shown);
+            Assert.All(new[] { "K-701", "K-702", "K-703" }, no => Assert.Contains(no, text));
+        }
+
+        [Fact]
+        public void LetterAndOrderForm_PrintTheProjectsAddress()
+        {
+            _New("letter.dkdb");
+            MyRecAppData_Address org = DbP_Cluster.Addr_YourOrg;
+            org.SetPlaceHolderText(PlaceHolder.A_Company, "Acme Locks AG");
+            DbP_Cluster.Synch_Addr(new MyList<MyRecAppData_Address> { org }, new MyList<MyRecAppData_Address>());
+            MyRecMain_Person person = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+            person.p_Name1 = "Muster";
+            person.InsertRec();
+            var keys = _Keys("K-901");
+            MyRecMain_Key key = (MyRecMain_Key)keys[0];
+            key.p_Status = Status.Key_Reserved; key.p_PersonID = person.p_ID;
+            key.UpdateRec();
+            Assert.Contains("Acme Locks AG", _PrintPdf(keys, DocuClassType.Letter));
+            Assert.Contains("Acme Locks AG", _PrintPdf(keys, DocuClassType.Order));
+        }
+
+        // the key plan draws its grid: many rows of the page are dark from side to side
+        [Fact]
+        public void Matrix_OfTheKeys_PreviewDrawsItsGrid()
+        {
+            _New("matrix.dkdb");
+            int lines = 0;
+            _PrintDlg(_Keys("K-1", "K-2", "K-3"), DocuClassType.MatrixOrStruct, page => lines = Enumerable.Range(0, page.Height)
+                .Count(y => Enumerable.Range(0, page.Width / 4).Count(x => ((Bitmap)page).GetPixel(x * 4, y).GetBrightness() < 0.5) > page.Width / 16));
             Assert.Equal(new[] { "MyDlg_Print" }, m_Shown);
-            Assert.Equal(1, pages);
-            Assert.Equal(DocuClassType.List, doc.p_Docu.p_Class);
-            MyCont_Tbl tbl = doc.p_Docu.p_Dict_Obj[DocuObjPos.Table].OfType<MyCont_DocuObjTbl>().Single().p_List_Tbl[0];
-            MyTblRec rec = doc.GetDocData().GetList(true).Single().GetTblRecList(tbl.p_Type).p_List.Single();
-            Assert.Equal("Front door", ((MyRecMain_Key)rec.p_Rec).p_Desc);
+            Assert.True(lines > 20, lines.ToString());
+        }
+
+        [Fact]
+        public void NoRecordSelected_PrintIsDisabled_AndShowsNothing()
+        {
+            _New("none.dkdb");
+            _Keys("K-1");
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Key);
+            MyCtrl_ModuleMask view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
+            view.OnHeavyLoadData(false);
+            view.p_Grid.ClearSelection();
+            Assert.Empty(view.p_Grid.GetSelected());
+            Assert.False(MyMainAction.IsEnabled(MainAction.Print, new object[] { MyTblMain.p_Key, view.p_Grid }));
+            MyMainAction.OnAction(MainAction.Print, MyTblMain.p_Key, view.p_Grid);
+            Assert.Empty(m_Shown);
+        }
+
+        // a bigger table font set in Settings > project documents draws more of the key list's page
+        [Fact]
+        public void ChangedTemplate_ChangesTheRenderedPage()
+        {
+            _New("tmpl.dkdb");
+            var keys = _Keys("K-1", "K-2", "K-3");
+            int before = 0, after = 0;
+            _PrintDlg(keys, DocuClassType.List, page => before = _Dark(page));
+            _Steps(f =>
+            {
+                var data = (MyDlgData_ProjSettAllUser)f.GetType().GetProperty("p_Data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                MyCont_Docu docu = data.p_AllUserData.p_SortedDocuDict[DocuClassType.List].Values.SelectMany(x => x).Select(x => x.p_Docu).First(d => MyCont_Docu.DocuType2Tbl(d.p_Type) == MyTblMain.p_Key);
+                docu.p_Dict_Obj[DocuObjPos.Table].OfType<MyCont_DocuObjTbl>().Single().p_List_Tbl[0].p_Font = "Arial, 16pt";
+                _Click(f, "m_Btn_OK");
+            });
+            MyMainAction.OnAction(MainAction.Sett_Proj_UserAll_Docu, DocuClassType.List);
+            _PrintDlg(keys, DocuClassType.List, page => after = _Dark(page));
+            Assert.Equal(new[] { "MyDlg_Print", "MyDlg_ProjSettAllUser", "MyDlg_Print" }, m_Shown);
+            Assert.True(after > before * 3 / 2, before + " " + after);
         }
     }
 }

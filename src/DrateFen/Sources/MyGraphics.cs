@@ -34,6 +34,9 @@ namespace KeyMagic.Sources {
         private static object m_GraphicsLock = new object(); /* Use GDI+ not thread-save */
         private static Pen m_BlackPen = new Pen(Color.Black, 1);
         private static Pen m_BlackDottedPen = null;
+        private static readonly bool m_IsLibGdiPlus = Type.GetType("Mono.Runtime") != null; /* libgdiplus ignores PageScale, draws text in untransformed units at 96 dpi */
+        private float m_FontScale = 1f;
+        private MyDictionary<Font, Font> m_ScaledFonts = new MyDictionary<Font, Font>();
         public MyGraphics(Control c, Graphics g) {
             m_Ctrl = c;
             m_Graphics = g;
@@ -46,7 +49,25 @@ namespace KeyMagic.Sources {
             LockAndThreadSave((Action)delegate () {
                 m_Graphics.PageUnit = gu;
                 m_Graphics.PageScale = PageScale;
+                if (m_IsLibGdiPlus && gu == GraphicsUnit.Millimeter) {
+                    bool Printer = m_Graphics.VisibleClipBounds.IsEmpty;
+                    float Scale = (Printer ? 72f : m_Graphics.DpiX) * PageScale / 25.4f;
+                    m_Graphics.PageUnit = Printer ? GraphicsUnit.Point : GraphicsUnit.Pixel;
+                    m_Graphics.PageScale = 1f;
+                    m_Graphics.ScaleTransform(Scale, Scale);
+                    m_FontScale = 25.4f / (PageScale * 96f);
+                }
             });
+        }
+        private Font ScaledFont(Font f) {
+            if (m_FontScale == 1f) {
+                return f;
+            }
+            if (!m_ScaledFonts.TryGetValue(f, out Font Scaled)) {
+                Scaled = new Font(f.FontFamily, f.Size * m_FontScale, f.Style, f.Unit);
+                m_ScaledFonts.Add(f, Scaled);
+            }
+            return Scaled;
         }
         public void InitSmoothingMode(SmoothingMode SmoothingMode) {
             LockAndThreadSave((Func<SmoothingMode>)delegate () {
@@ -144,17 +165,17 @@ namespace KeyMagic.Sources {
         }
         public float GetFontHeight(Font f) {
             return LockAndThreadSave<float>((Func<float>)delegate () {
-                return f.GetHeight(m_Graphics);
+                return m_FontScale == 1f ? f.GetHeight(m_Graphics) : ScaledFont(f).GetHeight(96f);
             });
         }
         public SizeF MeasureString(string text, Font font) {
             return LockAndThreadSave<SizeF>((Func<SizeF>)delegate () {
-                return m_Graphics.MeasureString(text, font);     /* use class variables only avec LockAndThreadSave<T> */
+                return m_Graphics.MeasureString(text, ScaledFont(font));     /* use class variables only avec LockAndThreadSave<T> */
             });
         }
         public SizeF MeasureString(string text, Font font, int Width) {
             return LockAndThreadSave<SizeF>((Func<SizeF>)delegate () {
-                return m_Graphics.MeasureString(text, font, Width); /* use class variables only avec LockAndThreadSave<T> */
+                return m_Graphics.MeasureString(text, ScaledFont(font), Width); /* use class variables only avec LockAndThreadSave<T> */
             });
         }
         public void PrintText(MyPrintResourceCache Cache, RectangleF rc, string s, Color Color_Fore, Print_Flag Flag) {
@@ -162,7 +183,7 @@ namespace KeyMagic.Sources {
                 return;
             }
             LockAndThreadSave((Action)delegate () {
-                Font f = Cache.GetFont(Flag);
+                Font f = ScaledFont(Cache.GetFont(Flag));
                 using (Brush br = new SolidBrush(Color_Fore)) {
                     using (StringFormat drawFormat = new StringFormat()) {
                         if (Cache.IsFlagSet(Flag, Print_Flag.TrimStrChar)) {
@@ -185,9 +206,11 @@ namespace KeyMagic.Sources {
                             using (Matrix Matrix = new Matrix()) {
                                 Matrix.Rotate(-90f, MatrixOrder.Append);
                                 Matrix.Translate(rc.Left, rc.Bottom, MatrixOrder.Append);
+                                Matrix Saved = m_Graphics.Transform;
+                                Matrix.Multiply(Saved, MatrixOrder.Append);
                                 m_Graphics.Transform = Matrix;
                                 m_Graphics.DrawString(s, f, br, new RectangleF(0, 0, rc.Height, rc.Width), drawFormat);
-                                m_Graphics.ResetTransform();
+                                m_Graphics.Transform = Saved;
                                 return;
                             }
                         }
@@ -195,9 +218,11 @@ namespace KeyMagic.Sources {
                             using (Matrix Matrix = new Matrix()) {
                                 Matrix.Rotate(90f, MatrixOrder.Append);
                                 Matrix.Translate(rc.Right, rc.Top, MatrixOrder.Append);
+                                Matrix Saved = m_Graphics.Transform;
+                                Matrix.Multiply(Saved, MatrixOrder.Append);
                                 m_Graphics.Transform = Matrix;
                                 m_Graphics.DrawString(s, f, br, new RectangleF(0, 0, rc.Height, rc.Width), drawFormat);
-                                m_Graphics.ResetTransform();
+                                m_Graphics.Transform = Saved;
                                 return;
                             }
                         }
@@ -380,7 +405,7 @@ namespace KeyMagic.Sources {
         }
         public void DrawString(String s, Font font, Brush brush, RectangleF layoutRectangle, StringFormat format) {
             LockAndThreadSave((Action)delegate () {
-                m_Graphics.DrawString(s, font, brush, layoutRectangle, format);
+                m_Graphics.DrawString(s, ScaledFont(font), brush, layoutRectangle, format);
             });
         }
         private GraphUnit GetGraphUnit() {

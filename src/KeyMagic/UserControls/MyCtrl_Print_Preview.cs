@@ -103,7 +103,7 @@ namespace KeyMagic.UserControls
             _RefreshNav();
         }
 
-        public override void OnWriteCtrlData()
+        public override void OnHeavyLoadData(bool SetFocus)
         {
             RenderPreview(false);
         }

@@ -96,7 +96,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(1100, 42);
             m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Print, m_Btn_Cancel });
 
             ClientSize      = new Size(1100, 680);
