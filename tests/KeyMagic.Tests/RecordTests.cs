@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Sources;
+using KeyMagic.Sources.Article;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.Sources.Forms_and_Controls;
@@ -84,6 +85,17 @@ namespace KeyMagic.Tests
         // the named control, by its Name or by the field of the view that holds it
         private static T _Ctrl<T>(Form f, string Name) where T : Control => (T)(f.Controls.Find(Name, true).FirstOrDefault() ?? _All(f).Select(c => c.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(c)).First(x => x != null));
         private static void _Press(Form f, string Btn) => _Ctrl<Button>(f, "m_Btn_" + Btn).PerformClick();
+
+        // presses the button of a dialog whose worker does the job, and lets the worker end
+        private static void _PressAndWait(Form f, string Btn)
+        {
+            _Press(f, Btn);
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return f.DialogResult != DialogResult.None; }, 30000));
+        }
+
+        private static T _Field<T>(object o, string Name) => (T)o.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        private static T _Reload<T>(MyTblMain Tbl, int ID) where T : MyGridRowBase => DbM_Cluster.M.LoadList_All(Tbl).Cast<MyDbMaster<TblID_Main, FldID_Main>.MyRecB>().Where(r => r.p_ID == ID).Cast<T>().Single();
 
         private static MyCtrl_ModuleMask _View(LayoutID ID)
         {
@@ -165,6 +177,201 @@ namespace KeyMagic.Tests
             string[] lines = Clipboard.GetText().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(3, lines.Length);
             Assert.Contains(";", lines[1]);
+        }
+
+        [Fact]
+        public void RecCpy_ThreeCopiesOfACylinder_GetTheirOwnNumbers()
+        {
+            MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys().p_ID);
+            cyl.p_DoorNumber = "D-1";
+            cyl.InsertRec();
+            MyCtrl_ModuleMask view = _View(LayoutID.Cyl);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            _Answer(f =>
+            {
+                _Ctrl<NumericUpDown>(f, "m_Num_Copies").Value = 3;
+                _Ctrl<CheckBox>(f, "m_Check_CalcContNo").Checked = true;
+                _Ctrl<NumericUpDown>(f, "m_Num_ContNo").Value = 5;
+                _PressAndWait(f, "OK");
+            });
+            view.OnContextAction(MainAction.RecCpy, null);
+            var copies = DbM_Cluster.M.LoadList_All(MyTblMain.p_Cyl).Cast<MyRecMain_Cyl>().Where(c => c.p_ID != cyl.p_ID).ToList();
+            Assert.True(copies.Count == 3, string.Join("\n", m_Shown));
+            Assert.Equal(new[] { "5", "6", "7" }, copies.Select(c => c.p_ContNo).OrderBy(x => x));
+            Assert.All(copies, c => Assert.Equal("D-1", c.p_DoorNumber));
+        }
+
+        [Fact]
+        public void RecDel_LockSys_DeletesTheEmptyOne_AndKeepsTheOneInUse()
+        {
+            _LockSys();
+            MyRecMain_LockSys used = _LockSys();
+            _Key(used, "A");
+            MyCtrl_ModuleMask view = _View(LayoutID.LockSys);
+            view.OnHeavyLoadData(false);
+            view.OnContextAction(MainAction.SelectAll, null);
+            MyDlgData_Delete data = null;
+            _Answer(f =>
+            {
+                data = ((MyDlg_Delete)f).p_Data;
+                _Press(f, "OK");
+                Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return data.p_Stat > DelStat.Working && _Ctrl<Button>(f, "m_Btn_OK").Enabled; }, 30000));
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.RecDel, null);
+            Assert.True(data.p_Stat == DelStat.Done_Error, string.Join("\n", m_Shown));
+            Assert.Equal(1, data.m_Dict_DeleteState[DeleteState.LockSys_With_KeyCylSuiting]);
+            Assert.Equal(used.p_ID, DbM_Cluster.M.LoadList_All(MyTblMain.p_LockSys).Cast<MyRecMain_LockSys>().Single().p_ID);
+            Assert.Equal(1, view.p_Grid.p_Count);
+        }
+
+        [Fact]
+        public void RecSave_WritesTheMasksFieldsThatLiveInTheContainer()
+        {
+            MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys().p_ID);
+            cyl.InsertRec();
+            MyCtrl_ModuleMask view = _View(LayoutID.Cyl);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            MyMaskInfo mask = (MyMaskInfo)typeof(MyCtrl_ModuleMask).GetField("m_MaskInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Cyl_DoorNumber).m_Ctrl).p_TextBox.Text = "D-7";
+            view.OnContextAction(MainAction.RecSave, null);
+            Assert.Equal("D-7", _Reload<MyRecMain_Cyl>(MyTblMain.p_Cyl, cyl.p_ID).p_DoorNumber);
+        }
+
+        [Fact]
+        public void KeyArticle_TheChosenArticleIsSaved()
+        {
+            if (MyArtData.Key_Art_Cnt == 0)
+            {
+                ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/article/art_1.0.0.0_0.0.0.51.zip"), m_Root);
+                Assert.True(MyArtData.LoadNew(_File("art_1.0.0.0_0.0.0.51.dksdb")).IsSuccess);
+            }
+            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor), StuPlanningType.Conventional);
+            ls.InsertRec();
+            MyTblMain.p_LockSys.p_Module.p_CurrRecID = ls.p_ID;
+            MyRecMain_Key key = _Key(ls, "A");
+            MyCtrl_ModuleMask view = _View(LayoutID.Key);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            string chosen = null;
+            _Answer(f =>
+            {
+                ComboBox art = _Ctrl<ComboBox>(f, "m_ComboBox_Art");
+                art.SelectedItem = art.Items.Cast<MyComboBoxItem>().First(i => i.p_Value is MyArt a && a.ArtType == ArtType.Article);
+                chosen = ((MyArt)((MyComboBoxItem)art.SelectedItem).p_Value).Desc;
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.KeyArticle, null);
+            Assert.NotNull(chosen);
+            Assert.Equal(chosen, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_Article);
+        }
+
+        [Fact]
+        public void OrderAddr_TheBillingAddressIsSaved()
+        {
+            MyRecMain_Order order = DbM_Cluster.M.NewRec<MyRecMain_Order>();
+            order.InsertRec();
+            MyCtrl_ModuleMask view = _View(LayoutID.Order);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            _Answer(f => { _All(f).OfType<MyTextBox>().First().p_TextBox.Text = "ACME"; _Press(f, "OK"); });
+            view.OnContextAction(MainAction.Order_Addr_Billing, null, MyFldMain.Get(FldID_Main.Order_Billing_VirtDisp));
+            MyCont_AddressOrd addr = _Reload<MyRecMain_Order>(MyTblMain.p_Order, order.p_ID).p_Container.p_Addr_Billing;
+            Assert.Contains("ACME", MyPlaceHolderInfo.GetPlaceHolder<MyCont_AddressOrd>().Select(ph => addr.GetPlaceHolderText(ph)));
+        }
+
+        [Fact]
+        public void SelRecLockSys_MovesTheKeyToTheChosenLockSystem()
+        {
+            MyRecMain_LockSys other = _LockSys();
+            MyCtrl_ModuleMask view = _Keys("A");
+            MyRecMain_Key key = (MyRecMain_Key)view.p_Grid.p_CurrentRow;
+            _Answer(f =>
+            {
+                MyGrid grid = _Ctrl<MyGrid>(f, "m_Grid");
+                grid.SelectByRows(new MyList<MyGridRowBase>(grid.p_Data.p_Rows.Cast<MyRecMain_LockSys>().First(r => r.p_ID == other.p_ID)));
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.Sel_Rec_LockSys, null);
+            Assert.Equal(other.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_LockSysID);
+        }
+
+        [Fact]
+        public void SelRecSuiting_AssignsTheKeySuitingOfItsLockSystem()
+        {
+            MyCtrl_ModuleMask view = _Keys("A");
+            MyRecMain_Key key = (MyRecMain_Key)view.p_Grid.p_CurrentRow;
+            MyRecMain_Suiting suiting = DbM_Cluster.M.NewRec_Suiting(key.p_LockSysID, SuitingType.KeyNormal);
+            suiting.InsertRec();
+            _Answer(f =>
+            {
+                MyGrid grid = _Ctrl<MyGrid>(f, "m_Grid");
+                grid.SelectByRows(new MyList<MyGridRowBase>(grid.p_Data.p_Rows[0]));
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.Sel_Rec_Suiting, null, MyFldMain.Get(FldID_Main.Key_FK_Suiting_ID), string.Empty);
+            Assert.Equal(suiting.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).GetSuitingID(RecFlag.SideA));
+        }
+
+        [Fact]
+        public void RemAndAdd_InTheTwoGridView_TakeAKeyFromTheLockSystemAndAssignItAgain()
+        {
+            MyRecMain_LockSys ls = _LockSys();
+            MyRecMain_Key key = _Key(ls, "A");
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.LockSys_Key_Assignment);
+            var view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<UserControls.MyTwoGridCtrl.MyCtrl_TwoGrid>();
+            view.OnHeavyLoadData(false);
+            MyGrid con = _Field<MyGrid>(view, "myGrid1"), available = _Field<MyGrid>(view, "myGrid2");
+            con.SelectByRows(new MyList<MyGridRowBase>(con.p_Data.p_Rows.Cast<MyRecMain_Key>().Single()));
+            view.OnContextAction(MainAction.Rem, con);
+            Assert.True(_Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_LockSysID == 0, string.Join("\n", m_Shown));
+            view.OnHeavyLoadData(false);
+            available.SelectByRows(new MyList<MyGridRowBase>(available.p_Data.p_Rows.Cast<MyRecMain_Key>().First(k => k.p_ID == key.p_ID)));
+            view.OnContextAction(MainAction.Add, available);
+            Assert.Equal(ls.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_LockSysID);
+        }
+
+        [Fact]
+        public void Goto_TheKeysLockSystem_OpensTheLockSystemViewOnIt()
+        {
+            MyRecMain_LockSys first = _LockSys();
+            MyCtrl_ModuleMask keys = _Keys("A");
+            MyRecMain_LockSys ls = ((MyRecMain_Key)keys.p_Grid.p_CurrentRow).GetForeignRec_LockSys();
+            MyTblMain.p_LockSys.p_CurrRecID = first.p_ID;
+            MyMainAction.OnAction(MainAction.Goto, MyTblMain.p_LockSys, ls);
+            Assert.Equal(LayoutID.LockSys, Program.MainForm.p_LayoutHandler.GetCurrentLayID());
+            MyCtrl_ModuleMask view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
+            view.OnHeavyLoadData(false);
+            Assert.Equal(ls.p_ID, ((MyRecMain_LockSys)view.p_Grid.p_CurrentRow).p_ID);
+        }
+
+        [Fact]
+        public void Epos_ANewMediumIsSetOnTheElectronicKey()
+        {
+            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor), StuPlanningType.Conventional);
+            ls.InsertRec();
+            MyTblMain.p_LockSys.p_Module.p_CurrRecID = ls.p_ID;
+            // the served article data holds no electronic key: one is added as the catalogue would hold it
+            Assert.True(MySysInfo.TryGet_Info_BySysType(ls.p_SysType, out MySysInfo sys));
+            if (!MyArtData.TryGetArt(sys, true, "E-key", out MyArt art))
+            {
+                art = new MyArt { m_Sys = ls.p_SysType, Desc = "E-key" };
+                art.SetFlag(ArtFlag.Key | ArtFlag.Elec | ArtFlag.User_LegicAdvant);
+                MyArtData.AddArt(art);
+            }
+            MyRecMain_Key key = _Key(ls, "A");
+            key.p_Article = "E-key";
+            key.UpdateRec();
+            MyCtrl_ModuleMask view = _View(LayoutID.Key);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            _Answer(f => { _Ctrl<MyTextBox>(f, "m_TextBox_NewDesc").p_TextBox.Text = "Card 7"; _Press(f, "New"); _Press(f, "OK"); });
+            view.OnContextAction(MainAction.Epos, null);
+            MyRecMain_Epos epos = DbM_Cluster.M.LoadList_All(MyTblMain.p_Epos).Cast<MyRecMain_Epos>().Single();
+            Assert.Equal("Card 7", epos.p_Desc);
+            Assert.Equal(epos.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_EposID);
         }
     }
 }

@@ -1874,7 +1874,7 @@ namespace KeyMagic.Sources
 					break;
 				}
 
-				MyAddOrRem.Start(Action == MainAction.Add ? AddOrRemMode.Add : AddOrRemMode.Rem, LayID, ModRight, ModLeft, AddRemSwitch, GridWithSelectedRecord);
+				MyAddOrRem.Start(Action == MainAction.Add ? AddOrRemMode.TwoGrid_Add : AddOrRemMode.TwoGrid_Rem, LayID, ModRight, ModLeft, AddRemSwitch, GridWithSelectedRecord);
 			}
 		}
 

@@ -343,7 +343,7 @@ namespace KeyMagic.UserControls
                         continue;
                 }
                 Rec.SetValue<object>(FldInfo.m_Fld_Write, Value);
-                UpdFlds.Add(FldInfo.m_Fld_Write);
+                if (!UpdFlds.Contains(FldInfo.m_Fld_Write.p_QryFld)) UpdFlds.Add(FldInfo.m_Fld_Write.p_QryFld);
             }
             if (UpdFlds.Count > 0)
             {

@@ -199,7 +199,7 @@ namespace KeyMagic.Sources.Dialogs
 			}
 			if (CanEdit_LockSys_BaseFld)
 			{
-				if (PlanningType == StuPlanningType.Conventional || PlanningType == StuPlanningType.KeyLink_CUPS)
+				if (PlanningType == StuPlanningType.KeyLink || PlanningType == StuPlanningType.KeyLink_CUPS)
 				{
 					if (m_Stu_YN_Last != null)
 					{
@@ -363,7 +363,7 @@ namespace KeyMagic.Sources.Dialogs
 				if (CanEdit_LockSys_BaseFld)
 				{
 
-					if (PlanningType == StuPlanningType.Conventional || PlanningType == StuPlanningType.KeyLink_CUPS)
+					if (PlanningType == StuPlanningType.KeyLink || PlanningType == StuPlanningType.KeyLink_CUPS)
 					{
 						return !MyLicLoader.Stat.HasRight_KeyLink;
                     }
@@ -396,7 +396,7 @@ namespace KeyMagic.Sources.Dialogs
 				{
 					return true;
 				}
-				if (Stu.PlanningType == StuPlanningType.Conventional || Stu.PlanningType == StuPlanningType.KeyLink_CUPS)
+				if (Stu.PlanningType == StuPlanningType.KeyLink || Stu.PlanningType == StuPlanningType.KeyLink_CUPS)
 				{
 					return ((MyStu_YN)Stu).DoAnalyse(Len_Total_Requested).HasAnyError;
 				}

@@ -11,6 +11,7 @@ namespace KeyMagic.Sources.Dialogs
     {
         #region Controls
 
+        private SplitContainer  m_VerSplit;
         private Panel           m_Panel_Ctrl;
         private Panel           m_Panel_Btn;
         private Button          m_Btn_OK;
@@ -42,6 +43,7 @@ namespace KeyMagic.Sources.Dialogs
         public MyDlg_Article(MyDlgData_Article Data)
         : base(Data)
         {
+            BindDialogCtrls(m_VerSplit);
             InitDialog(Data.m_IsKey ? FormID.KeyArticle : FormID.CylArticle, MyImageResource.GetImage(Data.m_IsKey ? ImgID.KeyArticle_16x16 : ImgID.CylArticle_16x16), MyCult.GetStr(StrID.Article_p), null, null,
                        m_Btn_OK, m_Btn_Cancel, null, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Ctrl }, null),
@@ -50,6 +52,7 @@ namespace KeyMagic.Sources.Dialogs
 
         public override void OnMyInitComponents()
         {
+            m_VerSplit      = new SplitContainer();
             m_Panel_Ctrl    = new Panel();
             m_Panel_Btn     = new Panel();
             m_Btn_OK        = new Button();
@@ -59,6 +62,12 @@ namespace KeyMagic.Sources.Dialogs
 
             m_Panel_Ctrl.Dock       = DockStyle.Fill;
             m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
+
+            m_VerSplit.Dock             = DockStyle.Fill;
+            m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.SplitterDistance = 150;
+            m_VerSplit.Name             = "m_VerSplit";
+            m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
 
             m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
             m_Btn_OK.Location       = new Point(380, 8);
@@ -76,7 +85,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(600, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_OK);
             m_Panel_Btn.Controls.Add(m_Btn_Cancel);
@@ -86,7 +95,7 @@ namespace KeyMagic.Sources.Dialogs
             StartPosition   = FormStartPosition.CenterParent;
             ShowInTaskbar   = false;
             MinimizeBox     = false;
-            Controls.Add(m_Panel_Ctrl);
+            Controls.Add(m_VerSplit);
             Controls.Add(m_Panel_Btn);
             Name            = "MyDlg_Article";
 

@@ -11,6 +11,7 @@ namespace KeyMagic.Sources.Dialogs
     {
         #region Controls
 
+        private SplitContainer  m_VerSplit;
         private Panel           m_Panel_Ctrl;
         private Panel           m_Panel_Btn;
         private Button          m_Btn_OK;
@@ -54,6 +55,7 @@ namespace KeyMagic.Sources.Dialogs
         {
             p_Key       = Key;
             p_EposID    = Key.p_EposID;
+            BindDialogCtrls(m_VerSplit);
             InitDialog(FormID.Epos, MyImageResource.GetImage(ImgID.Epos_16x16), MyCult.GetStr(StrID.Epos), null, null,
                        m_Btn_OK, m_Btn_Cancel, null, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Ctrl }, null),
@@ -62,6 +64,7 @@ namespace KeyMagic.Sources.Dialogs
 
         public override void OnMyInitComponents()
         {
+            m_VerSplit      = new SplitContainer();
             m_Panel_Ctrl    = new Panel();
             m_Panel_Btn     = new Panel();
             m_Btn_OK        = new Button();
@@ -72,15 +75,21 @@ namespace KeyMagic.Sources.Dialogs
             m_Panel_Ctrl.Dock       = DockStyle.Fill;
             m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
 
+            m_VerSplit.Dock             = DockStyle.Fill;
+            m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.SplitterDistance = 150;
+            m_VerSplit.Name             = "m_VerSplit";
+            m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
+
             m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_OK.Location       = new Point(380, 8);
+            m_Btn_OK.Location       = new Point(260, 8);
             m_Btn_OK.Size           = new Size(100, 26);
             m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
             m_Btn_OK.Name           = "m_Btn_OK";
             m_Btn_OK.UseVisualStyleBackColor = true;
 
             m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_Cancel.Location   = new Point(490, 8);
+            m_Btn_Cancel.Location   = new Point(370, 8);
             m_Btn_Cancel.Size       = new Size(100, 26);
             m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
             m_Btn_Cancel.Name       = "m_Btn_Cancel";
@@ -88,7 +97,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(480, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_OK);
             m_Panel_Btn.Controls.Add(m_Btn_Cancel);
@@ -98,7 +107,7 @@ namespace KeyMagic.Sources.Dialogs
             StartPosition   = FormStartPosition.CenterParent;
             ShowInTaskbar   = false;
             MinimizeBox     = false;
-            Controls.Add(m_Panel_Ctrl);
+            Controls.Add(m_VerSplit);
             Controls.Add(m_Panel_Btn);
             Name            = "MyDlg_Epos";
 

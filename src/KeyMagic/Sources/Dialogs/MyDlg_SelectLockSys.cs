@@ -11,6 +11,7 @@ namespace KeyMagic.Sources.Dialogs
     {
         #region Controls
 
+        private SplitContainer  m_VerSplit;
         private Panel           m_Panel_Ctrl;
         private Panel           m_Panel_Btn;
         private Button          m_Btn_OK;
@@ -37,6 +38,7 @@ namespace KeyMagic.Sources.Dialogs
         public MyDlg_SelectLockSys(MyRecMain_LockSys Current)
         {
             p_Selected = Current;
+            BindDialogCtrls(m_VerSplit);
             InitDialog(FormID.SelectLockSys, MyImageResource.GetImage(ImgID.LockSysLeft_16x16), MyCult.GetStr(StrID.LockSys_p), null, null,
                        m_Btn_OK, m_Btn_Cancel, null, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Ctrl }, null),
@@ -45,6 +47,7 @@ namespace KeyMagic.Sources.Dialogs
 
         public override void OnMyInitComponents()
         {
+            m_VerSplit      = new SplitContainer();
             m_Panel_Ctrl    = new Panel();
             m_Panel_Btn     = new Panel();
             m_Btn_OK        = new Button();
@@ -54,6 +57,12 @@ namespace KeyMagic.Sources.Dialogs
 
             m_Panel_Ctrl.Dock       = DockStyle.Fill;
             m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
+
+            m_VerSplit.Dock             = DockStyle.Fill;
+            m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.SplitterDistance = 150;
+            m_VerSplit.Name             = "m_VerSplit";
+            m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
 
             m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
             m_Btn_OK.Location       = new Point(380, 8);
@@ -71,7 +80,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(600, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_OK);
             m_Panel_Btn.Controls.Add(m_Btn_Cancel);
@@ -81,7 +90,7 @@ namespace KeyMagic.Sources.Dialogs
             StartPosition   = FormStartPosition.CenterParent;
             ShowInTaskbar   = false;
             MinimizeBox     = false;
-            Controls.Add(m_Panel_Ctrl);
+            Controls.Add(m_VerSplit);
             Controls.Add(m_Panel_Btn);
             Name            = "MyDlg_SelectLockSys";
 

@@ -11,6 +11,7 @@ namespace KeyMagic.Sources.Dialogs
     {
         #region Controls
 
+        private SplitContainer  m_VerSplit;
         private Panel           m_Panel_Ctrl;
         private Panel           m_Panel_Btn;
         private Button          m_Btn_OK;
@@ -80,6 +81,7 @@ namespace KeyMagic.Sources.Dialogs
             p_Columns   = Columns;
             p_Selected  = Current;
             MyLayout Lay = new MyLayout(LayID);
+            BindDialogCtrls(m_VerSplit);
             InitDialog(FormID, Lay.p_Img, Lay.p_Text, null, null,
                        m_Btn_OK, m_Btn_Cancel, null, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { m_Panel_Ctrl }, null),
@@ -88,6 +90,7 @@ namespace KeyMagic.Sources.Dialogs
 
         public override void OnMyInitComponents()
         {
+            m_VerSplit      = new SplitContainer();
             m_Panel_Ctrl    = new Panel();
             m_Panel_Btn     = new Panel();
             m_Btn_OK        = new Button();
@@ -97,6 +100,12 @@ namespace KeyMagic.Sources.Dialogs
 
             m_Panel_Ctrl.Dock       = DockStyle.Fill;
             m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
+
+            m_VerSplit.Dock             = DockStyle.Fill;
+            m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.SplitterDistance = 150;
+            m_VerSplit.Name             = "m_VerSplit";
+            m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
 
             m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
             m_Btn_OK.Location       = new Point(380, 8);
@@ -114,7 +123,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(600, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_OK);
             m_Panel_Btn.Controls.Add(m_Btn_Cancel);
@@ -124,7 +133,7 @@ namespace KeyMagic.Sources.Dialogs
             StartPosition   = FormStartPosition.CenterParent;
             ShowInTaskbar   = false;
             MinimizeBox     = false;
-            Controls.Add(m_Panel_Ctrl);
+            Controls.Add(m_VerSplit);
             Controls.Add(m_Panel_Btn);
             Name            = "MyDlg_SelectRec";
 
