@@ -16,9 +16,18 @@ using KeyMagic.Sources.Forms_and_Controls;
 using KeyMagic.Threading;
 using Xunit;
 
+namespace System.Runtime.CompilerServices { internal sealed class ModuleInitializerAttribute : Attribute { } }
+
 namespace KeyMagic.Tests
 {
-    // jobs 40 (find) and 50 (status change with journal) of JOBS.md through MyMainAction on the key view's grid, with the dialog each opens answered as a user would
+    internal static class TestStart
+    {
+        // the quick-find box of the module views, as the start-up's first step sets it up, for every test class
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => MyTextBox_ToolStripFind.InitClass(GridCmd.Find, 200, Properties.Resources.Find_16x16, Properties.Resources.Find_Cancel_16x16, MyCult.GetStr_Obj, StrID.Find, StrID.FindDelete);
+    }
+
+    // jobs 40 (find), 41 (replace), 50 (status change with journal), 51 (order undo), 52 (user-defined sort), 30-31 (sort and consolidation favourites applied), 19 and 53 (structure behind the KeyLink right, filter) of JOBS.md through MyMainAction on the key view's grid, with the dialog each opens answered as a user would
     public class FindReplaceStatusTests : IDisposable
     {
         private readonly string m_Root = Path.Combine(Path.GetTempPath(), "km_frs_" + Path.GetRandomFileName());
@@ -132,6 +141,108 @@ namespace KeyMagic.Tests
             Assert.Equal(new[] { "MyDlg_Find" }, m_Shown);
             using (MyList<MyGridRowBase> sel = grid.GetSelected())
                 Assert.Equal(new[] { keys[0].p_ID, keys[2].p_ID }, sel.Cast<MyRecMain_Key>().Select(k => k.p_ID).OrderBy(i => i));
+        }
+
+        // waits, the dialog still open, until its worker has finished
+        private static void _WaitWorker(Form f, Func<bool> Done) { for (int i = 0; i < 200 && !Done(); i++) { Application.DoEvents(); Thread.Sleep(25); } }
+
+        [Fact]
+        public void Replace_Complete_WritesTheValueIntoTheNoteOfTheSelectedKeys_AndLeavesTheRest()
+        {
+            MyRecMain_Key[] keys = _Keys("Front", "Back", "Side");
+            MyGrid grid = _KeyGrid();
+            grid.SelectByRows(new MyList<MyGridRowBase>(grid.p_Data.p_Rows.Where(r => ((MyRecMain_Key)r).p_ID != keys[2].p_ID)));
+            m_Answers.Enqueue(f =>
+            {
+                var data = ((MyDlg_ReplaceNew)f).p_Data;
+                MyComboBox fld = _Controls(f).OfType<MyComboBox>().First(c => c.Visible && c.Items.Cast<MyComboBoxItem>().Any(i => i.p_Value is MyFldInfo_RepNew));
+                fld.SelectedItem = fld.Items.Cast<MyComboBoxItem>().First(i => i.p_Value is MyFldInfo_RepNew x && x.m_Fld.p_FldID == FldID_Main.Key_Note);
+                _Controls(f).OfType<MyTextBox>().First(t => t.Visible && !t.p_TextBox.ReadOnly).p_TextBox.Text = "Basement";
+                _Controls(f).OfType<MyButton>().First(b => b.Text == MyCult.GetStr(StrID.Start)).PerformClick();
+                _WaitWorker(f, () => data.GetProcessStatus() == ReplaceProcessStatus.Worker_Success);
+                _Press(f, "Close");
+            });
+            MyMainAction.OnAction(MainAction.Replace, MyTblMain.p_Key, grid);
+            Assert.Equal(new[] { "MyDlg_ReplaceNew" }, m_Shown);
+            Assert.Equal(new[] { "Basement", "Basement", "Side" }, keys.Select(k => _Load(k).p_Note));
+            Assert.Equal(new[] { "Front", "Back", "Side" }, keys.Select(k => _Load(k).p_Desc));
+        }
+
+        [Fact]
+        public void OrderUndo_SetsTheOrderAndItsKeysBackToProjected_AndUnprotectsThem()
+        {
+            MyRecMain_Order order = (MyRecMain_Order)DbM_Cluster.M.NewRec(MyTblMain.p_Order);
+            order.p_LockSysID = m_LockSys.p_ID;
+            order.p_Status = Status.Ord_Ordered;
+            order.p_ProtectType = ProtectType.Protected;
+            order.InsertRec();
+            MyRecMain_Key[] keys = _Keys("Front", "Back");
+            foreach (MyRecMain_Key k in keys) { k.p_OrderID = order.p_ID; k.p_Status = Status.Key_Ordered; k.p_ProtectType = ProtectType.Protected; k.UpdateRec(); }
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Order);
+            MyGrid grid = _Controls(Program.MainForm).OfType<MyGrid>().First(g => g.p_Data != null && g.p_Data.p_Rows.Count == 1 && g.p_Data.p_Rows[0] is MyRecMain_Order);
+            grid.Select_All();
+            m_Answers.Enqueue(f => { _Ctrl<Button>(f, "m_Btn_OK").PerformClick(); _WaitWorker(f, () => f.DialogResult == DialogResult.OK); });
+            MyMainAction.OnAction(MainAction.OrderUndo, MyTblMain.p_Order, grid);
+            Assert.Equal(new[] { "MyDlg_Order_Undo" }, m_Shown);
+            MyRecMain_Order o = DbM_Cluster.M.LoadRec_ByPrimaryId<MyRecMain_Order>(order.p_ID);
+            Assert.Equal((Status.Ord_Projected, ProtectType.NotProtected), (o.p_Status, o.p_ProtectType));
+            Assert.All(keys, k => Assert.Equal((Status.Key_Projected, ProtectType.NotProtected), (_Load(k).p_Status, _Load(k).p_ProtectType)));
+        }
+
+        [Fact]
+        public void UserDefSort_MovingTheLastKeyToTheTop_IsKeptInTheSortKeys()
+        {
+            MyRecMain_Key[] keys = _Keys("A", "B", "C");
+            MyGrid grid = _KeyGrid();
+            m_Answers.Enqueue(f =>
+            {
+                MyGrid sort = _Ctrl<MyGrid>(f, "m_Grid");
+                sort.SelectByRows(new MyList<MyGridRowBase> { sort.p_Data.p_Rows.Last() });
+                _Controls(f).OfType<Button>().First(b => b.Text == MyCult.GetStr(StrID.Top)).PerformClick();
+                _Press(f, "OK");
+            });
+            MyMainAction.OnAction(MainAction.UserDefSort, MyTblMain.p_Key, grid);
+            Assert.Equal(new[] { "MyDlg_UserDefSort" }, m_Shown);
+            Assert.Equal(new[] { "C", "A", "B" }, keys.Select(k => _Load(k)).OrderBy(k => k.p_SortKey, StringComparer.Ordinal).Select(k => k.p_Note));
+        }
+
+        [Fact]
+        public void SortFavorite_SortsTheGrid_AndIsKeptAsTheActiveSort()
+        {
+            _Keys("B", "C", "A");
+            MyGrid grid = _KeyGrid();
+            var fav = new MyCont_Sort { p_Name = "Note down" };
+            fav.p_List.Add(new MyDbMaster<TblID_Main, FldID_Main>.MySortFldB(FldID_Main.Key_Note, SortFunction.Text, SortDirection.Descending));
+            MyTblMain.p_Key.p_Module.p_List_Sort_Favorite.Add(fav);
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Sort_Favorite, MyTblMain.p_Key, grid, fav);
+            Assert.Equal(new[] { "C", "B", "A" }, grid.p_Data.p_Rows.Cast<MyRecMain_Key>().Select(k => k.p_Note));
+            Assert.Equal("Note down", DbM_Cluster.M.LoadRec_ByPrimaryId<MyRecMain_User>(DbM_Cluster.M.p_Rec_User.p_ID).p_Container.p_Template.p_ModuleDict[TblID_Main.Key].p_Sort_Active.p_Name);
+        }
+
+        [Fact]
+        public void ConsolidateFavorite_GroupsTheRowsWithTheirQuantities_AndRestoreBringsTheKeysBack()
+        {
+            foreach (MyRecMain_Key k in _Keys("A", "B", "A")) { k.p_Quantity = 2; k.UpdateRec(); }
+            MyGrid grid = _KeyGrid();
+            var cons = MyCont_Cons.New(new MyList<MyFldMain> { MyFldMain.Get(FldID_Main.Key_Note), MyFldMain.Get(FldID_Main.Key_Quantity) });
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Favorite_All, MyTblMain.p_Key, grid, cons);
+            var rows = grid.p_Data.p_Rows.Cast<MyRecMain_Consolidate>().Where(r => r.p_Rec != null).ToList();
+            Assert.Equal(new[] { "A:4", "B:2" }, rows.Select(r => r.GetCellInfo(MyFldMain.Get(FldID_Main.Key_Note)).m_Text1 + ":" + r.GetCellInfo(MyFldMain.Get(FldID_Main.Key_Quantity)).m_Text1));
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Restore, MyTblMain.p_Key, grid);
+            Assert.Equal(3, grid.p_Data.p_Rows.OfType<MyRecMain_Key>().Count());
+        }
+
+        // without the licence's KeyLink right (the grace period's New_Standard licence of a KeyMag installation holds none) structure edits are refused
+        [Fact]
+        public void StructEdit_WithoutTheKeyLinkRight_IsRefusedWithTheLicenceMessage()
+        {
+            Assert.False(MyLicLoader.Stat.HasRight_KeyLink);
+            Assert.True(MyLockSys_Cache.TryGet(m_LockSys, out MyLockSys_CacheItem cache));
+            var stu = (MyCtrlData_Struct)cache.AddItem(LayoutID.LockSys_StructItem, LayoutID.LockSys_StructMatrix, KeyMagic.UserControls.StructItemID.Key, 0, 0)[0];
+            m_Answers.Enqueue(f => f.DialogResult = DialogResult.OK);
+            stu.OnEvent(Event.New1_ByBtn);
+            Assert.Equal(new[] { MyCult.GetStr(StrID.InfoCtrl_NoStuLicense) }, m_Shown);
+            Assert.Empty(DbM_Cluster.M.LoadList_All(MyTblMain.p_Key));
         }
     }
 }

@@ -162,7 +162,11 @@ namespace KeyMagic.UserControls
             if (SubObjEnumerable != null)
             {
                 foreach (object p2 in SubObjEnumerable)
-                    Item.DropDownItems.Add(CreateContextMenuItem(Strip, p2));
+                {
+                    ToolStripItem SubItem = CreateContextMenuItem(Strip, p2);
+                    Strip.Items.Remove(SubItem);
+                    Item.DropDownItems.Add(SubItem);
+                }
             }
 
             return Item;

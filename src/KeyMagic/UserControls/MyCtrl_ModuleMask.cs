@@ -59,7 +59,8 @@ namespace KeyMagic.UserControls
                 CreateToolStripButtonDisabled(GridCmd.Delete, ImgID.Del_16x16, StrID.Delete),
                 CreateToolStripButtonDisabled(GridCmd.Save, ImgID.Save_16x16, StrID.Save),
                 CreateToolStripButtonDisabled(GridCmd.Find_ShowDlg, ImgID.FindDlg_16x16, StrID.Find),
-                CreateToolStripButtonDisabled(GridCmd.Print, ImgID.Printer_16x16, StrID.Print)
+                CreateToolStripButtonDisabled(GridCmd.Print, ImgID.Printer_16x16, StrID.Print),
+                MyTextBox_ToolStripFind.NewControlHost()
             };
             RefreshToolStripItems(p_Strip, CreateToolStripLabel(null, p_InitData));
             if (p_Strip != null)
@@ -67,12 +68,30 @@ namespace KeyMagic.UserControls
                 p_Strip.Items.AddRange(Btns);
             }
             myGrid1.BindCtrls(Btns);
-            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(new object[]
+            MyList<object> Items = new MyList<object>
             {
                 MainAction.RecNew, MainAction.RecCpy, MainAction.RecDel, MainAction.RecSave, MainAction.Separator,
-                MainAction.FindShowDlg, MainAction.Replace, MainAction.Print, MainAction.Export, MainAction.Separator,
-                MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll
-            });
+                MainAction.FindShowDlg, MainAction.Replace, MainAction.Print, MainAction.Export, MainAction.Separator
+            };
+            switch (p_Tbl.p_TblID)
+            {
+                case TblID_Main.Key: case TblID_Main.Cyl: Items.Add(MainAction.StatusChg); break;
+                case TblID_Main.Order: Items.AddRange(new object[] { MainAction.StatusChg, MainAction.OrderUndo }); break;
+            }
+            if (p_Tbl.p_CanHaveUserDefSort)
+            {
+                Items.Add(MainAction.UserDefSort);
+            }
+            if (p_Tbl.p_Module.p_List_Sort_Favorite.Count > 0)
+            {
+                Items.Add(new MyToolStripItemParam(MainAction.Sett_Proj_User_Sort_FavoriteSubMenu, p_Tbl, myGrid1));
+            }
+            if (p_Tbl.p_CanConsolidate)
+            {
+                Items.AddRange(new object[] { new MyToolStripItemParam(MainAction.Sett_Proj_User_Consolidate_SubMenu, p_Tbl, myGrid1), MainAction.Sett_Proj_User_Consolidate_Restore });
+            }
+            Items.AddRange(new object[] { MainAction.Separator, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
+            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(Items);
             m_WriteLocked = false;
         }
 

@@ -61,7 +61,7 @@ namespace KeyMagic.UserControls
         public override void OnInitCtrls()
         {
             MyRecMain_Order order = p_Order;
-            m_Label_Title.Text = order == null ? MyCult.GetStr(StrID.Order_Undo) : MyCult.GetStr_Format("{0}: {1}", StrID.Order_Undo, order.ToString());
+            m_Label_Title.Text = order == null ? MyCult.GetStr(StrID.Order_Undo) : MyCult.GetStr_Format("{0}: {1}", StrID.Order_Undo, order.p_Number);
             m_TextBox_Info.p_TextBox.Text = MyCult.GetStr(StrID.Order_UndoInfo);
         }
     }

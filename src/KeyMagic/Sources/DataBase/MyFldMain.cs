@@ -13,9 +13,11 @@ using KeyMagic.Sources.Printing;
 
 namespace KeyMagic.Sources.DataBase
 {
-    public class MyFldMain : MyDbMaster<TblID_Main, FldID_Main>.MyFldB
+    public class MyFldMain : MyDbMaster<TblID_Main, FldID_Main>.MyFldB, IComparable<MyFldMain>
     {
         public MyTblMain p_Tbl { get { return (MyTblMain)base.p_Tbl; } }
+
+        public int CompareTo(MyFldMain Other) { return p_FldID.CompareTo(Other.p_FldID); }
 
         static int m_Max_Str_Fld_CustomerMatNo = 19;
         static int m_Max_Str_Fld = 150;

@@ -79,7 +79,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Cancel.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(480, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_OK);
             m_Panel_Btn.Controls.Add(m_Btn_Cancel);

@@ -44,6 +44,7 @@ namespace KeyMagic.Sources.Dialogs
         : base(Data)
         {
             Data.m_Form = this;
+            BindDialogCtrls(m_VerSplit);
             InitDialog(FormID.ReplaceNew, MyImageResource.GetImage(ImgID.Replace_16x16), MyCult.GetStr_Format("{0} - {1}", StrID.Replace, Data.m_Tbl.GetText_Plural()), null, null,
                        null, m_Btn_Close, m_StatusStrip, null, null,
                        new MyLayoutHandler(this, new UserCtrlID[] { UserCtrlID.Row1_Col1, UserCtrlID.Row1_Col2 }, new Panel[] { m_VerSplit.Panel1, m_VerSplit.Panel2 }, null),
@@ -62,6 +63,7 @@ namespace KeyMagic.Sources.Dialogs
             m_VerSplit.Dock             = DockStyle.Fill;
             m_VerSplit.Orientation      = Orientation.Vertical;
             m_VerSplit.SplitterDistance = 380;
+            m_VerSplit.Panel1MinSize    = 380;
             m_VerSplit.Name             = "m_VerSplit";
 
             m_Btn_Close.Anchor      = AnchorStyles.Top | AnchorStyles.Right;
@@ -73,7 +75,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Btn_Close.UseVisualStyleBackColor = true;
 
             m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
+            m_Panel_Btn.Size        = new Size(900, 42);
             m_Panel_Btn.Name        = "m_Panel_Btn";
             m_Panel_Btn.Controls.Add(m_Btn_Close);
 
