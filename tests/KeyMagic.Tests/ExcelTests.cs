@@ -69,7 +69,7 @@ namespace KeyMagic.Tests
             return _File(Name);
         }
 
-        // the import dialog's steps; Columns are the key fields picked in its column combo boxes (from the module's import list), by title row
+        // the import dialog's steps; Columns are the key fields picked in its column combo boxes (from the module's import list), by title row; an existing lock system is picked before a new one
         private static MyImport_Excel _Import(string FileName, params FldID_Main[] Columns) => _Import(FileName, true, Columns);
 
         private static MyImport_Excel _Import(string FileName, bool PickLockSys, params FldID_Main[] Columns)
@@ -85,9 +85,10 @@ namespace KeyMagic.Tests
                     Assert.Equal(ImpExpState.Options_ReadyToDisplay, Data.p_State);
                     _Step(Data, Dlg);
                     Assert.Equal(ImpExpState.Options_ReadyToRead, Data.p_State);
+                    Assert.NotEmpty(_Ctrls(Dlg).OfType<MyGrid>().Single().p_Data.p_Columns);
                     Imp.m_SrcTitle = Excel_SrcTitle.Yes;
                     Imp.m_Tbl = MyTblMain.p_Key;
-                    if (PickLockSys) Imp.m_LockSys = Imp.m_List_ComboBox_LockSys.Select(x => (MyRecMain_LockSys)x.p_Value).First(x => x != null);
+                    if (PickLockSys) Imp.m_LockSys = Imp.m_List_ComboBox_LockSys.Select(x => (MyRecMain_LockSys)x.p_Value).Where(x => x != null).OrderBy(x => x.p_ID == 0).First();
                     foreach (MyImpExcel_Col Col in Imp.m_List_Cols)
                     {
                         Col.m_Fld = MyTblMain.p_Key.GetListAll<MyFldMain>(MyListType.Import_Other).Where(f => Columns.Contains(f.p_FldID)).FirstOrDefault(f => f.p_Text_AorB == Imp.m_List_Rows[0].AccessFld(Col.m_Off));
@@ -106,6 +107,8 @@ namespace KeyMagic.Tests
                 }
             }
         }
+
+        private static System.Collections.Generic.IEnumerable<Control> _Ctrls(Control Parent) => Parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(_Ctrls(c)));
 
         private static string _T(FldID_Main Fld) => MyFldMain.Get(Fld).p_Text_AorB;
 
@@ -134,6 +137,7 @@ namespace KeyMagic.Tests
             MyImpExcel_Row bad = imp.m_List_Rows.Single(r => r.AccessFld(1) == "Back door");
             Assert.Equal(ImpExcel_RowMode.Ignored, bad.m_Mode);
             Assert.Equal(ImpErrExcel.Hint_Src_Fld_Unique, bad.m_List_Errors.Cast<MyImpErr_Excel>().Single().m_Err);
+            Assert.Equal(1, imp.ErrDlg_LoadInfo(null).m_Count_Hint);
             Assert.Equal(new[] { "Main door" }, _Keys().Select(s => s.Split('|')[0]));
         }
 
@@ -158,20 +162,40 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void ExportedKeys_ImportAgain_WithTheSameRecords()
+        public void KeyList_ImportedIntoAnOpenProject_UpdatesItsKeysByGuid()
         {
-            _NewProject("c.dkdb");
+            _NewProject("f.dkdb");
+            MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
+            lockSys.InsertRec();
+            MyRecMain_Key key = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
+            key.p_Note = "Main door"; key.p_Quantity = 3; key.InsertRec();
+            string file = _WriteXlsx("upd.xlsx", new object[,] { { _T(FldID_Main.Key_GUID), _T(FldID_Main.Key_Quantity) }, { key.GetText_Disp(MyFldMain.Get(FldID_Main.Key_GUID)), 5 } });
+            MyImport_Excel imp = _Import(file, FldID_Main.Key_GUID, FldID_Main.Key_Quantity);
+
+            Assert.Equal(ImpExcel_RowMode.Upd, imp.m_List_Rows[1].m_Mode);
+            Assert.Equal(new[] { "Main door|5" }, _Keys());
+        }
+
+        private MyList<MyGridRowBase> _NewProjectWithKeys(string Name)
+        {
+            _NewProject(Name);
             MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
             lockSys.p_Number = "LS-1";
             lockSys.InsertRec();
+            MyList<MyGridRowBase> keys = new MyList<MyGridRowBase>();
             foreach (var k in new[] { Tuple.Create("Main door", 3), Tuple.Create("Cellar", 1) })
             {
                 MyRecMain_Key key = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
                 key.p_Note = k.Item1; key.p_Quantity = k.Item2; key.InsertRec();
+                keys.Add(key);
             }
-            string[] before = _Keys();
+            return keys;
+        }
 
-            using (MyDlgData_Export Data = new MyDlgData_Export(new MyList<MyGridRowBase>(), MyTblMain.p_Key))
+        // the export dialog's steps for the key module's rows (none: all keys), Excel picked as format
+        private string _Export(MyList<MyGridRowBase> Rows, string Name)
+        {
+            using (MyDlgData_Export Data = new MyDlgData_Export(Rows, MyTblMain.p_Key))
             {
                 Data.Load();
                 Data.p_Version = ImpExpVers.Excel;
@@ -182,17 +206,37 @@ namespace KeyMagic.Tests
                     _Step(Data, Dlg);
                     Assert.IsType<MyExport_Excel>(MyDlgData_Export.p_Export);
                     Assert.Equal(ImpExpState.QueryFileName_ReadyToStart, Data.p_State);
-                    Data.p_FileName = _File("keys.xlsx");
+                    Data.p_FileName = _File(Name);
                     Data.p_State = ImpExpState.Export_ReadyToStart;
                     _Step(Data, Dlg);
                     Assert.Equal(ImpExpState.Terminate, Data.p_State);
                 }
             }
+            return _File(Name);
+        }
+
+        [Fact]
+        public void ExportedKeys_ImportAgain_WithTheSameRecords()
+        {
+            _NewProjectWithKeys("c.dkdb");
+            string[] before = _Keys();
+            string file = _Export(new MyList<MyGridRowBase>(), "keys.xlsx");
 
             _NewProject("d.dkdb");
-            MyImport_Excel imp = _Import(_File("keys.xlsx"), FldID_Main.Key_GUID, FldID_Main.Key_Note, FldID_Main.Key_Quantity);
+            MyImport_Excel imp = _Import(file, FldID_Main.Key_GUID, FldID_Main.Key_Note, FldID_Main.Key_Quantity);
             Assert.Equal(3, imp.m_List_Rows.Count);
             Assert.Equal(before, _Keys());
+        }
+
+        [Fact]
+        public void SelectedKeys_ExportToAnExcelList_OfOnlyThoseKeys()
+        {
+            MyList<MyGridRowBase> keys = _NewProjectWithKeys("g.dkdb");
+            string file = _Export(new MyList<MyGridRowBase>(keys[1]), "sel.xlsx");
+
+            _NewProject("h.dkdb");
+            _Import(file, FldID_Main.Key_Note, FldID_Main.Key_Quantity);
+            Assert.Equal(new[] { "Cellar|1" }, _Keys());
         }
     }
 }

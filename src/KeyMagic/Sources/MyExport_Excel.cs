@@ -142,6 +142,22 @@ namespace KeyMagic.Sources
 
         public void DisplayGridData(MyGrid Grid, ImpExpStep Step, MyImpExpResult Result)
         {
+            if (Result.p_Result == ImpExpResult.OK && (Step == ImpExpStep.Analyse_Leave || Step == ImpExpStep.Export_Leave))
+            {
+                Grid.QuickLoad(m_DlgData.NewGridData(
+                    new MyGridCol_ImpExpInfo[]
+                    {
+                        MyGridCol_ImpExpInfo.New_Result(0, m_DlgData.GetText_Step(Result.p_Result, Step), GridColumnFlag.Marked_A),
+                        new MyGridCol_ImpExpInfo(1, MyCult.GetStr(StrID.Module)),
+                        new MyGridCol_ImpExpInfo(2, MyCult.GetStr(StrID.Count), true),
+                    },
+                    new MyGridRow_ImpExpInfo[]
+                    {
+                        new MyGridRow_ImpExpInfo(new string[] { MyCult.GetStr(StrID.OK), m_DlgData.p_Tbl.p_TextPlural, m_List_Rec.Count.ToString() }, new System.Drawing.Image[] { Properties.Resources.OK_16x16, null, null }),
+                    }),
+                    GridFlag.AllowAllZoom | GridFlag.UseHeaderX2_W | GridFlag.IsRO);
+                return;
+            }
             m_DlgData.DisplayGridData_Base(Grid, Step, Result);
         }
 

@@ -4,7 +4,7 @@ using KeyMagic.Sources.DataBase;
 
 namespace KeyMagic.Sources
 {
-	public class MyGridRow_ImpExpErr<T> : MyGridRowBase, IMyImpExpErrRow
+	public class MyGridRow_ImpExpErr<T> : MyGridRowBase, IMyImpExpErrRow, IMyImpExpRow_Properties
 	{
 		public int m_Cnt_Error;
 		public int m_Cnt_Hint;
@@ -25,6 +25,11 @@ namespace KeyMagic.Sources
 				IMyImpExpRowObject_Rec RecObj = m_RowObject as IMyImpExpRowObject_Rec;
 				return RecObj == null ? null : RecObj.p_Rec;
 			}
+		}
+
+		public IEnumerable<IMyImpExpErrItem> p_Errors
+		{
+			get { return m_RowObject == null ? null : m_RowObject.GetErrors(); }
 		}
 
 		public string GetErrText()

@@ -79,7 +79,7 @@ namespace KeyMagic.UserControls
         {
             MyImpExpErr_GridInfo GridInfo = p_GridInfo;
             if (GridInfo != null && GridInfo.m_GridData != null)
-                m_Grid.QuickLoad(GridInfo.m_GridData, GridFlag.Load | GridFlag.DoColAutoSizeAfterLoad);
+                m_Grid.QuickLoad(GridInfo.m_GridData, GridFlag.DoColAutoSizeAfterLoad);
             _ShowErrText();
         }
 

@@ -126,10 +126,17 @@ namespace KeyMagic.UserControls
                 case ImpExpStep.Load_Leave:
                 case ImpExpStep.Analyse_Leave:
                 case ImpExpStep.Import_Leave:
-                    m_Btn_ShowErr.Enabled = Data.m_Stage == ImpExpStage.Analyse_Done && (Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Hint);
+                    m_Btn_ShowErr.Enabled = Data.m_Stage == ImpExpStage.Analyse_Done && (Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Hint || _HasErrOrHint());
                     Data.OnBtnStateChanged(Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Cancelled ? AcceptBtnMode.Next_Error : AcceptBtnMode.Running_Leave);
                     break;
             }
+        }
+
+        private bool _HasErrOrHint()
+        {
+            if (MyDlgData_Import.p_Import == null) return false;
+            MyImpExpErr_Info Info = MyDlgData_Import.p_Import.ErrDlg_LoadInfo(null);
+            return Info.m_Count_Error + Info.m_Count_Hint > 0;
         }
 
         private void _ShowErr()

@@ -54,7 +54,7 @@ namespace KeyMagic.UserControls
             MyImport_Excel Imp = p_Imp;
             if (Imp != null)
             {
-                m_Grid.QuickLoad(Imp.NewGridData(), GridFlag.Load | GridFlag.AllowAllZoom | GridFlag.UseHeaderX2_W);
+                m_Grid.QuickLoad(Imp.NewGridData(), GridFlag.AllowAllZoom | GridFlag.UseHeaderX2_W);
             }
         }
 

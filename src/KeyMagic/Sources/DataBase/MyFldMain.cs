@@ -677,7 +677,7 @@ namespace KeyMagic.Sources.DataBase
 
                             default:
                                 if (IsLastUser) { Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.Suspend_UpdateMask, FldTypeClass.String_FixLen, m_Max_Str_Fld, typeof(string), string.Empty); }
-                                else if (IsNote) { Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.Auto_SortUpdate, FldTypeClass.String_FixLen, m_Max_Str_Fld_Note, typeof(string), string.Empty); }
+                                else if (IsNote) { Fld = new MyFldMain(FldID, FldFlag.IsInDb | FldFlag.Auto_SortUpdate | FldFlag.IsNote, FldTypeClass.String_FixLen, m_Max_Str_Fld_Note, typeof(string), string.Empty); }
                                 else { Fld = new MyFldMain(FldID, FldFlag.IsCont_Member, FldTypeClass.String_FixLen, m_Max_Str_Fld, typeof(string), string.Empty); }
                                 break;
                         }
