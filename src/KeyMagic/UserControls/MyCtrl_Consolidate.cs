@@ -9,23 +9,15 @@ using KeyMagic.UserControls.MyProjSettList;
 
 namespace KeyMagic.UserControls
 {
-    public class MyCtrl_Consolidate : MyUserControl
+    public class MyCtrl_Consolidate : MyCtrl_ProjSettList
     {
         #region Controls
 
-        private SplitContainer  m_Split;
-        private MyGrid          m_Grid1;
-        private MyGrid          m_Grid2;
-        private Panel           m_Panel_Btn;
-        private Panel           m_Panel_Top;
-        private Button          m_Btn_Add;
-        private Button          m_Btn_Remove;
-        private Button          m_Btn_Up;
-        private Button          m_Btn_Down;
-        private MyLabel         m_Label_Name;
-        private TextBox         m_TextBox_Name;
-        private Button          m_Btn_FavNew;
-        private Button          m_Btn_FavDel;
+        protected Panel           m_Panel_Top;
+        protected MyLabel         m_Label_Name;
+        protected TextBox         m_TextBox_Name;
+        protected Button          m_Btn_FavNew;
+        protected Button          m_Btn_FavDel;
 
         #endregion
 
@@ -34,17 +26,28 @@ namespace KeyMagic.UserControls
             get { return FindParam<MyDlgData_Cons>(); }
         }
 
-        private MyGridData p_GridData1
+        protected virtual bool p_HasData
+        {
+            get { return p_Data != null; }
+        }
+
+        protected virtual string p_DataName
+        {
+            get { return p_Data.p_Name; }
+            set { p_Data.p_Name = value; }
+        }
+
+        protected override MyGridData p_GridData1
         {
             get { return p_Data == null ? null : p_Data.p_GridData1; }
         }
 
-        private MyGridData p_GridData2
+        protected override MyGridData p_GridData2
         {
             get { return p_Data == null ? null : p_Data.p_GridData2; }
         }
 
-        private bool p_IsFavorite
+        protected virtual bool p_IsFavorite
         {
             get { return p_Lay.p_ID == LayoutID.Sett_ConsolidateFavorite; }
         }
@@ -56,14 +59,9 @@ namespace KeyMagic.UserControls
 
         public override void OnInitDesignerCode()
         {
-            m_Split         = new SplitContainer();
-            m_Grid1         = new MyGrid();
-            m_Grid2         = new MyGrid();
-            m_Panel_Btn     = new Panel();
-            m_Btn_Add       = new Button();
-            m_Btn_Remove    = new Button();
-            m_Btn_Up        = new Button();
-            m_Btn_Down      = new Button();
+            base.OnInitDesignerCode();
+
+            m_Panel_Top     = new Panel();
             m_Label_Name    = new MyLabel();
             m_TextBox_Name  = new TextBox();
             m_Btn_FavNew    = new Button();
@@ -71,32 +69,7 @@ namespace KeyMagic.UserControls
 
             SuspendLayout();
 
-            m_Grid1.Dock    = DockStyle.Fill;
-            m_Grid1.Tag     = ItemTag.Grid1;
-            m_Grid2.Dock    = DockStyle.Fill;
-            m_Grid2.Tag     = ItemTag.Grid2;
-
-            m_Split.Dock    = DockStyle.Fill;
-            m_Split.Panel1.Controls.Add(m_Grid1);
-            m_Split.Panel2.Controls.Add(m_Grid2);
-
-            int x = 6;
-            foreach (Button b in new[] { m_Btn_Add, m_Btn_Remove, m_Btn_Up, m_Btn_Down })
-            {
-                b.Location  = new Point(x, 6);
-                b.Size      = new Size(60, 26);
-                b.UseVisualStyleBackColor = true;
-                x += 66;
-            }
-            m_Btn_Add.Text      = "\u2192";
-            m_Btn_Remove.Text   = "\u2190";
-            m_Btn_Up.Text       = "\u2191";
-            m_Btn_Down.Text     = "\u2193";
-            m_Btn_Add.Click    += new EventHandler(_OnAddClick);
-            m_Btn_Remove.Click += new EventHandler(_OnRemoveClick);
-            m_Btn_Up.Click     += new EventHandler(_OnUpClick);
-            m_Btn_Down.Click   += new EventHandler(_OnDownClick);
-
+            int x = 6 + 66 * p_ListBtns.Length;
             m_Btn_FavNew.Location   = new Point(x + 20, 6);
             m_Btn_FavNew.Size       = new Size(100, 26);
             m_Btn_FavNew.UseVisualStyleBackColor = true;
@@ -105,6 +78,7 @@ namespace KeyMagic.UserControls
             m_Btn_FavDel.Size       = new Size(100, 26);
             m_Btn_FavDel.UseVisualStyleBackColor = true;
             m_Btn_FavDel.Click     += new EventHandler(_OnFavDelClick);
+            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_FavNew, m_Btn_FavDel });
 
             m_Label_Name.Location       = new Point(6, 8);
             m_Label_Name.Size           = new Size(120, 22);
@@ -112,28 +86,12 @@ namespace KeyMagic.UserControls
             m_TextBox_Name.Location     = new Point(130, 8);
             m_TextBox_Name.Width        = 300;
 
-            m_Panel_Top         = new Panel();
             m_Panel_Top.Dock    = DockStyle.Top;
             m_Panel_Top.Height  = 38;
             m_Panel_Top.Controls.AddRange(new Control[] { m_Label_Name, m_TextBox_Name });
-
-            m_Panel_Btn.Dock    = DockStyle.Bottom;
-            m_Panel_Btn.Height  = 38;
-            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_Up, m_Btn_Down, m_Btn_FavNew, m_Btn_FavDel });
-
-            BackColor   = Color.White;
-            Dock        = DockStyle.Fill;
-            Controls.Add(m_Split);
-            Controls.Add(m_Panel_Btn);
             Controls.Add(m_Panel_Top);
-            Name        = "MyCtrl_Consolidate";
 
             ResumeLayout(false);
-        }
-
-        public override void OnRegisterDataHandlingType()
-        {
-            p_DataHandlingType = DataHandlingType.ReadWrite;
         }
 
         public override void OnInitCtrls()
@@ -145,110 +103,46 @@ namespace KeyMagic.UserControls
 
         public override void OnWriteCtrlData()
         {
-            if (p_Data == null) return;
-            m_TextBox_Name.Text     = p_IsFavorite ? p_Data.p_Name : string.Empty;
+            if (!p_HasData) return;
+            m_TextBox_Name.Text     = p_IsFavorite ? p_DataName : string.Empty;
             m_TextBox_Name.Enabled  = p_IsFavorite;
             m_Btn_FavDel.Enabled    = p_IsFavorite;
             m_Btn_FavNew.Visible    = m_Btn_FavDel.Visible = FindParam<MyDlgData_User_Template>() != null;
 
-
-            MyGridData Data1 = p_GridData1;
-            MyGridData Data2 = p_GridData2;
-            if (Data1 == null || Data2 == null) return;
-
-            m_Grid1.BindGridData(new GridActionHandler(_GridActionHandler), Data1);
-            m_Grid2.BindGridData(new GridActionHandler(_GridActionHandler), Data2);
-            m_Grid1.QuickLoad(Data1);
-            m_Grid2.QuickLoad(Data2);
+            base.OnWriteCtrlData();
         }
 
         public override bool OnReadCtrlData(ReadReason Reason)
         {
-            if (p_Data == null) return true;
+            if (!p_HasData) return true;
             if (p_IsFavorite)
             {
-                p_Data.p_Name = m_TextBox_Name.Text.Trim();
+                p_DataName = m_TextBox_Name.Text.Trim();
                 if (p_Form != null && p_Form.p_TreeCtrl != null)
                 {
                     TreeNode Node = p_Form.FindTreeNode(p_Lay);
-                    if (Node != null) Node.Text = p_Data.p_Name;
+                    if (Node != null) Node.Text = p_DataName;
                 }
             }
             return true;
         }
 
-        private object _GridActionHandler(MyGrid Grid, GridAction Action, MyGridActionArg Arg)
+        protected virtual void OnFavorite(bool New)
         {
-            switch (Action)
-            {
-            case GridAction.GetFlags: return (ItemTag)Grid.Tag == ItemTag.Grid1 ? GridFlag.Sort | GridFlag.MultiSelect | GridFlag.NoLineNumber : GridFlag.MultiSelect;
-            }
-            return null;
-        }
-
-        private static void _Move(MyGrid From, MyGridData DataFrom, MyGrid To, MyGridData DataTo)
-        {
-            MyList<MyGridRowBase> Rows = From.GetSelected();
-            if (Rows.Count == 0) return;
-
-            foreach (MyGridRowBase Row in Rows)
-            {
-                DataFrom.p_Rows.Remove(Row);
-                DataTo.p_Rows.Add(Row);
-            }
-            if (DataTo.p_Comparer != null) DataTo.p_Rows.Sort(DataTo.p_Comparer);
-
-            From.QuickLoad(DataFrom);
-            To.QuickLoad(DataTo);
-            To.SelectByRows(Rows);
-        }
-
-        private void _MoveInList(int Step)
-        {
-            MyGridData Data2 = p_GridData2;
-            MyList<MyGridRowBase> Rows = m_Grid2.GetSelected();
-            if (Data2 == null || Rows.Count != 1) return;
-
-            int i = Data2.p_Rows.IndexOf(Rows[0]);
-            int j = i + Step;
-            if (i < 0 || j < 0 || j >= Data2.p_Rows.Count) return;
-
-            Data2.p_Rows.RemoveAt(i);
-            Data2.p_Rows.Insert(j, Rows[0]);
-            m_Grid2.QuickLoad(Data2);
-            m_Grid2.SelectByRows(Rows);
-        }
-
-        private void _OnAddClick(object sender, EventArgs e)
-        {
-            if (p_GridData1 != null) _Move(m_Grid1, p_GridData1, m_Grid2, p_GridData2);
-        }
-
-        private void _OnRemoveClick(object sender, EventArgs e)
-        {
-            if (p_GridData1 != null) _Move(m_Grid2, p_GridData2, m_Grid1, p_GridData1);
-        }
-
-        private void _OnUpClick(object sender, EventArgs e)
-        {
-            _MoveInList(-1);
-        }
-
-        private void _OnDownClick(object sender, EventArgs e)
-        {
-            _MoveInList(1);
+            if (New) MyDlgData_User_Template.Tree_NewConsolidateFavorite(p_Form.p_TreeCtrl, p_Lay);
+            else     MyDlgData_User_Template.Tree_DelConsolidateFavorite(p_Form.p_TreeCtrl, p_Lay);
         }
 
         private void _OnFavNewClick(object sender, EventArgs e)
         {
-            if (p_Data == null || FindParam<MyDlgData_User_Template>() == null || p_Form == null || p_Form.p_TreeCtrl == null || !OnReadCtrlData(ReadReason.Unknown)) return;
-            MyDlgData_User_Template.Tree_NewConsolidateFavorite(p_Form.p_TreeCtrl, p_Lay);
+            if (!p_HasData || FindParam<MyDlgData_User_Template>() == null || p_Form == null || p_Form.p_TreeCtrl == null || !OnReadCtrlData(ReadReason.Unknown)) return;
+            OnFavorite(true);
         }
 
         private void _OnFavDelClick(object sender, EventArgs e)
         {
             if (!p_IsFavorite || FindParam<MyDlgData_User_Template>() == null || p_Form == null || p_Form.p_TreeCtrl == null) return;
-            MyDlgData_User_Template.Tree_DelConsolidateFavorite(p_Form.p_TreeCtrl, p_Lay);
+            OnFavorite(false);
         }
     }
 }

@@ -12,18 +12,18 @@ namespace KeyMagic.UserControls.MyProjSettList
     {
         #region Controls
 
-        private SplitContainer  m_Split;
-        private MyGrid          m_Grid1;
-        private MyGrid          m_Grid2;
-        private Panel           m_Panel_Btn;
-        private Button          m_Btn_Add;
-        private Button          m_Btn_Remove;
-        private Button          m_Btn_Up;
-        private Button          m_Btn_Down;
+        protected SplitContainer  m_Split;
+        protected MyGrid          m_Grid1;
+        protected MyGrid          m_Grid2;
+        protected Panel           m_Panel_Btn;
+        protected Button          m_Btn_Add;
+        protected Button          m_Btn_Remove;
+        protected Button          m_Btn_Up;
+        protected Button          m_Btn_Down;
 
         #endregion
 
-        private MyGridData p_GridData1
+        protected virtual MyGridData p_GridData1
         {
             get
             {
@@ -33,7 +33,7 @@ namespace KeyMagic.UserControls.MyProjSettList
             }
         }
 
-        private MyGridData p_GridData2
+        protected virtual MyGridData p_GridData2
         {
             get
             {
@@ -41,6 +41,11 @@ namespace KeyMagic.UserControls.MyProjSettList
                 MyTblMain_Module Tbl = FindParam<MyTblMain_Module>();
                 return Data == null || Tbl == null ? null : Data.p_ListDict2[Tbl][FindParam<MyListType>()];
             }
+        }
+
+        protected virtual Button[] p_ListBtns
+        {
+            get { return new[] { m_Btn_Add, m_Btn_Remove, m_Btn_Up, m_Btn_Down }; }
         }
 
         public MyCtrl_ProjSettList(MyUserCtrlInitData InitData)
@@ -71,7 +76,7 @@ namespace KeyMagic.UserControls.MyProjSettList
             m_Split.Panel2.Controls.Add(m_Grid2);
 
             int x = 6;
-            foreach (Button b in new[] { m_Btn_Add, m_Btn_Remove, m_Btn_Up, m_Btn_Down })
+            foreach (Button b in p_ListBtns)
             {
                 b.Location  = new Point(x, 6);
                 b.Size      = new Size(60, 26);
@@ -89,13 +94,13 @@ namespace KeyMagic.UserControls.MyProjSettList
 
             m_Panel_Btn.Dock    = DockStyle.Bottom;
             m_Panel_Btn.Height  = 38;
-            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_Add, m_Btn_Remove, m_Btn_Up, m_Btn_Down });
+            m_Panel_Btn.Controls.AddRange(p_ListBtns);
 
             BackColor   = Color.White;
             Dock        = DockStyle.Fill;
             Controls.Add(m_Split);
             Controls.Add(m_Panel_Btn);
-            Name        = "MyCtrl_ProjSettList";
+            Name        = GetType().Name;
 
             ResumeLayout(false);
         }
