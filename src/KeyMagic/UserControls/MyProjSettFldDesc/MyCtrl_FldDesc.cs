@@ -59,7 +59,7 @@ namespace KeyMagic.UserControls.MyProjSettFldDesc
             Dock        = DockStyle.Fill;
             Controls.Add(m_Grid);
             Controls.Add(m_Panel_Edit);
-            Name        = "MyCtrl_FldDesc";
+            Name        = GetType().Name;
 
             ResumeLayout(false);
         }
@@ -99,28 +99,39 @@ namespace KeyMagic.UserControls.MyProjSettFldDesc
             return null;
         }
 
-        private MyGridRow_DescFld _GetSelRow()
+        private MyGridRowBase _GetSelRow()
         {
             MyList<MyGridRowBase> Rows = m_Grid.GetSelected();
-            return Rows.Count == 0 ? null : Rows[0] as MyGridRow_DescFld;
+            return Rows.Count == 0 ? null : Rows[0];
+        }
+
+        protected virtual string GetText(MyGridRowBase Row)
+        {
+            return ((MyGridRow_DescFld)Row).p_Text;
+        }
+
+        protected virtual void SetText(MyGridRowBase Row, string Text)
+        {
+            MyGridRow_DescFld RowFld = (MyGridRow_DescFld)Row;
+            RowFld.p_Text = string.IsNullOrWhiteSpace(Text) ? RowFld.p_Fld.GetText_Default(RowFld.p_Cult) : Text;
         }
 
         private void _ShowSelected()
         {
-            MyGridRow_DescFld Row = _GetSelRow();
+            MyGridRowBase Row = _GetSelRow();
             m_Locked = true;
             m_TextBox_Desc.Enabled = Row != null;
-            m_TextBox_Desc.Text = Row == null ? string.Empty : Row.p_Text;
+            m_TextBox_Desc.Text = Row == null ? string.Empty : GetText(Row);
             m_Locked = false;
         }
 
         private void _OnTextChanged(object sender, EventArgs e)
         {
             if (m_Locked) return;
-            MyGridRow_DescFld Row = _GetSelRow();
+            MyGridRowBase Row = _GetSelRow();
             if (Row == null) return;
 
-            Row.p_Text = string.IsNullOrWhiteSpace(m_TextBox_Desc.Text) ? Row.p_Fld.GetText_Default(Row.p_Cult) : m_TextBox_Desc.Text;
+            SetText(Row, m_TextBox_Desc.Text);
             m_Grid.Refresh();
         }
     }
