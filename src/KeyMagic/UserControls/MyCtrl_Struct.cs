@@ -10,17 +10,17 @@ namespace KeyMagic.UserControls
     {
         #region Fields
 
-        private MySplitContainer m_VerSplit1;
-        private MySplitContainer m_VerSplit2;
-        private MySplitContainer m_HorSplit1;
-        private MyGrid m_Grid1;
-        private MyGrid m_Grid2;
-        private MyGrid m_Grid3;
-        private MyToolStrip m_Strip1;
-        private MyToolStrip m_Strip2;
-        private MyToolStrip m_Strip3;
-        private MyToolStrip m_Strip4;
-        private Panel m_Panel4;
+        protected MySplitContainer m_VerSplit1;
+        protected MySplitContainer m_VerSplit2;
+        protected MySplitContainer m_HorSplit1;
+        protected MyGrid m_Grid1;
+        protected MyGrid m_Grid2;
+        protected MyGrid m_Grid3;
+        protected MyToolStrip m_Strip1;
+        protected MyToolStrip m_Strip2;
+        protected MyToolStrip m_Strip3;
+        protected MyToolStrip m_Strip4;
+        protected Panel m_Panel4;
 
         #endregion
 
@@ -29,7 +29,7 @@ namespace KeyMagic.UserControls
         {
         }
 
-        private MyCtrlData_Struct p_Data => this.FindParam<MyCtrlData_Struct>();
+        protected MyCtrlData_Struct p_Data => this.FindParam<MyCtrlData_Struct>();
 
         #region Overrides
 
@@ -64,7 +64,7 @@ namespace KeyMagic.UserControls
             this.m_VerSplit2.Panel2.Controls.Add(this.m_Strip4);
 
             this.Controls.Add(this.m_VerSplit1);
-            this.Name = "MyCtrl_Struct";
+            this.Name = this.GetType().Name;
             this.Size = new Size(1000, 600);
             this.ResumeLayout(false);
         }

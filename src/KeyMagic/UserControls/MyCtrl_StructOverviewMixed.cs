@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
@@ -6,24 +5,13 @@ using KeyMagic.Sources;
 
 namespace KeyMagic.UserControls
 {
-    public class MyCtrl_StructOverviewMixed : MyUserControl
+    public class MyCtrl_StructOverviewMixed : MyCtrl_Struct
     {
         #region Fields
 
-        private MySplitContainer m_VerSplit1;
-        private MySplitContainer m_VerSplit2;
-        private MySplitContainer m_HorSplit1;
         private MySplitContainer m_HorSplit2;
-        private MyGrid m_Grid1;
         private MyGrid m_Grid1b;
         private MyToolStrip m_Strip1b;
-        private MyGrid m_Grid2;
-        private MyGrid m_Grid3;
-        private MyToolStrip m_Strip1;
-        private MyToolStrip m_Strip2;
-        private MyToolStrip m_Strip3;
-        private MyToolStrip m_Strip4;
-        private Panel m_Panel4;
         private MyCtrl_OverviewHG m_OverviewHG;
 
         #endregion
@@ -33,29 +21,16 @@ namespace KeyMagic.UserControls
         {
         }
 
-        private MyCtrlData_Struct p_Data => this.FindParam<MyCtrlData_Struct>();
-
         #region Overrides
 
         public override void OnInitDesignerCode()
         {
+            base.OnInitDesignerCode();
             this.SuspendLayout();
 
-            this.m_VerSplit1 = new MySplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Vertical };
-            this.m_VerSplit2 = new MySplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Vertical };
-            this.m_HorSplit1 = new MySplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
-
             this.m_HorSplit2 = new MySplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
-            this.m_Grid1 = new MyGrid { Dock = DockStyle.Fill, TabIndex = 1 };
             this.m_Grid1b = new MyGrid { Dock = DockStyle.Fill, TabIndex = 1 };
             this.m_Strip1b = new MyToolStrip { Dock = DockStyle.Top };
-            this.m_Grid2 = new MyGrid { Dock = DockStyle.Fill, TabIndex = 2 };
-            this.m_Grid3 = new MyGrid { Dock = DockStyle.Fill, TabIndex = 3 };
-            this.m_Strip1 = new MyToolStrip { Dock = DockStyle.Top };
-            this.m_Strip2 = new MyToolStrip { Dock = DockStyle.Top };
-            this.m_Strip3 = new MyToolStrip { Dock = DockStyle.Top };
-            this.m_Strip4 = new MyToolStrip { Dock = DockStyle.Top };
-            this.m_Panel4 = new Panel { Dock = DockStyle.Fill, AutoScroll = true, TabIndex = 4 };
             this.m_OverviewHG = new MyCtrl_OverviewHG { Dock = DockStyle.Top };
 
             this.m_HorSplit2.Panel1.Controls.Add(this.m_Grid1);
@@ -64,20 +39,7 @@ namespace KeyMagic.UserControls
             this.m_HorSplit2.Panel2.Controls.Add(this.m_Strip1b);
             this.m_VerSplit1.Panel1.Controls.Add(this.m_HorSplit2);
             this.m_VerSplit1.Panel1.Controls.Add(this.m_OverviewHG);
-            this.m_VerSplit1.Panel2.Controls.Add(this.m_VerSplit2);
 
-            this.m_HorSplit1.Panel1.Controls.Add(this.m_Grid2);
-            this.m_HorSplit1.Panel1.Controls.Add(this.m_Strip2);
-            this.m_HorSplit1.Panel2.Controls.Add(this.m_Grid3);
-            this.m_HorSplit1.Panel2.Controls.Add(this.m_Strip3);
-
-            this.m_VerSplit2.Panel1.Controls.Add(this.m_HorSplit1);
-            this.m_VerSplit2.Panel2.Controls.Add(this.m_Panel4);
-            this.m_VerSplit2.Panel2.Controls.Add(this.m_Strip4);
-
-            this.Controls.Add(this.m_VerSplit1);
-            this.Name = "MyCtrl_StructOverviewMixed";
-            this.Size = new Size(1000, 600);
             this.ResumeLayout(false);
         }
 
@@ -88,74 +50,6 @@ namespace KeyMagic.UserControls
                 this.m_Grid1, this.m_Grid1b, this.m_Grid2, this.m_Grid3,
                 null, this.m_Strip1, this.m_Strip1b, this.m_Strip2, this.m_Strip3, this.m_Strip4,
                 this.m_Panel4);
-        }
-
-        public override void OnRegisterDataHandlingType()
-        {
-            this.p_Data.OnRegisterDataHandlingType();
-        }
-
-        public override void OnInitCtrls()
-        {
-            this.p_Data.OnInitCtrls();
-        }
-
-        public override void OnHeavyLoadData(bool SetFocus)
-        {
-            this.p_Data.OnHeavyLoadData(SetFocus);
-        }
-
-        public override void OnCtrlAdded()
-        {
-            this.p_Data.OnCtrlAdded();
-        }
-
-        public override void OnCtrlRemoving()
-        {
-            this.p_Data.OnCtrlRemoving();
-        }
-
-        public override void OnGetState()
-        {
-            this.p_Data.OnGetState();
-        }
-
-        public override void OnSetState()
-        {
-            this.p_Data.OnSetState();
-        }
-
-        public override void OnSynchState()
-        {
-            this.p_Data.OnSynchState();
-        }
-
-        public override void OnProgEventCtrl(object Sender, CtrlFlag Flags)
-        {
-            this.p_Data.OnProgEventCtrl(Sender, Flags);
-        }
-
-        public override bool OnReadCtrlData(ReadReason Reason)
-        {
-            return this.p_Data.OnReadCtrlData(Reason);
-        }
-
-        public override void OnContextMenu(ContextMenuStrip Strip, ContextMenuMode Mode, ToolStripItem Item)
-        {
-            if (!this.p_Data.OnContextMenu(Strip, Mode, Item))
-            {
-                base.OnContextMenu(Strip, Mode, Item);
-            }
-        }
-
-        public override bool OnContextParam(MainAction Action, Control SourceControl, object[] ParamIn, out object[] ParamOut)
-        {
-            return this.p_Data.OnContextParam(Action, SourceControl, ParamIn, out ParamOut);
-        }
-
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-        {
-            return this.p_Data.ProcessCmdKey(ref msg, keyData) || base.ProcessCmdKey(ref msg, keyData);
         }
 
         #endregion
