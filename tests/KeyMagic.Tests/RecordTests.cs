@@ -103,9 +103,9 @@ namespace KeyMagic.Tests
             return Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
         }
 
-        private static MyRecMain_LockSys _LockSys()
+        private static MyRecMain_LockSys _LockSys(SystemType Sys = SystemType.Other)
         {
-            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
+            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(Sys, StuPlanningType.Conventional);
             ls.InsertRec();
             MyTblMain.p_LockSys.p_Module.p_CurrRecID = ls.p_ID;
             return ls;
@@ -119,14 +119,20 @@ namespace KeyMagic.Tests
             return k;
         }
 
+        // the module's view with its records loaded and the first one current
+        private static MyCtrl_ModuleMask _Loaded(LayoutID ID)
+        {
+            MyCtrl_ModuleMask view = _View(ID);
+            view.OnHeavyLoadData(false);
+            view.p_Grid.Select_First();
+            return view;
+        }
+
         private static MyCtrl_ModuleMask _Keys(params string[] Desc)
         {
             MyRecMain_LockSys ls = _LockSys();
             foreach (string d in Desc) _Key(ls, d);
-            MyCtrl_ModuleMask view = _View(LayoutID.Key);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
-            return view;
+            return _Loaded(LayoutID.Key);
         }
 
         // fills the new lock system dialog: a planning that needs no KeyLink right, a category, number and description
@@ -185,9 +191,7 @@ namespace KeyMagic.Tests
             MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys().p_ID);
             cyl.p_DoorNumber = "D-1";
             cyl.InsertRec();
-            MyCtrl_ModuleMask view = _View(LayoutID.Cyl);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Cyl);
             _Answer(f =>
             {
                 _Ctrl<NumericUpDown>(f, "m_Num_Copies").Value = 3;
@@ -208,8 +212,7 @@ namespace KeyMagic.Tests
             _LockSys();
             MyRecMain_LockSys used = _LockSys();
             _Key(used, "A");
-            MyCtrl_ModuleMask view = _View(LayoutID.LockSys);
-            view.OnHeavyLoadData(false);
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.LockSys);
             view.OnContextAction(MainAction.SelectAll, null);
             MyDlgData_Delete data = null;
             _Answer(f =>
@@ -231,11 +234,8 @@ namespace KeyMagic.Tests
         {
             MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys().p_ID);
             cyl.InsertRec();
-            MyCtrl_ModuleMask view = _View(LayoutID.Cyl);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
-            MyMaskInfo mask = (MyMaskInfo)typeof(MyCtrl_ModuleMask).GetField("m_MaskInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-            ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Cyl_DoorNumber).m_Ctrl).p_TextBox.Text = "D-7";
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Cyl);
+            ((MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Cyl_DoorNumber).m_Ctrl).p_TextBox.Text = "D-7";
             view.OnContextAction(MainAction.RecSave, null);
             Assert.Equal("D-7", _Reload<MyRecMain_Cyl>(MyTblMain.p_Cyl, cyl.p_ID).p_DoorNumber);
         }
@@ -248,13 +248,9 @@ namespace KeyMagic.Tests
                 ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/article/art_1.0.0.0_0.0.0.51.zip"), m_Root);
                 Assert.True(MyArtData.LoadNew(_File("art_1.0.0.0_0.0.0.51.dksdb")).IsSuccess);
             }
-            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor), StuPlanningType.Conventional);
-            ls.InsertRec();
-            MyTblMain.p_LockSys.p_Module.p_CurrRecID = ls.p_ID;
+            MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
             MyRecMain_Key key = _Key(ls, "A");
-            MyCtrl_ModuleMask view = _View(LayoutID.Key);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Key);
             string chosen = null;
             _Answer(f =>
             {
@@ -273,9 +269,7 @@ namespace KeyMagic.Tests
         {
             MyRecMain_Order order = DbM_Cluster.M.NewRec<MyRecMain_Order>();
             order.InsertRec();
-            MyCtrl_ModuleMask view = _View(LayoutID.Order);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Order);
             _Answer(f => { _All(f).OfType<MyTextBox>().First().p_TextBox.Text = "ACME"; _Press(f, "OK"); });
             view.OnContextAction(MainAction.Order_Addr_Billing, null, MyFldMain.Get(FldID_Main.Order_Billing_VirtDisp));
             MyCont_AddressOrd addr = _Reload<MyRecMain_Order>(MyTblMain.p_Order, order.p_ID).p_Container.p_Addr_Billing;
@@ -350,9 +344,7 @@ namespace KeyMagic.Tests
         [Fact]
         public void Epos_ANewMediumIsSetOnTheElectronicKey()
         {
-            MyRecMain_LockSys ls = DbM_Cluster.M.NewRec_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor), StuPlanningType.Conventional);
-            ls.InsertRec();
-            MyTblMain.p_LockSys.p_Module.p_CurrRecID = ls.p_ID;
+            MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
             // the served article data holds no electronic key: one is added as the catalogue would hold it
             Assert.True(MySysInfo.TryGet_Info_BySysType(ls.p_SysType, out MySysInfo sys));
             if (!MyArtData.TryGetArt(sys, true, "E-key", out MyArt art))
@@ -364,9 +356,7 @@ namespace KeyMagic.Tests
             MyRecMain_Key key = _Key(ls, "A");
             key.p_Article = "E-key";
             key.UpdateRec();
-            MyCtrl_ModuleMask view = _View(LayoutID.Key);
-            view.OnHeavyLoadData(false);
-            view.p_Grid.Select_First();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Key);
             _Answer(f => { _Ctrl<MyTextBox>(f, "m_TextBox_NewDesc").p_TextBox.Text = "Card 7"; _Press(f, "New"); _Press(f, "OK"); });
             view.OnContextAction(MainAction.Epos, null);
             MyRecMain_Epos epos = DbM_Cluster.M.LoadList_All(MyTblMain.p_Epos).Cast<MyRecMain_Epos>().Single();

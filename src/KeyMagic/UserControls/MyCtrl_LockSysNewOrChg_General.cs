@@ -67,6 +67,7 @@ namespace KeyMagic.UserControls
             m_Label_Title.TabStop       = false;
             m_Table.Controls.Add(m_Label_Title, 0, 0);
             m_Table.SetColumnSpan(m_Label_Title, 2);
+            m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
 
             _AddRow(1, StrID.LockSys_Number, m_TextBox_Number);
             _AddRow(2, StrID.LockSys_SystemDesc, m_TextBox_SystemDesc);
@@ -76,6 +77,8 @@ namespace KeyMagic.UserControls
             _AddRow(6, StrID.ObjectCategorie, m_ComboBox_ObjCat);
             _AddRow(7, StrID.LockSys_Brand, m_TextBox_Brand);
             _AddRow(8, StrID.Protection, m_TextBox_Protected);
+            m_Table.RowCount = 10;
+            m_Table.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
 
             foreach (ComboBox c in new ComboBox[] { m_ComboBox_Sys, m_ComboBox_Planning, m_ComboBox_Location, m_ComboBox_ObjCat })
             {

@@ -41,6 +41,7 @@ namespace KeyMagic.UserControls
 
             m_Split.Dock                = DockStyle.Fill;
             m_Split.Orientation         = Orientation.Vertical;
+            m_Split.Size                = new Size(640, 400);
             m_Split.SplitterDistance    = 220;
             m_Split.Name                = "m_Split";
 
