@@ -163,6 +163,7 @@ namespace KeyMagic.Sources.Forms_and_Controls
                 TreeNode Root = MyUserControl.CreateAndAddTreeNodes(Tree, Tree.Nodes, LayoutID.Proj_Modules);
                 MyUserControl.CreateAndAddTreeNodes(Tree, Root.Nodes, LayoutID.LockSys, LayoutID.Key, LayoutID.Cyl, LayoutID.Person, LayoutID.Build, LayoutID.Order,
                                                     LayoutID.JourKey, LayoutID.JourCyl, LayoutID.JourOrd);
+                foreach (TreeNode Node in Root.Nodes) _AddSubViewNodes(Tree, Node);
                 MyUserControl.CreateAndAddTreeNodes(Tree, Tree.Nodes, LayoutID.Infos_Project);
                 MyUserControl.CreateAndAddTreeNodes(Tree, Tree.Nodes, LayoutID.Infos_Prog, LayoutID.Infos_License, LayoutID.Infos_Article);
                 Root.Expand();
@@ -172,6 +173,18 @@ namespace KeyMagic.Sources.Forms_and_Controls
                 MyUserControl.CreateAndAddTreeNodes(Tree, Tree.Nodes, LayoutID.Start_Lru, LayoutID.Infos_Prog, LayoutID.Infos_License, LayoutID.Infos_Article);
             }
             Tree.EndUpdate();
+        }
+
+        // the views of a module with another one, named after both (LockSys_Key, LockSys_Key_Person, Key_Cyl_SideA ...)
+        private static void _AddSubViewNodes(TreeView Tree, TreeNode Node)
+        {
+            string Prefix = ((MyLayout)Node.Tag).p_ID + "_";
+            foreach (LayoutID ID in Enum.GetValues(typeof(LayoutID)))
+            {
+                string Rest = ID.ToString().StartsWith(Prefix) ? ID.ToString().Substring(Prefix.Length).Replace("_SideA", "").Replace("_SideB", "") : null;
+                if (Rest == null || Rest.Contains("_") || Rest.Contains("Struct")) continue;
+                _AddSubViewNodes(Tree, MyUserControl.CreateAndAddTreeNodes(Tree, Node.Nodes, ID));
+            }
         }
 
         public override void OnCreateTreeStrip()
