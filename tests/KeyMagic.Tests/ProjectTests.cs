@@ -177,8 +177,10 @@ namespace KeyMagic.Tests
         public void ChgLayout_ShowsEachModuleView()
         {
             _New("layout.dkdb");
-            foreach (LayoutID ID in new[] { LayoutID.LockSys, LayoutID.Key, LayoutID.Cyl, LayoutID.Person, LayoutID.Build, LayoutID.Order, LayoutID.JourKey, LayoutID.JourCyl, LayoutID.JourOrd })
+            foreach (LayoutID ID in new[] { LayoutID.LockSys, LayoutID.Key, LayoutID.Cyl, LayoutID.Person, LayoutID.Build, LayoutID.Order, LayoutID.JourKey, LayoutID.JourCyl, LayoutID.JourOrd,
+                                             LayoutID.LockSys_KeySuiting_Key })
             {
+                Assert.NotNull(Program.MainForm.FindTreeNode(MyLayout.New(ID)));
                 MyMainAction.OnAction(MainAction.ProjectChgLayout, ID);
                 Assert.Equal(ID, Program.MainForm.p_LayoutHandler.GetCurrentLayID());
                 Assert.NotEmpty(Program.MainForm.p_LayoutHandler.GetUserControl());
