@@ -6,18 +6,8 @@ using KeyMagic.UserControls;
 
 namespace KeyMagic.Sources.Dialogs
 {
-    public class MyDlg_MsgBoxTiny : MyForm
+    public class MyDlg_MsgBoxTiny : MyDlg_MsgBoxBase
     {
-        #region Controls
-
-        private PictureBox      m_PictureBox;
-        private Panel           m_Panel_Img;
-        private Panel           m_Panel_Ctrl;
-        private Panel           m_Panel_Btn;
-        private FlowLayoutPanel m_Flow_Btn;
-
-        #endregion
-
         #region static ShowDlg
 
         public static DialogResult ShowDlg_Info(IWin32Window Owner, object TextObj)
@@ -80,101 +70,41 @@ namespace KeyMagic.Sources.Dialogs
             ActiveControl = AcceptBtn;
         }
 
-        public MyDlgData_MsgBox p_Data { get { return DataAs<MyDlgData_MsgBox>(); } }
-
-        public override void OnMyInitComponents()
-        {
-            m_PictureBox    = new PictureBox();
-            m_Panel_Img     = new Panel();
-            m_Panel_Ctrl    = new Panel();
-            m_Panel_Btn     = new Panel();
-            m_Flow_Btn      = new FlowLayoutPanel();
-
-            SuspendLayout();
-
-            m_PictureBox.Location   = new Point(12, 12);
-            m_PictureBox.Size       = new Size(32, 32);
-            m_PictureBox.TabStop    = false;
-            m_PictureBox.Name       = "m_PictureBox";
-
-            m_Panel_Img.Dock        = DockStyle.Left;
-            m_Panel_Img.Width       = 56;
-            m_Panel_Img.Name        = "m_Panel_Img";
-            m_Panel_Img.Controls.Add(m_PictureBox);
-
-            m_Panel_Ctrl.Dock       = DockStyle.Fill;
-            m_Panel_Ctrl.Name       = "m_Panel_Ctrl";
-
-            m_Flow_Btn.Dock          = DockStyle.Fill;
-            m_Flow_Btn.FlowDirection = FlowDirection.RightToLeft;
-            m_Flow_Btn.Padding       = new Padding(0, 6, 8, 0);
-            m_Flow_Btn.WrapContents  = false;
-            m_Flow_Btn.Name          = "m_Flow_Btn";
-
-            m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Height      = 42;
-            m_Panel_Btn.Name        = "m_Panel_Btn";
-            m_Panel_Btn.Controls.Add(m_Flow_Btn);
-
-            ClientSize      = new Size(400, 200);
-            StartPosition   = FormStartPosition.CenterParent;
-            ShowInTaskbar   = false;
-            MinimizeBox     = false;
-            MaximizeBox     = false;
-            Controls.Add(m_Panel_Ctrl);
-            Controls.Add(m_Panel_Img);
-            Controls.Add(m_Panel_Btn);
-            Name            = "MyDlg_MsgBoxTiny";
-
-            ResumeLayout(false);
-        }
+        protected override bool p_IsTiny { get { return true; } }
 
         private void _CreateButtons(MessageBoxTinyOpt Opt, out Button AcceptBtn, out Button CancelBtn)
         {
             if      ((Opt & MessageBoxTinyOpt.BtnInfo_OK_cancel) == MessageBoxTinyOpt.BtnInfo_OK_cancel)
             {
-                Button Cancel = _AddButton(StrID.Cancel, DialogResult.Cancel);
-                Button OK     = _AddButton(StrID.OK,     DialogResult.OK);
+                Button Cancel = AddButton(StrID.Cancel, DialogResult.Cancel);
+                Button OK     = AddButton(StrID.OK,     DialogResult.OK);
                 AcceptBtn = OK;     CancelBtn = Cancel;
             }
             else if ((Opt & MessageBoxTinyOpt.BtnInfo_ok_CANCEL) == MessageBoxTinyOpt.BtnInfo_ok_CANCEL)
             {
-                Button Cancel = _AddButton(StrID.Cancel, DialogResult.Cancel);
-                _AddButton(StrID.OK, DialogResult.OK);
+                Button Cancel = AddButton(StrID.Cancel, DialogResult.Cancel);
+                AddButton(StrID.OK, DialogResult.OK);
                 AcceptBtn = Cancel; CancelBtn = Cancel;
             }
             else if ((Opt & MessageBoxTinyOpt.BtnInfo_YES_no_cancel) == MessageBoxTinyOpt.BtnInfo_YES_no_cancel)
             {
-                Button Cancel = _AddButton(StrID.Cancel, DialogResult.Cancel);
-                _AddButton(StrID.No, DialogResult.No);
-                Button Yes    = _AddButton(StrID.Yes,    DialogResult.Yes);
+                Button Cancel = AddButton(StrID.Cancel, DialogResult.Cancel);
+                AddButton(StrID.No, DialogResult.No);
+                Button Yes    = AddButton(StrID.Yes,    DialogResult.Yes);
                 AcceptBtn = Yes;    CancelBtn = Cancel;
             }
             else if ((Opt & MessageBoxTinyOpt.BtnYes_NO_Cancel) == MessageBoxTinyOpt.BtnYes_NO_Cancel)
             {
-                Button Cancel = _AddButton(StrID.Cancel, DialogResult.Cancel);
-                Button No     = _AddButton(StrID.No,     DialogResult.No);
-                _AddButton(StrID.Yes, DialogResult.Yes);
+                Button Cancel = AddButton(StrID.Cancel, DialogResult.Cancel);
+                Button No     = AddButton(StrID.No,     DialogResult.No);
+                AddButton(StrID.Yes, DialogResult.Yes);
                 AcceptBtn = No;     CancelBtn = Cancel;
             }
             else
             {
-                Button OK = _AddButton(StrID.OK, DialogResult.OK);
+                Button OK = AddButton(StrID.OK, DialogResult.OK);
                 AcceptBtn = OK;     CancelBtn = OK;
             }
-        }
-
-        private Button _AddButton(StrID TextID, DialogResult Result)
-        {
-            Button Btn = new Button();
-            Btn.Size         = new Size(90, 26);
-            Btn.Margin       = new Padding(8, 0, 0, 0);
-            Btn.Text         = MyCult.GetStr(TextID);
-            Btn.Name         = "m_Btn_" + Result.ToString();
-            Btn.DialogResult = Result;
-            Btn.UseVisualStyleBackColor = true;
-            m_Flow_Btn.Controls.Add(Btn);
-            return Btn;
         }
     }
 }
