@@ -349,6 +349,30 @@ namespace KeyMagic.Sources
             if ( p_State.IsSet ( FormStateFlag.HorSplitA  ) ) m_HorSplitA    .SplitterDistance = Math.Min ( Math.Max ( m_HorSplitA    .Panel1MinSize , p_State.p_HorSplitA  ) , m_HorSplitA    .Height - m_HorSplitA    .Panel2MinSize  ) ;
             if ( p_State.IsSet ( FormStateFlag.HorSplitB  ) ) m_HorSplitB    .SplitterDistance = Math.Min ( Math.Max ( m_HorSplitB    .Panel1MinSize , p_State.p_HorSplitB  ) , m_HorSplitB    .Height - m_HorSplitB    .Panel2MinSize  ) ;
         }
+        // the button row of a dialog: OK and Cancel at its right edge; the panel gets its width before its right-anchored buttons
+        protected static void InitBtnPanel ( Panel Panel_Btn , Button Btn_OK , StrID TextOK , Button Btn_Cancel , int Width )
+        {
+            Btn_OK.Anchor               = AnchorStyles.Top | AnchorStyles.Right ;
+            Btn_OK.Location             = new Point ( Width - 220 , 8 ) ;
+            Btn_OK.Size                 = new Size ( 100 , 26 ) ;
+            Btn_OK.Text                 = MyCult.GetStr ( TextOK ) ;
+            Btn_OK.Name                 = "m_Btn_OK" ;
+            Btn_OK.UseVisualStyleBackColor = true ;
+
+            Btn_Cancel.Anchor           = AnchorStyles.Top | AnchorStyles.Right ;
+            Btn_Cancel.Location         = new Point ( Width - 110 , 8 ) ;
+            Btn_Cancel.Size             = new Size ( 100 , 26 ) ;
+            Btn_Cancel.Text             = MyCult.GetStr ( StrID.Cancel ) ;
+            Btn_Cancel.Name             = "m_Btn_Cancel" ;
+            Btn_Cancel.DialogResult     = DialogResult.Cancel ;
+            Btn_Cancel.UseVisualStyleBackColor = true ;
+
+            Panel_Btn.Dock              = DockStyle.Bottom ;
+            Panel_Btn.Size              = new Size ( Width , 42 ) ;
+            Panel_Btn.Name              = "m_Panel_Btn" ;
+            Panel_Btn.Controls.Add ( Btn_OK ) ;
+            Panel_Btn.Controls.Add ( Btn_Cancel ) ;
+        }
         public void BindDialogCtrls ( SplitContainer VerSplit1 )
         {
             p_VerSplit1 = VerSplit1 ;

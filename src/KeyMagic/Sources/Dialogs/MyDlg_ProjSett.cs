@@ -53,22 +53,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Split2.Panel2.Controls.Add(m_Panel_Preview);
             m_Split.Panel2.Controls.Add(m_Split2);
 
-            m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_OK.Location       = new Point(560, 8);
-            m_Btn_OK.Size           = new Size(100, 26);
-            m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
-            m_Btn_OK.UseVisualStyleBackColor = true;
-
-            m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_Cancel.Location   = new Point(670, 8);
-            m_Btn_Cancel.Size       = new Size(100, 26);
-            m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
-            m_Btn_Cancel.DialogResult = DialogResult.Cancel;
-            m_Btn_Cancel.UseVisualStyleBackColor = true;
-
-            m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Size        = new Size(780, 42);
-            m_Panel_Btn.Controls.AddRange(new Control[] { m_Btn_OK, m_Btn_Cancel });
+            InitBtnPanel(m_Panel_Btn, m_Btn_OK, StrID.OK, m_Btn_Cancel, 780);
 
             ClientSize      = new Size(780, 480);
             MinimumSize     = new Size(500, 300);

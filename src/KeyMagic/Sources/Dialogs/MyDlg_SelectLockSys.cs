@@ -64,26 +64,7 @@ namespace KeyMagic.Sources.Dialogs
             m_VerSplit.Name             = "m_VerSplit";
             m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
 
-            m_Btn_OK.Anchor         = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_OK.Location       = new Point(380, 8);
-            m_Btn_OK.Size           = new Size(100, 26);
-            m_Btn_OK.Text           = MyCult.GetStr(StrID.OK);
-            m_Btn_OK.Name           = "m_Btn_OK";
-            m_Btn_OK.UseVisualStyleBackColor = true;
-
-            m_Btn_Cancel.Anchor     = AnchorStyles.Top | AnchorStyles.Right;
-            m_Btn_Cancel.Location   = new Point(490, 8);
-            m_Btn_Cancel.Size       = new Size(100, 26);
-            m_Btn_Cancel.Text       = MyCult.GetStr(StrID.Cancel);
-            m_Btn_Cancel.Name       = "m_Btn_Cancel";
-            m_Btn_Cancel.DialogResult = DialogResult.Cancel;
-            m_Btn_Cancel.UseVisualStyleBackColor = true;
-
-            m_Panel_Btn.Dock        = DockStyle.Bottom;
-            m_Panel_Btn.Size        = new Size(600, 42);
-            m_Panel_Btn.Name        = "m_Panel_Btn";
-            m_Panel_Btn.Controls.Add(m_Btn_OK);
-            m_Panel_Btn.Controls.Add(m_Btn_Cancel);
+            InitBtnPanel(m_Panel_Btn, m_Btn_OK, StrID.OK, m_Btn_Cancel, 600);
 
             ClientSize      = new Size(600, 420);
             MinimumSize     = new Size(400, 300);
