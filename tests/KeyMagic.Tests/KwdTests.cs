@@ -62,11 +62,7 @@ namespace KeyMagic.Tests
 
         private static void _Wait(MyForm Form)
         {
-            while (Form.Worker_IsBusy())
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(5);
-            }
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { Application.DoEvents(); return !Form.Worker_IsBusy(); }, 60000));
             Application.DoEvents();
         }
 

@@ -151,8 +151,8 @@ namespace KeyMagic.Tests
             for (int i = 0; i < 120 && pdf == null; i++, Thread.Sleep(500))
                 pdf = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf").FirstOrDefault(x => File.GetLastWriteTime(x) > start) : null;
             Assert.NotNull(pdf);
-            long len;
-            do { len = new FileInfo(pdf).Length; Thread.Sleep(1000); } while (len == 0 || len != new FileInfo(pdf).Length);
+            long len = 0;
+            for (int i = 0; i < 60 && (len == 0 || len != new FileInfo(pdf).Length); i++) { len = new FileInfo(pdf).Length; Thread.Sleep(1000); }
             var pdftotext = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
             string text = pdftotext.StandardOutput.ReadToEnd();
             File.Delete(pdf);
