@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using CommonClasses;
 
 namespace KeyMagic.Sources.Dialogs
 {
@@ -50,6 +51,7 @@ namespace KeyMagic.Sources.Dialogs
         public override void OnWorker_Completed()
         {
             if (Worker_IsCancelled()) DialogResult = DialogResult.Cancel;
+            else if (p_Data.m_Stage == ImpExpStage.ImpExp_Done) MyEvent.FireProgEventCtrl(this, CtrlFlag.Overview);
         }
     }
 }
