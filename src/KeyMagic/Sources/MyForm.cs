@@ -89,6 +89,23 @@ namespace KeyMagic.Sources
             return true ;
         }
 
+        // same layout with the same parameters, for trees whose nodes share a layout
+        protected static bool IsTreeNodeEqual_IdAndParams(MyLayout A, MyLayout B)
+        {
+            if (A == null || B == null || A.p_ID != B.p_ID) return false;
+            if (A.p_Param == null || B.p_Param == null) return A.p_Param == B.p_Param;
+            if (A.p_Param.Length != B.p_Param.Length) return false;
+            for (int i = 0; i < A.p_Param.Length; i++)
+                if (!Equals(A.p_Param[i], B.p_Param[i])) return false;
+            return true;
+        }
+
+        // a tree node is left only when the shown view's data can be read back
+        protected void OnTreeBeforeSelect(object sender, TreeViewCancelEventArgs e)
+        {
+            if (!p_LayoutHandler.OnReadData()) e.Cancel = true;
+        }
+
         public bool Worker_IsBusy() 
         {
             return m_FormWorker != null && m_FormWorker.p_Busy ;

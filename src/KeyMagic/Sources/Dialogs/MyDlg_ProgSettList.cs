@@ -97,11 +97,6 @@ namespace KeyMagic.Sources.Dialogs
 
         protected abstract void OnRemoveClick(object sender, EventArgs e);
 
-        protected void OnTreeBeforeSelect(object sender, TreeViewCancelEventArgs e)
-        {
-            if (!p_LayoutHandler.OnReadData()) e.Cancel = true;
-        }
-
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             p_LayoutHandler.OnClose();

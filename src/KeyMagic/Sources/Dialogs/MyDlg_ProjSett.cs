@@ -76,8 +76,8 @@ namespace KeyMagic.Sources.Dialogs
         protected TreeView BeginTree()
         {
             TreeView Tree = p_TreeCtrl.p_TreeView;
-            Tree.BeforeSelect -= _OnTreeBeforeSelect;
-            Tree.BeforeSelect += _OnTreeBeforeSelect;
+            Tree.BeforeSelect -= OnTreeBeforeSelect;
+            Tree.BeforeSelect += OnTreeBeforeSelect;
             Tree.BeginUpdate();
             Tree.Nodes.Clear();
             return Tree;
@@ -102,19 +102,9 @@ namespace KeyMagic.Sources.Dialogs
             return null;
         }
 
-        private void _OnTreeBeforeSelect(object sender, TreeViewCancelEventArgs e)
-        {
-            if (!p_LayoutHandler.OnReadData()) e.Cancel = true;
-        }
-
         public override bool IsTreeNodeEqual(MyLayout A, MyLayout B)
         {
-            if (A == null || B == null || A.p_ID != B.p_ID) return false;
-            if (A.p_Param == null || B.p_Param == null) return A.p_Param == B.p_Param;
-            if (A.p_Param.Length != B.p_Param.Length) return false;
-            for (int i = 0; i < A.p_Param.Length; i++)
-                if (!Equals(A.p_Param[i], B.p_Param[i])) return false;
-            return true;
+            return IsTreeNodeEqual_IdAndParams(A, B);
         }
 
         #endregion
