@@ -164,7 +164,7 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void Reminders_ListTheKeyWhoseDateHasCome()
+        public void Reminders_ListTheKeyAndThePersonWhoseDateHasCome()
         {
             _New();
             MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
@@ -172,16 +172,22 @@ namespace KeyMagic.Tests
             MyRecMain_Key due = DbM_Cluster.M.NewRec_Key(lockSys.p_ID), later = DbM_Cluster.M.NewRec_Key(lockSys.p_ID);
             due.p_Desc = "Due"; due.p_ReminderDate = DateTime.Now.AddDays(-1); due.InsertRec();
             later.p_Desc = "Later"; later.p_ReminderDate = DateTime.Now.AddDays(10); later.InsertRec();
-            string[] listed = null;
+            MyRecMain_Person pers = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+            pers.p_Name1 = "Miller"; pers.p_ReminderDate = DateTime.Now.AddDays(-1); pers.InsertRec();
+            string[] listed = null, listedPers = null;
             m_Steps.Enqueue(f =>
             {
                 f.p_LayoutHandler.OnChangeLayout(LayoutID.Reminder_Keys);
                 listed = _Controls(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>()).OfType<ListView>().Single().Items.Cast<ListViewItem>()
                     .Select(x => ((MyRecMain_Key)x.Tag).p_Desc).ToArray();
+                f.p_LayoutHandler.OnChangeLayout(LayoutID.Reminder_Pers);
+                listedPers = _Controls(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>()).OfType<ListView>().Single().Items.Cast<ListViewItem>()
+                    .Select(x => ((MyRecMain_Person)x.Tag).p_Name1).ToArray();
                 f.DialogResult = DialogResult.Cancel;
             });
             MyMainAction.OnAction(MainAction.ProjectReminder);
             Assert.Equal(new[] { "Due" }, listed);
+            Assert.Equal(new[] { "Miller" }, listedPers);
         }
 
         [Fact]

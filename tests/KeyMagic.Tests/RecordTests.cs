@@ -363,5 +363,45 @@ namespace KeyMagic.Tests
             Assert.Equal("Card 7", epos.p_Desc);
             Assert.Equal(epos.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_EposID);
         }
+
+        [Fact]
+        public void Person_NewInTheMask_KeepsItsName_AndItsPictureIsShownAndRemoved()
+        {
+            MyCtrl_ModuleMask view = _View(LayoutID.Person);
+            view.OnContextAction(MainAction.RecNew, null);
+            MyRecMain_Person pers = (MyRecMain_Person)view.p_Grid.p_CurrentRow;
+            MyMaskInfo mask = _Field<MyMaskInfo>(view, "m_MaskInfo");
+            ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Person_Name1).m_Ctrl).p_TextBox.Text = "Miller";
+            view.OnContextAction(MainAction.RecSave, null);
+            Assert.True(_Reload<MyRecMain_Person>(MyTblMain.p_Pers, pers.p_ID).p_Name1 == "Miller", string.Join("\n", m_Shown));
+            pers.Picture_Save(new System.Drawing.Bitmap(8, 8));
+            view.OnWriteCtrlData();
+            Assert.NotNull(((MyPictureBox)mask.m_FldInfo_Picture.m_Ctrl).p_Image);
+            MyLabel label = (MyLabel)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.Label && x.IsFlagSet(MaskFlag.Label_Btn)).m_Ctrl;
+            label.p_BtnInfo.First(b => (MaskTag)b.p_Tag == MaskTag.Picture_Remove).OnClick();
+            Assert.Null(pers.Picture_Load());
+        }
+
+        [Fact]
+        public void PersonKeys_AKeyAddedToThePerson_IsListedAsHers()
+        {
+            MyRecMain_Person pers = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+            pers.p_Name1 = "Miller";
+            pers.InsertRec();
+            MyRecMain_Key key = _Key(_LockSys(), "A");
+            _Loaded(LayoutID.Person);
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Person_Key);
+            var view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<UserControls.MyTwoGridCtrl.MyCtrl_TwoGrid>();
+            view.OnHeavyLoadData(false);
+            MyGrid con = _Field<MyGrid>(view, "myGrid1"), available = _Field<MyGrid>(view, "myGrid2");
+            available.SelectByRows(new MyList<MyGridRowBase>(available.p_Data.p_Rows.Cast<MyRecMain_Key>().Single()));
+            _Answer(f => _Press(f, "OK"));
+            view.OnContextAction(MainAction.Add, available);
+            MyRecMain_Key given = _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID);
+            Assert.True(given.p_PersonID == pers.p_ID, string.Join("\n", m_Shown));
+            Assert.Equal(Status.Key_Issued, given.p_Status);
+            view.OnHeavyLoadData(false);
+            Assert.Equal(key.p_ID, con.p_Data.p_Rows.Cast<MyRecMain_Key>().Single().p_ID);
+        }
     }
 }

@@ -64,6 +64,7 @@ namespace KeyMagic.Sources {
                         case LayoutID.LockSys_Key_Person:
                         case LayoutID.Key_Person:
                         case LayoutID.Person_Key:
+                            retMyAddOrRem.p_Mode = retMyAddOrRem.p_Add ? AddOrRemMode.AddKeyToPers : AddOrRemMode.RemoveKeyFromPers;
                             MyDlg_ChgState.ShowDlg_OutBack(retMyAddOrRem, MyTblMain.p_Key);
                             break;
                         default:

@@ -275,6 +275,7 @@ namespace KeyMagic.UserControls
                                 MyLabel Lbl = (MyLabel)FldInfo.m_Ctrl;
                                 if (Lbl.p_BtnInfo != null)
                                 {
+                                    Lbl.Enabled = Rec != null && MyPrivilege.CanEditRec(p_Tbl);
                                     foreach (MyCommonCtrlBtnInfo BtnInfo in Lbl.p_BtnInfo)
                                     {
                                         BtnInfo.p_IsEnabled = Rec != null && MyPrivilege.CanEditRec(p_Tbl);
@@ -313,7 +314,8 @@ namespace KeyMagic.UserControls
                         case MaskCtrlType.PictureBox:
                             {
                                 MyPictureBox Pb = (MyPictureBox)FldInfo.m_Ctrl;
-                                Pb.p_Image = Rec == null ? null : Rec.GetValue<Image>(FldInfo.m_Fld_Write);
+                                Pb.p_Image = (Rec as MyRecMain_Person)?.Picture_Load();
+                                Pb.p_DisplayStyle = Rec != null && MyPrivilege.CanEditRec(p_Tbl) ? PictureBoxDisplayStyle.Normal_Transparent_Border : PictureBoxDisplayStyle.Disabled_Border;
                                 break;
                             }
                     }
@@ -428,8 +430,7 @@ namespace KeyMagic.UserControls
                             Dlg.Filter = "Image|*.bmp;*.jpg;*.jpeg;*.png;*.gif";
                             if (Dlg.ShowDialog(this) == DialogResult.OK)
                             {
-                                Rec.SetValue<Image>(FldInfo.m_Fld_Write, Image.FromFile(Dlg.FileName));
-                                Rec.UpdateRec(FldInfo.m_Fld_Write);
+                                ((MyRecMain_Person)Rec).Picture_Save(Image.FromFile(Dlg.FileName));
                                 OnWriteCtrlData();
                             }
                         }
@@ -438,8 +439,7 @@ namespace KeyMagic.UserControls
                 case MaskTag.Picture_Remove:
                     {
                         if (!MyPrivilege.CanEditRec(p_Tbl)) return;
-                        Rec.SetValue<Image>(FldInfo.m_Fld_Write, null);
-                        Rec.UpdateRec(FldInfo.m_Fld_Write);
+                        ((MyRecMain_Person)Rec).Picture_Save(null);
                         OnWriteCtrlData();
                         break;
                     }

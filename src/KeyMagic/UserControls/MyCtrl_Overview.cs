@@ -67,7 +67,7 @@ namespace KeyMagic.UserControls
                         Rows.Add(new MyGridRow_ProgInfos(Info.p_Tbl.p_Text));
                         if (Rec != null)
                         {
-                            foreach (MyFldMain Fld in Info.p_Tbl.p_Module.GetList_Main())
+                            foreach (MyFldMain Fld in Info.p_Tbl.p_Module.GetList_Overview())
                             {
                                 Rows.Add(new MyGridRow_ProgInfos(Fld.p_Text, Rec.GetText_Disp(Fld)));
                             }

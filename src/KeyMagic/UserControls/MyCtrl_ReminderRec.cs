@@ -89,7 +89,7 @@ namespace KeyMagic.UserControls
                 if (Tbl.p_Fld_Reminder != null) Flds.Add(Tbl.p_Fld_Reminder);
                 if (Tbl.p_Module != null)
                 {
-                    Flds.AddRange(Tbl.p_Module.GetList_Main().Where(x => x != Tbl.p_Fld_Reminder).Take(MaxCols));
+                    Flds.AddRange(Tbl.p_Module.GetList_Overview().Where(x => x != Tbl.p_Fld_Reminder).Take(MaxCols));
                 }
                 foreach (MyFldMain Fld in Flds)
                 {

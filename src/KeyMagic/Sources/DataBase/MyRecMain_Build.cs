@@ -44,6 +44,8 @@ namespace KeyMagic.Sources.DataBase
 
             if (Fld != null && Fld.p_FldID == FldID_Main.Build_RoomDesc_VirtDisp)
                 return new MyCellInfo(base.GetCellInfo(Fld_RoomDescA), base.GetCellInfo(Fld_RoomDescB));
+            if (Fld != null && (Fld.p_FldID == FldID_Main.Build_CylQuantity || Fld.p_FldID == FldID_Main.Build_CylKeyQuantity))
+                return new MyCellInfo(MyCalcFld.GetDispText(Fld, this));
             return base.GetCellInfo(o, p);
         }
 
