@@ -2672,12 +2672,14 @@ namespace CommonControls
 
         public void OnMovePrev()
         {
-            _ChangeSelection(SelFlag.MoveIntoViewMiddle | SelFlag.SetSel | SelFlag.ClearSel, m_Data.p_CurrentRowIndex - 1);
+            if (_OnRecordSelChanging())
+                _ChangeSelection(SelFlag.MoveIntoViewMiddle | SelFlag.SetSel | SelFlag.ClearSel, m_Data.p_CurrentRowIndex - 1);
         }
 
         public void OnMoveNext()
         {
-            _ChangeSelection(SelFlag.MoveIntoViewMiddle | SelFlag.SetSel | SelFlag.ClearSel, m_Data.p_CurrentRowIndex + 1);
+            if (_OnRecordSelChanging())
+                _ChangeSelection(SelFlag.MoveIntoViewMiddle | SelFlag.SetSel | SelFlag.ClearSel, m_Data.p_CurrentRowIndex + 1);
         }
 
         private void _OnMoveLast()
@@ -2999,9 +3001,10 @@ namespace CommonControls
         {
             if (m_DoubleClickRow_Pending != null)
             {
-                this._OnSwapBottom();
-                this.ActionHandler(GridAction.RowDblClick, this.m_DoubleClickRow_Pending);
+                MyGridRowBase Row = this.m_DoubleClickRow_Pending;
                 this.m_DoubleClickRow_Pending = null;
+                this._OnSwapBottom();
+                this.ActionHandler(GridAction.RowDblClick, Row);
             }
         }
 

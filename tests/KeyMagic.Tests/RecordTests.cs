@@ -163,14 +163,28 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void RecNextAndPrev_MoveTheCurrentRow()
+        public void RecNextAndPrev_MoveTheCurrentRow_AndKeepTheMasksEdit()
         {
             MyCtrl_ModuleMask view = _Keys("A", "B");
             MyGridRowBase first = view.p_Grid.p_CurrentRow;
+            ((MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_User).m_Ctrl).p_TextBox.Text = "Changed";
             view.OnContextAction(MainAction.RecNext, null);
             Assert.NotSame(first, view.p_Grid.p_CurrentRow);
+            Assert.Equal("Changed", _Reload<MyRecMain_Key>(MyTblMain.p_Key, ((MyRecMain_Key)first).p_ID).p_User);
             view.OnContextAction(MainAction.RecPrev, null);
             Assert.Same(first, view.p_Grid.p_CurrentRow);
+        }
+
+        [Fact]
+        public void RowDblClick_InTheKeyGrid_ReturnsAndLeavesTheRowSelected()
+        {
+            MyCtrl_ModuleMask view = _Keys("A", "B");
+            MyGridRowBase second = view.p_Grid.p_Data.p_Rows[1];
+            view.p_Grid.SelectByRows(new MyList<MyGridRowBase>(second));
+            // a double click leaves its row pending until the grid draws again
+            typeof(MyGrid).GetField("m_DoubleClickRow_Pending", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view.p_Grid, second);
+            view.p_Grid.UnlockGraphic(false);
+            Assert.Same(second, view.p_Grid.p_CurrentRow);
         }
 
         [Fact]

@@ -337,6 +337,7 @@ namespace KeyMagic.UserControls
         {
             if (Strip != null)
             {
+                foreach (ToolStripControlHost Host in Strip.Items.OfType<ToolStripControlHost>().Where(x => Items == null || !Items.Contains(x)).ToList()) Host.Dispose();
                 Strip.Items.Clear();
                 if (Items != null)
                 {

@@ -183,7 +183,9 @@ namespace KeyMagic.Sources.Forms_and_Controls
             {
                 string Rest = ID.ToString().StartsWith(Prefix) ? ID.ToString().Substring(Prefix.Length).Replace("_SideA", "").Replace("_SideB", "") : null;
                 if (Rest == null || Rest.Contains("_") || Rest.Contains("Struct")) continue;
-                _AddSubViewNodes(Tree, MyUserControl.CreateAndAddTreeNodes(Tree, Node.Nodes, ID));
+                MyLayout Lay = MyLayout.New(ID);
+                if (Lay.p_TreeID == TreeID.UseFormID) continue;
+                _AddSubViewNodes(Tree, MyUserControl.CreateAndAddTreeNodes(Tree, Node.Nodes, Lay));
             }
         }
 

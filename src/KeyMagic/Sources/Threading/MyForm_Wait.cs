@@ -211,6 +211,7 @@ namespace KeyMagic.Sources.Threading
                         break;
                     }
             }
+            m_Component?.Dispose();
             lock (m_LockThis)
                 m_StopWatch.Stop();
             if (m_SavedCursor != null)
