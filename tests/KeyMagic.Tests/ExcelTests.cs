@@ -26,6 +26,7 @@ namespace KeyMagic.Tests
             MyCultureInfos.Init(CultureInfo.CurrentUICulture);
             MyLocation.Init_StartUp(CultureInfo.CurrentCulture);
             MyDb_Cluster.Init();
+            TestLicense.Start_FirstInstallation();
             string zip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/appdata/keymag/appdata_1.0.0.0_1.0.1.0.zip");
             ZipFile.ExtractToDirectory(zip, m_Root);
             Assert.True(DbP_Cluster.Sys_Open_MultiprocessReadOnly(_File("appdata_1.0.0.0_1.0.1.0.dksdb")).IsSuccess);

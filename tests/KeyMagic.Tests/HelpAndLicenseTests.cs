@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -47,6 +48,7 @@ namespace KeyMagic.Tests
             MyCultureInfos.Init(CultureInfo.CurrentUICulture);
             MyLocation.Init_StartUp(CultureInfo.CurrentCulture);
             MyDb_Cluster.Init();
+            TestLicense.Start_FirstInstallation();
             ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/appdata/keymag/appdata_1.0.0.0_1.0.1.0.zip"), m_Root);
             Assert.True(DbP_Cluster.Sys_Open_MultiprocessReadOnly(_File("appdata_1.0.0.0_1.0.1.0.dksdb")).IsSuccess);
             Assert.True(DbP_Cluster.Cus_CreateOrOpen(_File("custdata.dksdb")).IsSuccess);
@@ -74,12 +76,20 @@ namespace KeyMagic.Tests
         private static IEnumerable<Control> _Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(_Controls(x)));
         private string _File(string Name) => Path.Combine(m_Root, Name);
 
+        // a mouse click on the start page's Latest news row of that item
+        private static void _ClickLatestNews(LatestInfoItemID ID)
+        {
+            MyGrid grid = _Field<MyGrid>(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_LatestInfos>(), "myGrid1");
+            Point at = Enumerable.Range(0, grid.Height).Select(y => new Point(20, y)).First(p => grid.GetMouseHit_FromClientPos(p).p_Row?.p_Data is LatestInfoItemID i && i == ID);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+        }
+
         // each modal dialog that opens gets the next step; a step that doesn't close it is followed by the next one
         private void _OnIdle(object Sender, EventArgs E)
         {
             MyForm f = Application.OpenForms.OfType<MyForm>().LastOrDefault(x => x.Modal && x.Visible);
             if (f == null) return;
-            m_Shown.Add(f.GetType().Name + ": " + f.Text);
+            m_Shown.Add(f.GetType().Name + ": " + (f is MyDlg_MsgBoxBase box ? box.p_Data.p_Primary : f.Text));
             if (m_Steps.Count > 0) m_Steps.Dequeue()(f);
             else f.DialogResult = DialogResult.Cancel;
         }
@@ -108,8 +118,8 @@ namespace KeyMagic.Tests
         public void LicenceOrder_IsSavedAsTheEncryptedFile_AndUploadedToTheServer()
         {
             new MyStartupItem_License().Worker_Other();
-            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.License);
             string saved = null, uploaded = null;
+            m_Steps.Enqueue(f => { _Field<Button>(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_License>(), "m_Btn_Order").PerformClick(); f.DialogResult = DialogResult.Cancel; });
             m_Steps.Enqueue(f =>
             {
                 MyCtrl_LicenseData data = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_LicenseData>();
@@ -120,8 +130,9 @@ namespace KeyMagic.Tests
                 uploaded = _Field<Label>(data, "m_Lbl_Result").Text;
                 f.DialogResult = DialogResult.Cancel;
             });
-            _Field<Button>(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_License>(), "m_Btn_Order").PerformClick();
+            _ClickLatestNews(LatestInfoItemID.License);
 
+            Assert.Equal(new[] { "MyForm: " + MyCult.GetStr(StrID.License), "MyForm: " + MyCult.GetStr(StrID.Order_License) }, m_Shown);
             Assert.Equal(_File("commonuser"), Path.GetDirectoryName(saved));
             Assert.True(MyDefines.TryParseLicenseOrderFileName(Path.GetFileName(saved), out _, out _), saved);
             string text = MyCrypt.DecryptString(System.Text.Encoding.Unicode.GetString(File.ReadAllBytes(saved)));
@@ -188,6 +199,31 @@ namespace KeyMagic.Tests
             MyMainAction.OnAction(MainAction.ProjectReminder);
             Assert.Equal(new[] { "Due" }, listed);
             Assert.Equal(new[] { "Miller" }, listedPers);
+        }
+
+        [Fact]
+        public void ExpiredInstallation_RefusesANewKey_AndTheOpenOfAProjectHoldingKeys_WithTheRecordLimit()
+        {
+            _New();
+            MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
+            lockSys.InsertRec();
+            DbM_Cluster.M.NewRec_Key(lockSys.p_ID).InsertRec();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Key);
+            MyCtrl_ModuleMask view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
+            view.OnHeavyLoadData(false);
+            LicStatus before = MyLicLoader.Stat.Status;
+            MyLicLoader.Stat.Status = LicStatus.Err_NotPresent_Expired;
+            try
+            {
+                view.OnContextAction(MainAction.RecNew, null);
+                Assert.Equal(new[] { "MyDlg_MsgBox: " + MyCult.GetStr(StrID.RecLimit) }, m_Shown);
+                Assert.Single(DbM_Cluster.M.LoadList_All(MyTblMain.p_Key));
+                MyMainAction.OnAction(MainAction.ProjectClose);
+                MyMainAction.OnAction(MainAction.ProjectOpen_ByFile, _File("help.dkdb"));
+                Assert.Equal(2, m_Shown.Count(x => x == "MyDlg_MsgBox: " + MyCult.GetStr(StrID.RecLimit)));
+                Assert.False(DbM_Cluster.M.m_IsOpen);
+            }
+            finally { MyLicLoader.Stat.Status = before; }
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace KeyMagic.Tests
             MyCultureInfos.Init(CultureInfo.CurrentUICulture);
             MyLocation.Init_StartUp(CultureInfo.CurrentCulture);
             MyDb_Cluster.Init();
+            TestLicense.Start_FirstInstallation();
             ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/appdata/keymag/appdata_1.0.0.0_1.0.1.0.zip"), m_Root);
             Assert.True(DbP_Cluster.Sys_Open_MultiprocessReadOnly(_File("appdata_1.0.0.0_1.0.1.0.dksdb")).IsSuccess);
             Assert.True(DbP_Cluster.Cus_CreateOrOpen(_File("custdata.dksdb")).IsSuccess);

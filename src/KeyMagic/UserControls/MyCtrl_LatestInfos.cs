@@ -51,8 +51,26 @@ namespace KeyMagic.UserControls
                         new MyGridCol_ProgInfos(FldID_Main.NoTbl_ProgInfos_Description),
                         new MyGridCol_ProgInfos(FldID_Main.NoTbl_ProgInfos_Value)
                     };
+
+                case GridAction.LeftMouseBtnClick_Anywhere:
+                    {
+                        MyGridRowBase Row = Grid.GetMouseHit_FromClientPos(Grid.PointToClient(Arg.p_HitPos)).p_Row;
+                        if (Row != null && Row.p_Data is LatestInfoItemID ID) _OnItemClick(ID);
+                        break;
+                    }
             }
             return null;
+        }
+
+        private void _OnItemClick(LatestInfoItemID ID)
+        {
+            switch (ID)
+            {
+                case LatestInfoItemID.License:
+                case LatestInfoItemID.Limit: MyCtrl_License.ShowDlg(FindForm()); break;
+                case LatestInfoItemID.Update: MyMainAction.OnAction(MainAction.Help_CheckForUpdates_Customers); break;
+                case LatestInfoItemID.Reminder: MyMainAction.OnAction(MainAction.ProjectReminder); break;
+            }
         }
 
         private MyList<MyGridRowBase> NewRows()
@@ -60,10 +78,14 @@ namespace KeyMagic.UserControls
             MyList<MyGridRowBase> Rows = new MyList<MyGridRowBase>();
 
             MyLicStat Stat = MyLicLoader.Stat;
-            Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.License), MyCtrl_ProgInfos.GetLicStatusText(), Stat.Status != LicStatus.OK, false, !Stat.IsValid, true));
+            Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.License), MyCtrl_ProgInfos.GetLicStatusText(), Stat.Status != LicStatus.OK, false, !Stat.IsValid, true) { p_Data = LatestInfoItemID.License });
+            if (MyLimit.p_Limit < int.MaxValue)
+            {
+                Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.RecLimit), MyLimit.p_Limit.ToString(), true, false, false, true) { p_Data = LatestInfoItemID.Limit });
+            }
 
             MyUpdateInfo Setup = MyStartup.GetUpdInfo(StartupItemType.Setup);
-            Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.Update), Setup.IsUpdateAvailable ? MyCult.GetStr(StrID.Update_Available) : MyVers.Vers_Exe.ToString(), Setup.IsUpdateAvailable, false, false, true));
+            Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.Update), Setup.IsUpdateAvailable ? MyCult.GetStr(StrID.Update_Available) : MyVers.Vers_Exe.ToString(), Setup.IsUpdateAvailable, false, false, true) { p_Data = LatestInfoItemID.Update });
 
             MyUpdateInfo Article = MyStartup.GetUpdInfo(StartupItemType.Article);
             if (Article.IsUpdateAvailable)
@@ -75,7 +97,7 @@ namespace KeyMagic.UserControls
             {
                 int Count = 0;
                 foreach (MyHashSet<int> Hash in MyReminder.m_ReminderDict.Values) Count += Hash.Count;
-                Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.Reminders), MyCult.GetStr_Format("{0}: {1}", StrID.Reminder_Expired, Count.ToString()), true, false, false, true));
+                Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.Reminders), MyCult.GetStr_Format("{0}: {1}", StrID.Reminder_Expired, Count.ToString()), true, false, false, true) { p_Data = LatestInfoItemID.Reminder });
             }
             return Rows;
         }

@@ -69,17 +69,30 @@ namespace KeyMagic.UserControls
 
         private void _OnOrder(object sender, EventArgs e)
         {
+            _ShowDlg(FindForm(), FormID.LicenseData, LayoutID.LicenseData, StrID.Order_License, new Size(670, 600));
+        }
+
+        public static void ShowDlg(IWin32Window Owner)
+        {
+            _ShowDlg(Owner, FormID.License, LayoutID.License, StrID.License, new Size(600, 400));
+        }
+
+        private static void _ShowDlg(IWin32Window Owner, FormID ID, LayoutID LayID, StrID Title, Size Size)
+        {
             using (MyForm Dlg = new MyForm())
             {
                 Panel Pan = new Panel { Dock = DockStyle.Fill };
                 Dlg.Controls.Add(Pan);
-                Dlg.ClientSize = new Size(670, 600);
+                Button Btn_Close = new Button { Text = MyCult.GetStr(StrID.Close), Name = "m_Btn_Close", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom, Height = 30 };
+                Dlg.Controls.Add(Btn_Close);
+                Dlg.CancelButton = Btn_Close;
+                Dlg.ClientSize = Size;
                 Dlg.ShowInTaskbar = false;
                 Dlg.StartPosition = FormStartPosition.CenterParent;
-                Dlg.InitDialog(FormID.LicenseData, null, MyCult.GetStr(StrID.Order_License), null, null, null, null, null, null, null,
+                Dlg.InitDialog(ID, null, MyCult.GetStr(Title), null, null, null, null, null, null, null,
                                new MyLayoutHandler(Dlg, new UserCtrlID[] { UserCtrlID.Row1_Col2 }, new Panel[] { Pan }, null),
-                               new MyLayout(LayoutID.LicenseData), null, FormFlag.None);
-                Dlg.ShowDialog(FindForm());
+                               new MyLayout(LayID), null, FormFlag.None);
+                Dlg.ShowDialog(Owner);
             }
         }
     }

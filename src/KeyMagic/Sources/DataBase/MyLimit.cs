@@ -6,11 +6,11 @@ namespace KeyMagic.Sources.DataBase
 {
     public static class MyLimit
     {
-        static int p_Limit
+        public static int p_Limit
         {
             get
             {
-                if (MyLicLoader.Stat.License == null || MyLicLoader.Stat.License.Lic == null)
+                if (!MyLicLoader.Stat.IsValid || MyLicLoader.Stat.License == null || MyLicLoader.Stat.License.Lic == null)
                     return new MyLicTypeBaseInfo(LicType.Unknown).Limit;
                 return new MyLicTypeBaseInfo(MyLicLoader.Stat.License.Lic.LicType).Limit;
             }
