@@ -227,11 +227,21 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void Login_WithLoginRequired_RefusesAWrongPassword_AndLetsTheRightOneIn()
+        public void UserGivenAPasswordInTheUsersDialog_IsRefusedAWrongOneAtLogin_AndLetInWithIt_AndARemovedEmptyUserLeavesTheDialogSaving()
         {
-            MyRecAppData_User admin = DbP_Cluster.User_Administrator;
-            admin.p_Container.p_Password = "secret";
-            admin.UpdateRec();
+            m_Steps.Enqueue(f =>
+            {
+                _Field<Button>(f, "m_Btn_Add").PerformClick();
+                MyCtrl_User user = f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_User>();
+                _Field<TextBox>(user, "m_TextBox_Name").Text = "Tom";
+                _Field<TextBox>(user, "m_TextBox_Password").Text = "secret";
+                _Field<Button>(f, "m_Btn_Add").PerformClick();
+                _Field<TextBox>(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_User>(), "m_TextBox_Name").Text = string.Empty;
+                _Field<Button>(f, "m_Btn_Remove").PerformClick();
+                _Field<Button>(f, "m_Btn_OK").PerformClick();
+            });
+            MyMainAction.OnAction(MainAction.Sett_Prog_ProgUsers);
+            MyRecAppData_User admin = DbP_Cluster.GetList_User(AppDataLoadMode.Refresh_Full).Cast<MyRecAppData_User>().Single(x => x.p_Name == "Tom");
             DbP_Cluster.Cus_UseLogin = true;
             DbP_Cluster.User_LoggedIn = null;
             var errors = new List<string>();

@@ -19,6 +19,8 @@ namespace KeyMagic.UserControls
         private ComboBox            m_ComboBox_Privilege;
         private MyLabel             m_Label_Template;
         private ComboBox            m_ComboBox_Template;
+        private MyLabel             m_Label_Password;
+        private TextBox             m_TextBox_Password;
 
         #endregion
 
@@ -41,27 +43,31 @@ namespace KeyMagic.UserControls
             m_ComboBox_Privilege    = new ComboBox();
             m_Label_Template        = new MyLabel();
             m_ComboBox_Template     = new ComboBox();
+            m_Label_Password        = new MyLabel();
+            m_TextBox_Password      = new TextBox();
 
             SuspendLayout();
 
             m_Table.Location        = new Point(10, 10);
-            m_Table.Size            = new Size(500, 90);
+            m_Table.Size            = new Size(500, 120);
             m_Table.Anchor          = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             m_Table.ColumnCount     = 2;
             m_Table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 160F));
             m_Table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            m_Table.RowCount        = 3;
+            m_Table.RowCount        = 4;
+            m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
             m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
             m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
             m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
 
-            foreach (MyLabel Label in new[] { m_Label_Name, m_Label_Privilege, m_Label_Template })
+            foreach (MyLabel Label in new[] { m_Label_Name, m_Label_Privilege, m_Label_Template, m_Label_Password })
             {
                 Label.Dock = DockStyle.Fill;
                 Label.p_TextPosition = TextPosition.Left_Center;
             }
-            foreach (Control c in new Control[] { m_TextBox_Name, m_ComboBox_Privilege, m_ComboBox_Template })
+            foreach (Control c in new Control[] { m_TextBox_Name, m_ComboBox_Privilege, m_ComboBox_Template, m_TextBox_Password })
                 c.Dock = DockStyle.Fill;
+            m_TextBox_Password.UseSystemPasswordChar = true;
 
             m_ComboBox_Privilege.DropDownStyle  = ComboBoxStyle.DropDownList;
             m_ComboBox_Template.DropDownStyle   = ComboBoxStyle.DropDownList;
@@ -75,6 +81,8 @@ namespace KeyMagic.UserControls
             m_Table.Controls.Add(m_ComboBox_Privilege, 1, 1);
             m_Table.Controls.Add(m_Label_Template, 0, 2);
             m_Table.Controls.Add(m_ComboBox_Template, 1, 2);
+            m_Table.Controls.Add(m_Label_Password, 0, 3);
+            m_Table.Controls.Add(m_TextBox_Password, 1, 3);
 
             BackColor   = Color.White;
             Dock        = DockStyle.Fill;
@@ -94,6 +102,7 @@ namespace KeyMagic.UserControls
             m_Label_Name.Text       = MyCult.GetStr(StrID.Name);
             m_Label_Privilege.Text  = MyCult.GetStr(StrID.Privilege);
             m_Label_Template.Text   = MyCult.GetStr(StrID.Template);
+            m_Label_Password.Text   = MyCult.GetStr(StrID.Password);
 
             m_ComboBox_Privilege.Items.Clear();
             foreach (MyComboBoxItem Item in DbP_Cluster.New_ComboBoxList_Privilege())
@@ -116,6 +125,7 @@ namespace KeyMagic.UserControls
 
             _Select(m_ComboBox_Privilege, Rec.p_Privilege_Guid);
             _Select(m_ComboBox_Template, Rec.p_Template_Guid);
+            m_TextBox_Password.Text = Rec.p_Container.p_Password;
         }
 
         public override bool OnReadCtrlData(ReadReason Reason)
@@ -137,6 +147,7 @@ namespace KeyMagic.UserControls
             Guid g;
             if (!Rec.p_IsAdministrator && _GetGuid(m_ComboBox_Privilege, out g)) Rec.p_Privilege_Guid = g;
             if (_GetGuid(m_ComboBox_Template, out g)) Rec.p_Template_Guid = g;
+            Rec.p_Container.p_Password = m_TextBox_Password.Text;
 
             if (p_Form != null && p_Form.p_TreeCtrl != null)
             {

@@ -99,7 +99,7 @@ namespace KeyMagic.Sources.Dialogs
             m_List.Remove(Item.p_Rec);
             if (!m_Hash_New.Remove(Item.p_Rec)) m_List_Del.Add(Item.p_Rec);
 
-            p_TreeCtrl.p_TreeView.SelectedNode = Node.Parent;
+            p_LayoutHandler.OnChangeLayout((MyLayout)Node.Parent.Tag, true, false, true);
             Node.Remove();
         }
 
