@@ -239,5 +239,22 @@ namespace KeyMagic.Tests
             _Import(file, FldID_Main.Key_Note, FldID_Main.Key_Quantity);
             Assert.Equal(new[] { "Cellar|1" }, _Keys());
         }
+
+        [Fact]
+        public void Export_OffersExcel_OnlyForModulesWithExcelFields()
+        {
+            _NewProject("o.dkdb");
+            Func<MyTblMain_Module, bool> offersExcel = Tbl =>
+            {
+                using (MyDlgData_Export Data = new MyDlgData_Export(new MyList<MyGridRowBase>(), Tbl))
+                {
+                    Data.Load();
+                    return Data.m_ImpExpType.GetComboBoxList_FileFormat().Any(x => (ImpExpVers)x.p_Value == ImpExpVers.Excel);
+                }
+            };
+            Assert.True(offersExcel(MyTblMain.p_Key));
+            Assert.False(offersExcel(MyTblMain.p_LockSys));
+            Assert.False(offersExcel(MyTblMain.p_Order));
+        }
     }
 }

@@ -90,13 +90,17 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void ProjDocuments_DialogOpens_AndSavesTheTemplate()
+        public void ProjDocuments_DialogOpens_NamesTheListsFields_AndSavesTheTemplate()
         {
             _New("docu.dkdb");
             Guid changed = Guid.Empty;
+            List<string> fields = null;
             _Steps(f =>
             {
                 var data = (MyDlgData_ProjSettAllUser)f.GetType().GetProperty("p_Data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                var list = (MyPrintDocList)data.p_AllUserData.p_SortedDocuDict[DocuClassType.List].Values.First().First();
+                list.Ensure_Initialization();
+                fields = list.p_MainGridData2.p_Rows.Select(r => r.GetCellInfo(list.p_MainGridData2.p_Columns[0]).m_Text1).ToList();
                 MyCont_Docu docu = data.p_AllUserData.p_SortedDocuDict[DocuClassType.List].Values.First().First().p_Docu;
                 changed = docu.p_Guid; docu.p_Landscape = true; docu.p_Name = "Changed list";
                 docu.p_Dict_Obj[DocuObjPos.Table].OfType<MyCont_DocuObjTbl>().Single().p_List_Tbl[0].p_Font = "Courier New; 14pt";
@@ -104,6 +108,8 @@ namespace KeyMagic.Tests
             });
             MyMainAction.OnAction(MainAction.Sett_Proj_UserAll_Docu, DocuClassType.List);
             Assert.Equal(new[] { "MyDlg_ProjSettAllUser" }, m_Shown);
+            Assert.NotEmpty(fields);
+            Assert.DoesNotContain(string.Empty, fields);
             // read back from the project file
             var docus = _Docus(DbM_Cluster.M.LoadList_All(MyTblMain.p_System).Cast<MyRecMain_System>().Single().p_Container.p_Template);
             Assert.All(docus, d => Assert.Single(d.p_Dict_Obj[DocuObjPos.Table]));

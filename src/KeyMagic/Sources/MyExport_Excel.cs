@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Sources.DataBase;
+using KeyMagic.Sources.Dialogs;
 using KeyMagic.Threading;
 using Microsoft.Office.Interop.Excel;
 using MyRecB = KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>.MyRecB;
@@ -119,6 +120,11 @@ namespace KeyMagic.Sources
                 Book.SaveAs(m_DlgData.p_FileName);
                 Book.Close(false);
             }
+            catch
+            {
+                m_List_Err.Add(new MyExpErr_Excel(ExpErrExcel.Err));
+                throw;
+            }
             finally
             {
                 if (App != null)
@@ -163,12 +169,22 @@ namespace KeyMagic.Sources
 
         public MyImpExpErr_Info ErrDlg_LoadInfo(object Param)
         {
-            return new MyImpExpErr_Info(false, true, 0, 0, new MyList<MyImpExpErr_GridInfo>(), 0);
+            MyList<MyImpExpErr_GridInfo> List_GridInfo = new MyList<MyImpExpErr_GridInfo>
+            {
+                new MyImpExpErr_GridInfo(m_DlgData.p_Tbl, m_DlgData.p_Tbl.p_TextPlural, m_DlgData.p_Tbl.p_ImgID, m_DlgData.NewGridData(
+                    new MyGridCol_ImpExpInfo[] { new MyGridCol_ImpExpInfo(0, MyCult.GetStr_Format("{0} / {1}", StrID.Error, StrID.Hint)) },
+                    m_List_Err.Select(x => new MyGridRow_ImpExpInfo(new string[] { x.Format() }, new System.Drawing.Image[] { null }))))
+            };
+            return new MyImpExpErr_Info(false, false, m_List_Err.Count(x => x.IsError()), m_List_Err.Count(x => !x.IsError()), List_GridInfo, 0);
         }
 
         public void ErrDlg_Show(IWin32Window owner, object Param)
         {
             m_DlgData.m_GotoRec = null;
+            if (m_List_Err.Count > 0)
+            {
+                MyDlg_ImpExp_ShowErr.ShowDlg(owner, this, Param);
+            }
         }
 
         public IEnumerable<IMyImpExpErrItem> GetError(ImpExpStep Step)

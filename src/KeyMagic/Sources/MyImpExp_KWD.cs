@@ -73,7 +73,7 @@ namespace KeyMagic.Sources
 			{
 				if (v == ImpExpVers.Excel)
 				{
-					b = p_Tbl.p_TblID != 0;
+					b = p_Tbl.p_IsImportExcel;
 				}
 				else
 				{

@@ -91,7 +91,7 @@ namespace KeyMagic.UserControls
 
                 case ImpExpStep.Analyse_Leave:
                 case ImpExpStep.Export_Leave:
-                    m_Btn_ShowErr.Enabled = Data.m_Stage == ImpExpStage.Analyse_Done && (Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Hint);
+                    m_Btn_ShowErr.Enabled = Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Hint;
                     Data.OnBtnStateChanged(Result.p_Result == ImpExpResult.Error || Result.p_Result == ImpExpResult.Cancelled ? AcceptBtnMode.Next_Error : AcceptBtnMode.Running_Leave);
                     break;
             }

@@ -68,6 +68,7 @@ namespace KeyMagic.Sources.DataBase
 
             switch (Col.p_FldID)
             {
+                case FldID_Main.NoTbl_Fld:
                 case FldID_Main.NoTbl_Fld_Active:
                 case FldID_Main.NoTbl_Fld_NotActive:
                     return new MyCellInfo(p_Fld.GetText_Temp(p_Cult));
