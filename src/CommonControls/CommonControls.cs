@@ -344,7 +344,7 @@ namespace CommonControls
             set
             {
                 m_Lines = Math.Max(1, value);
-                base.ItemHeight = p_ItemHeight1;
+                base.ItemHeight = Type.GetType("Mono.Runtime") == null ? p_ItemHeight1 : p_ItemHeight2; // Mono's drop-down list scrolls by ItemHeight, not by the measured items
                 base.DropDownHeight = 170 / p_ItemHeight2 * p_ItemHeight2 + 3;
             }
         }

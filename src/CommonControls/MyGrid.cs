@@ -4553,7 +4553,7 @@ namespace CommonControls
             public bool PreFilterMessage(ref Message m)
             {
                 WM_Msg Msg = (WM_Msg)m.Msg;
-                if ((Msg == WM_Msg.WM_NCLBUTTONDOWN || Msg == WM_Msg.WM_LBUTTONDOWN))
+                if ((Msg == WM_Msg.WM_NCLBUTTONDOWN || Msg == WM_Msg.WM_LBUTTONDOWN) && !(m_Ctrl is ComboBox cb && cb.DroppedDown))
                 {
                     Control c = Control.FromChildHandle(m.HWnd);
                     if ((c != null) && (c.GetType() == typeof(System.Windows.Forms.TextBox)))

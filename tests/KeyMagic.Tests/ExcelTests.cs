@@ -109,6 +109,15 @@ namespace KeyMagic.Tests
             }
         }
 
+        // picks the item of the options grid's combo box at (Col, Row), as a click on the cell and on the item does
+        private static void _Choose(MyGrid Grid, int Col, int Row, Func<object, bool> Match)
+        {
+            Grid.CreateDynCtrl(new System.Drawing.Point(Col, Row));
+            MyComboBox cb = Grid.Controls.OfType<MyComboBox>().Single();
+            cb.SelectedIndex = cb.Items.Cast<MyComboBoxItem>().ToList().FindIndex(x => Match(x.p_Value));
+            Application.DoEvents();
+        }
+
         private static System.Collections.Generic.IEnumerable<Control> _Ctrls(Control Parent) => Parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(_Ctrls(c)));
 
         private static string _T(FldID_Main Fld) => MyFldMain.Get(Fld).p_Text_AorB;
@@ -175,6 +184,39 @@ namespace KeyMagic.Tests
 
             Assert.Equal(ImpExcel_RowMode.Upd, imp.m_List_Rows[1].m_Mode);
             Assert.Equal(new[] { "Main door|5" }, _Keys());
+        }
+
+        [Fact]
+        public void KeyList_ImportedIntoAnOpenProject_MapsTheColumnsChosenInTheOptionsComboBoxes()
+        {
+            _NewProjectWithKeys("i.dkdb");
+            int lockSysID = DbM_Cluster.M.LoadList_All(MyTblMain.p_LockSys).Cast<MyRecMain_LockSys>().Single().p_ID;
+            string file = _WriteXlsx("cb.xlsx", new object[,] { { "Name", "Remark" }, { "Anna", "Front door" } });
+            using (MyDlgData_Import Data = new MyDlgData_Import(file))
+            {
+                Assert.True(Data.Load());
+                using (MyDlg_Import Dlg = new MyDlg_Import(Data))
+                {
+                    Dlg.Show();
+                    MyImport_Excel Imp = (MyImport_Excel)MyDlgData_Import.p_Import;
+                    _Step(Data, Dlg);
+                    MyGrid grid = _Ctrls(Dlg).OfType<MyGrid>().Single();
+                    _Choose(grid, 1, 0, v => Equals(v, Excel_SrcTitle.Yes));
+                    _Choose(grid, 1, 1, v => v == MyTblMain.p_Key);
+                    _Choose(grid, 1, 2, v => (v as MyRecMain_LockSys)?.p_ID == lockSysID);
+                    _Choose(grid, 0, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_User);
+                    _Choose(grid, 1, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_Note);
+                    _Step(Data, Dlg);
+                    _Step(Data, Dlg);
+                    Assert.Equal(ImpExpState.Import_ReadyToStart, Data.p_State);
+                    Dlg.Worker_Start(Imp.Job_Import, 0, false, null);
+                    _Wait(Dlg);
+                    MyDlgData_Import.p_Import = null;
+                }
+            }
+            MyRecMain_Key anna = DbM_Cluster.M.LoadList_All(MyTblMain.p_Key).Cast<MyRecMain_Key>().Single(k => k.p_User == "Anna");
+            Assert.Equal(new object[] { "Front door", lockSysID }, new object[] { anna.p_Note, anna.p_LockSysID });
+            Assert.Equal(3, _Keys().Length);
         }
 
         private MyList<MyGridRowBase> _NewProjectWithKeys(string Name)

@@ -157,6 +157,14 @@ namespace KeyMagic.UserControls
                         MyDlgData_Import.p_Import.ErrDlg_Show(p_Form, Row == null ? null : Row.p_Data);
                     return null;
                 }
+            case GridAction.DynCtrl_Init:
+            case GridAction.DynCtrl_Chg:
+                if (Arg.p_Cell != null && Arg.p_Cell.p_Row is MyGridRow_ImpLoadExcel)
+                {
+                    MyGridInfo_ImpLoadExcel.Grid_Action(Action, Arg, out object Result);
+                    Grid.Invalidate();
+                }
+                return null;
             }
             return null;
         }
