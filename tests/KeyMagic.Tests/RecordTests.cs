@@ -255,14 +255,20 @@ namespace KeyMagic.Tests
             Assert.Equal("D-7", _Reload<MyRecMain_Cyl>(MyTblMain.p_Cyl, cyl.p_ID).p_DoorNumber);
         }
 
-        [Fact]
-        public void KeyArticle_TheChosenArticleIsSaved()
+        // the server stand-in's article data, loaded once
+        private void _Articles()
         {
             if (MyArtData.Key_Art_Cnt == 0)
             {
                 ZipFile.ExtractToDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/WebServer/data/customer/2/article/art_1.0.0.0_0.0.0.51.zip"), m_Root);
                 Assert.True(MyArtData.LoadNew(_File("art_1.0.0.0_0.0.0.51.dksdb")).IsSuccess);
             }
+        }
+
+        [Fact]
+        public void KeyArticle_TheChosenArticleIsSaved()
+        {
+            _Articles();
             MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
             MyRecMain_Key key = _Key(ls, "A");
             MyCtrl_ModuleMask view = _Loaded(LayoutID.Key);
@@ -277,6 +283,62 @@ namespace KeyMagic.Tests
             view.OnContextAction(MainAction.KeyArticle, null);
             Assert.NotNull(chosen);
             Assert.Equal(chosen, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_Article);
+        }
+
+        [Fact]
+        public void Epos_MadeForAKeyWithAnElectronicArticle_IsListedAndAssigned_AndNotOfferedWithoutOne()
+        {
+            _Articles();
+            MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
+            MyRecMain_Key key = _Key(ls, "A");
+            key.p_Article = "K36-Key-Mechatronic";
+            key.UpdateRec();
+            MyRecMain_Key plain = _Key(ls, "B");
+            plain.p_Article = "K36-Key";
+            plain.UpdateRec();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Key);
+            string[] listed = null;
+            _Answer(f =>
+            {
+                _Ctrl<MyTextBox>(f, "m_TextBox_NewDesc").p_TextBox.Text = "Badge 1";
+                _Press(f, "New");
+                listed = _Ctrl<ListBox>(f, "m_List_Epos").Items.Cast<MyComboBoxItem>().Select(i => i.GetText(0)).ToArray();
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.Epos, null);
+            Assert.Contains("Badge 1", listed);
+            Assert.Equal("Badge 1", _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).GetForeignRec_Epos().p_Desc);
+
+            bool newOffered = true;
+            view.OnContextAction(MainAction.RecNext, null);
+            Assert.Equal(plain.p_ID, ((MyRecMain_Key)view.p_Grid.p_CurrentRow).p_ID);
+            _Answer(f => newOffered = _Ctrl<Button>(f, "m_Btn_New").Enabled);
+            view.OnContextAction(MainAction.Epos, null);
+            Assert.False(newOffered);
+        }
+
+        [Fact]
+        public void CylOfADoubleCylinderArticle_TypeABChosenInTheMask_KeepsItsSuitingOnSideB()
+        {
+            _Articles();
+            MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor)).p_ID);
+            cyl.p_Article = "K36-Cyl-Double";
+            cyl.InsertRec();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Cyl);
+            MyMaskInfo mask = _Field<MyMaskInfo>(view, "m_MaskInfo");
+            MyComboBox type = (MyComboBox)mask.m_FldInfo_Type.m_Ctrl;
+            type.SelectedIndex = type.Items.Cast<MyComboBoxItem>().ToList().FindIndex(i => Equals(i.p_Value, CylType.Mech_A_NOT_EQUAL_B));
+            view.OnContextAction(MainAction.RecSave, null);
+            Assert.Equal(new object[] { CylType.Mech_A_EQUAL_B, CylType.Mech_A_NOT_EQUAL_B }, type.Items.Cast<MyComboBoxItem>().Select(i => i.p_Value));
+
+            cyl = _Reload<MyRecMain_Cyl>(MyTblMain.p_Cyl, cyl.p_ID);
+            cyl.SetValue(MyFldMain.Get(FldID_Main.Cyl_Suiting_VirtDispA), "1");
+            cyl.SetValue(MyFldMain.Get(FldID_Main.Cyl_Suiting_VirtDispB), "2");
+            cyl.UpdateRec();
+            cyl = _Reload<MyRecMain_Cyl>(MyTblMain.p_Cyl, cyl.p_ID);
+            Assert.Equal(CylType.Mech_A_NOT_EQUAL_B, cyl.p_CylType);
+            Assert.NotEqual(0, cyl.p_SuitingA_ID);
+            Assert.NotEqual(0, cyl.p_SuitingB_ID);
         }
 
         [Fact]

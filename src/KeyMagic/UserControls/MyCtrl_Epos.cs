@@ -84,7 +84,7 @@ namespace KeyMagic.UserControls
         {
             m_Label_Title.Text  = MyCult.GetStr_Format("{0}: {1}", StrID.Epos_p, p_Dlg.p_Key.GetText_Disp(MyRecMain_Key.Fld_Epos_VirtDisp));
             m_Btn_New.Text      = MyCult.GetStr(StrID.New);
-            m_Btn_New.Enabled   = m_TextBox_NewDesc.Enabled = MyPrivilege.p_CanChg_Epos && p_Dlg.p_Key.GetForeignRec_LockSys() != null;
+            m_Btn_New.Enabled   = m_TextBox_NewDesc.Enabled = MyPrivilege.p_CanChg_Epos && p_Dlg.p_Key.GetForeignRec_LockSys() != null && p_Dlg.p_Key.EposMediaType_Article != EposMediaType.Undefined;
             _FillList();
         }
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using CommonClasses;
 using CommonControls;
 using KeyMagic.Sources;
+using KeyMagic.Sources.Article;
 using KeyMagic.Sources.DataBase;
 using MyRecB = KeyMagic.Sources.DataBase.MyDbMaster<KeyMagic.Sources.DataBase.TblID_Main, KeyMagic.Sources.DataBase.FldID_Main>.MyRecB;
 
@@ -294,6 +295,7 @@ namespace KeyMagic.UserControls
                         case MaskCtrlType.ComboBox:
                             {
                                 MyComboBox Cb = (MyComboBox)FldInfo.m_Ctrl;
+                                if (FldInfo == m_MaskInfo.m_FldInfo_Type) Cb.AddList(Rec is MyRecMain_Key Key ? MyArt.GetComboBoxKeyTypeList(Key) : MyArt.GetComboBoxCylTypeList(Rec as MyRecMain_Cyl));
                                 if (Rec == null) Cb.SelectedIndex = -1;
                                 else Cb.SelectItemByValue(Rec.GetValue<object>(FldInfo.m_Fld_Write));
                                 Cb.p_Enabled = Editable;
