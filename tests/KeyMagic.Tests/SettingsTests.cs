@@ -175,6 +175,25 @@ namespace KeyMagic.Tests
             Assert.Contains(DbM_Cluster.M.p_Rec_User.p_Container.p_Template.p_ModuleDict[module.p_TblID].p_List_Cons_Favorite, x => x.p_Name == "Cons X");
         }
 
+        private static IEnumerable<ToolStripItem> _MenuItems(ToolStripItemCollection Items) =>
+            Items.Cast<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripMenuItem m ? _MenuItems(m.DropDownItems) : Enumerable.Empty<ToolStripItem>()));
+
+        [Fact]
+        public void SettingsSaved_RebuildTheOpenViewsMenu_WithTheNewSortFavorite_AndTheSavedConsolidation()
+        {
+            _New("menu.dkdb");
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Key);
+            MyGrid grid = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>().p_Grid;
+            _Steps(f => { _Field<Button>(_Ctrl<MyCtrl_ProjSettSort>(f), "m_Btn_FavNew").PerformClick(); _Field<TextBox>(_Ctrl<MyCtrl_ProjSettSort>(f), "m_TextBox_Name").Text = "Fav X"; _Click(f, "m_Btn_OK"); });
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Sort_Active, MyTblMain.p_Key);
+            Assert.Contains(_MenuItems(grid.ContextMenuStrip.Items), i => i.Text.Contains("Fav X"));
+
+            _Steps(f => _Click(f, "m_Btn_OK"));
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Active, MyTblMain.p_Key);
+            MyToolStripItemParam consAll = _MenuItems(grid.ContextMenuStrip.Items).Select(i => i.Tag as MyToolStripItemParam).Single(p => p?.p_Action == MainAction.Sett_Proj_User_Consolidate_Active_All);
+            Assert.Same(MyTblMain.p_Key.p_Module.p_Cons_Active, consAll.p_Params.OfType<MyCont_Cons>().Single());
+        }
+
         [Fact]
         public void ModuleColumns_ChosenInTheUserTemplate_AreTheGridsColumns()
         {

@@ -69,6 +69,17 @@ namespace KeyMagic.UserControls
                 p_Strip.Items.AddRange(Btns);
             }
             myGrid1.BindCtrls(Btns);
+            OnContextMenu(null, ContextMenuMode.Init, null);
+            m_WriteLocked = false;
+        }
+
+        public override void OnContextMenu(ContextMenuStrip Strip, ContextMenuMode Mode, ToolStripItem Item)
+        {
+            if (Mode != ContextMenuMode.Init)
+            {
+                base.OnContextMenu(Strip, Mode, Item);
+                return;
+            }
             MyList<object> Items = new MyList<object>
             {
                 MainAction.RecNew, MainAction.RecCpy, MainAction.RecDel, MainAction.RecSave, MainAction.Separator,
@@ -93,7 +104,6 @@ namespace KeyMagic.UserControls
             }
             Items.AddRange(new object[] { MainAction.Separator, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
             myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(Items);
-            m_WriteLocked = false;
         }
 
         public override void OnHeavyLoadData(bool SetFocus)

@@ -38,7 +38,7 @@ namespace KeyMagic.Sources.Dialogs
             using (MyDlg_ProjSettUser Dlg = new MyDlg_ProjSettUser(Data, LayID, Module))
             {
                 if (Dlg.ShowDialog(Program.MainForm) == DialogResult.OK)
-                    MyEvent.FireProgEventCtrl(null, CtrlFlag.Refresh | CtrlFlag.Columns | CtrlFlag.Sort | CtrlFlag.Privileges | CtrlFlag.KeyLinkMask);
+                    MyEvent.FireProgEventCtrl(null, CtrlFlag.Refresh | CtrlFlag.Columns | CtrlFlag.Sort | CtrlFlag.Privileges | CtrlFlag.KeyLinkMask | CtrlFlag.OnSomethingChanged_PlzRefreshMeIfYouHaveAContextMenu);
             }
         }
 
