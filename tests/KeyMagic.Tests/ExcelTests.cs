@@ -73,7 +73,27 @@ namespace KeyMagic.Tests
         // the import dialog's steps; Columns are the key fields picked in its column combo boxes (from the module's import list), by title row; an existing lock system is picked before a new one
         private static MyImport_Excel _Import(string FileName, params FldID_Main[] Columns) => _Import(FileName, true, Columns);
 
-        private static MyImport_Excel _Import(string FileName, bool PickLockSys, params FldID_Main[] Columns)
+        private static MyImport_Excel _Import(string FileName, bool PickLockSys, params FldID_Main[] Columns) => _ImportDialog(FileName, (Data, Dlg, Imp) =>
+        {
+            _Step(Data, Dlg);
+            Assert.Equal(ImpExpState.Options_ReadyToDisplay, Data.p_State);
+            _Step(Data, Dlg);
+            Assert.Equal(ImpExpState.Options_ReadyToRead, Data.p_State);
+            Assert.NotEmpty(_Ctrls(Dlg).OfType<MyGrid>().Single().p_Data.p_Columns);
+            Imp.m_SrcTitle = Excel_SrcTitle.Yes;
+            Imp.m_Tbl = MyTblMain.p_Key;
+            if (PickLockSys) Imp.m_LockSys = Imp.m_List_ComboBox_LockSys.Select(x => (MyRecMain_LockSys)x.p_Value).Where(x => x != null).OrderBy(x => x.p_ID == 0).First();
+            foreach (MyImpExcel_Col Col in Imp.m_List_Cols)
+            {
+                Col.m_Fld = MyTblMain.p_Key.GetListAll<MyFldMain>(MyListType.Import_Other).Where(f => Columns.Contains(f.p_FldID)).FirstOrDefault(f => f.p_Text_AorB == Imp.m_List_Rows[0].AccessFld(Col.m_Off));
+                Col.m_Type = Col.m_Fld == null ? DestFldType.Ignore : Col.m_Fld.p_IsGuid ? DestFldType.Unique : DestFldType.Assigne;
+            }
+            _Step(Data, Dlg);
+            Assert.Equal(PickLockSys ? ImpExpState.Import_ReadyToStart : ImpExpState.Options_ReadyToRead, Data.p_State);
+        });
+
+        // the import dialog on FileName: Options takes it through its option steps; when they leave it ready, the import runs to its end
+        private static MyImport_Excel _ImportDialog(string FileName, Action<MyDlgData_Import, MyDlg_Import, MyImport_Excel> Options)
         {
             using (MyDlgData_Import Data = new MyDlgData_Import(FileName))
             {
@@ -82,21 +102,7 @@ namespace KeyMagic.Tests
                 {
                     Dlg.Show();
                     MyImport_Excel Imp = (MyImport_Excel)MyDlgData_Import.p_Import;
-                    _Step(Data, Dlg);
-                    Assert.Equal(ImpExpState.Options_ReadyToDisplay, Data.p_State);
-                    _Step(Data, Dlg);
-                    Assert.Equal(ImpExpState.Options_ReadyToRead, Data.p_State);
-                    Assert.NotEmpty(_Ctrls(Dlg).OfType<MyGrid>().Single().p_Data.p_Columns);
-                    Imp.m_SrcTitle = Excel_SrcTitle.Yes;
-                    Imp.m_Tbl = MyTblMain.p_Key;
-                    if (PickLockSys) Imp.m_LockSys = Imp.m_List_ComboBox_LockSys.Select(x => (MyRecMain_LockSys)x.p_Value).Where(x => x != null).OrderBy(x => x.p_ID == 0).First();
-                    foreach (MyImpExcel_Col Col in Imp.m_List_Cols)
-                    {
-                        Col.m_Fld = MyTblMain.p_Key.GetListAll<MyFldMain>(MyListType.Import_Other).Where(f => Columns.Contains(f.p_FldID)).FirstOrDefault(f => f.p_Text_AorB == Imp.m_List_Rows[0].AccessFld(Col.m_Off));
-                        Col.m_Type = Col.m_Fld == null ? DestFldType.Ignore : Col.m_Fld.p_IsGuid ? DestFldType.Unique : DestFldType.Assigne;
-                    }
-                    _Step(Data, Dlg);
-                    Assert.Equal(PickLockSys ? ImpExpState.Import_ReadyToStart : ImpExpState.Options_ReadyToRead, Data.p_State);
+                    Options(Data, Dlg, Imp);
                     if (Data.p_State == ImpExpState.Import_ReadyToStart)
                     {
                         Dlg.Worker_Start(Imp.Job_Import, 0, false, null);
@@ -192,28 +198,19 @@ namespace KeyMagic.Tests
             _NewProjectWithKeys("i.dkdb");
             int lockSysID = DbM_Cluster.M.LoadList_All(MyTblMain.p_LockSys).Cast<MyRecMain_LockSys>().Single().p_ID;
             string file = _WriteXlsx("cb.xlsx", new object[,] { { "Name", "Remark" }, { "Anna", "Front door" } });
-            using (MyDlgData_Import Data = new MyDlgData_Import(file))
+            _ImportDialog(file, (Data, Dlg, Imp) =>
             {
-                Assert.True(Data.Load());
-                using (MyDlg_Import Dlg = new MyDlg_Import(Data))
-                {
-                    Dlg.Show();
-                    MyImport_Excel Imp = (MyImport_Excel)MyDlgData_Import.p_Import;
-                    _Step(Data, Dlg);
-                    MyGrid grid = _Ctrls(Dlg).OfType<MyGrid>().Single();
-                    _Choose(grid, 1, 0, v => Equals(v, Excel_SrcTitle.Yes));
-                    _Choose(grid, 1, 1, v => v == MyTblMain.p_Key);
-                    _Choose(grid, 1, 2, v => (v as MyRecMain_LockSys)?.p_ID == lockSysID);
-                    _Choose(grid, 0, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_User);
-                    _Choose(grid, 1, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_Note);
-                    _Step(Data, Dlg);
-                    _Step(Data, Dlg);
-                    Assert.Equal(ImpExpState.Import_ReadyToStart, Data.p_State);
-                    Dlg.Worker_Start(Imp.Job_Import, 0, false, null);
-                    _Wait(Dlg);
-                    MyDlgData_Import.p_Import = null;
-                }
-            }
+                _Step(Data, Dlg);
+                MyGrid grid = _Ctrls(Dlg).OfType<MyGrid>().Single();
+                _Choose(grid, 1, 0, v => Equals(v, Excel_SrcTitle.Yes));
+                _Choose(grid, 1, 1, v => v == MyTblMain.p_Key);
+                _Choose(grid, 1, 2, v => (v as MyRecMain_LockSys)?.p_ID == lockSysID);
+                _Choose(grid, 0, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_User);
+                _Choose(grid, 1, 4, v => ((Tuple<DestFldType, MyFldMain>)v).Item2?.p_FldID == FldID_Main.Key_Note);
+                _Step(Data, Dlg);
+                _Step(Data, Dlg);
+                Assert.Equal(ImpExpState.Import_ReadyToStart, Data.p_State);
+            });
             MyRecMain_Key anna = DbM_Cluster.M.LoadList_All(MyTblMain.p_Key).Cast<MyRecMain_Key>().Single(k => k.p_User == "Anna");
             Assert.Equal(new object[] { "Front door", lockSysID }, new object[] { anna.p_Note, anna.p_LockSysID });
             Assert.Equal(3, _Keys().Length);

@@ -79,9 +79,10 @@ namespace KeyMagic.UserControls
 
             MyLicStat Stat = MyLicLoader.Stat;
             Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.License), MyCtrl_ProgInfos.GetLicStatusText(), Stat.Status != LicStatus.OK, false, !Stat.IsValid, true) { p_Data = LatestInfoItemID.License });
-            if (MyLimit.p_Limit < int.MaxValue)
+            int Limit = MyLimit.p_Limit;
+            if (Limit < int.MaxValue)
             {
-                Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.RecLimit), MyLimit.p_Limit.ToString(), true, false, false, true) { p_Data = LatestInfoItemID.Limit });
+                Rows.Add(new MyGridRow_ProgInfos(MyCult.GetStr(StrID.RecLimit), Limit.ToString(), true, false, false, true) { p_Data = LatestInfoItemID.Limit });
             }
 
             MyUpdateInfo Setup = MyStartup.GetUpdInfo(StartupItemType.Setup);

@@ -103,6 +103,7 @@ namespace KeyMagic.UserControls
                 Items.AddRange(new object[] { new MyToolStripItemParam(MainAction.Sett_Proj_User_Consolidate_SubMenu, p_Tbl, myGrid1), MainAction.Sett_Proj_User_Consolidate_Restore });
             }
             Items.AddRange(new object[] { MainAction.Separator, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
+            myGrid1.ContextMenuStrip?.Dispose();
             myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(Items);
         }
 
