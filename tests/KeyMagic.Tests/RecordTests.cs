@@ -354,6 +354,26 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
+        public void RecNew_InTheLockSystemsOrders_GivesTheOrderItsLockSystem()
+        {
+            MyRecMain_LockSys ls = _LockSys();
+            _Loaded(LayoutID.LockSys_Order).OnContextAction(MainAction.RecNew, null);
+            Assert.Equal(ls.p_ID, DbM_Cluster.M.LoadList_All(MyTblMain.p_Order).Cast<MyRecMain_Order>().Single().p_LockSysID);
+        }
+
+        [Fact]
+        public void OrderCyls_OpenedAfterOrderKeys_ShowTheCylinderColumns()
+        {
+            MyRecMain_Order order = DbM_Cluster.M.NewRec<MyRecMain_Order>();
+            order.InsertRec();
+            MyTblMain.p_Order.p_CurrRecID = order.p_ID;
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Order_Key);
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Order_Cyl);
+            var view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<UserControls.MyTwoGridCtrl.MyCtrl_TwoGrid>();
+            Assert.Equal(MyTblMain.p_Cyl.NewGridCol_List().Select(c => c.p_Text), _Field<MyGrid>(view, "myGrid1").p_Data.p_Columns.Select(c => c.p_Text));
+        }
+
+        [Fact]
         public void SelRecLockSys_MovesTheKeyToTheChosenLockSystem()
         {
             MyRecMain_LockSys other = _LockSys();

@@ -129,6 +129,10 @@ namespace KeyMagic.UserControls
         public override bool OnContextParam(MainAction Action, Control SourceControl, object[] ParamIn, out object[] ParamOut)
         {
             MyList<object> Param = new MyList<object> { p_Tbl, myGrid1 };
+            if (p_Lay.p_ID == LayoutID.LockSys_Order)
+            {
+                Param.Add(MyTblMain.p_LockSys.LoadRec_Current());
+            }
             if (ParamIn != null)
             {
                 Param.AddRange(ParamIn);
@@ -225,7 +229,7 @@ namespace KeyMagic.UserControls
                 case GridAction.OrderUndo:
                 case GridAction.Goto:
                 case GridAction.RowDblClick:
-                    MyMainAction.OnAction(MyMainAction.ConvertToMainAction(Action), p_Tbl, Grid);
+                    OnContextAction(MyMainAction.ConvertToMainAction(Action), Grid);
                     break;
             }
             return null;

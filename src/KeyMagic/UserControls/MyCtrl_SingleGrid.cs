@@ -25,11 +25,16 @@ namespace KeyMagic.UserControls
 
         public override void OnInitCtrls()
         {
+            OnRefreshCtrls();
+            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Export, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
+        }
+
+        public override void OnRefreshCtrls()
+        {
             myLabel1.Text = p_Lay.p_Text;
             myLabel1.p_Image = p_Tbl.p_Img;
             RefreshToolStripItems(p_Strip, CreateToolStripLabel(null, p_InitData));
             myGrid1.BindGridData(GridActionHandler);
-            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Export, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
         }
 
         public override void OnHeavyLoadData(bool SetFocus)

@@ -38,6 +38,13 @@ namespace KeyMagic.UserControls.MyTwoGridCtrl
 
         public override void OnInitCtrls()
         {
+            OnRefreshCtrls();
+            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Rem, MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
+            myGrid2.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Add, MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
+        }
+
+        public override void OnRefreshCtrls()
+        {
             myLabel1.Text = MyCult.GetStr(StrID.Con);
             myLabel1.p_Image = p_Tbl.p_Img;
             myLabel2.Text = MyCult.GetStr(StrID.Available);
@@ -51,8 +58,6 @@ namespace KeyMagic.UserControls.MyTwoGridCtrl
             myGrid2.BindGridData(GridActionHandler);
             myGrid1.BindCtrls(button_Rem);
             myGrid2.BindCtrls(button_Add);
-            myGrid1.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Rem, MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
-            myGrid2.ContextMenuStrip = OnCreateContextMenuStrip(new object[] { MainAction.Add, MainAction.Goto, MainAction.Separator, MainAction.Print, MainAction.Grid_ClipBoard_Copy, MainAction.SelectAll });
         }
 
         public override void OnHeavyLoadData(bool SetFocus)
