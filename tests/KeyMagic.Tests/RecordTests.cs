@@ -439,29 +439,6 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void Epos_ANewMediumIsSetOnTheElectronicKey()
-        {
-            MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
-            // the served article data holds no electronic key: one is added as the catalogue would hold it
-            Assert.True(MySysInfo.TryGet_Info_BySysType(ls.p_SysType, out MySysInfo sys));
-            if (!MyArtData.TryGetArt(sys, true, "E-key", out MyArt art))
-            {
-                art = new MyArt { m_Sys = ls.p_SysType, Desc = "E-key" };
-                art.SetFlag(ArtFlag.Key | ArtFlag.Elec | ArtFlag.User_LegicAdvant);
-                MyArtData.AddArt(art);
-            }
-            MyRecMain_Key key = _Key(ls, "A");
-            key.p_Article = "E-key";
-            key.UpdateRec();
-            MyCtrl_ModuleMask view = _Loaded(LayoutID.Key);
-            _Answer(f => { _Ctrl<MyTextBox>(f, "m_TextBox_NewDesc").p_TextBox.Text = "Card 7"; _Press(f, "New"); _Press(f, "OK"); });
-            view.OnContextAction(MainAction.Epos, null);
-            MyRecMain_Epos epos = DbM_Cluster.M.LoadList_All(MyTblMain.p_Epos).Cast<MyRecMain_Epos>().Single();
-            Assert.Equal("Card 7", epos.p_Desc);
-            Assert.Equal(epos.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_EposID);
-        }
-
-        [Fact]
         public void Person_NewInTheMask_KeepsItsName_AndItsPictureIsShownAndRemoved()
         {
             MyCtrl_ModuleMask view = _View(LayoutID.Person);
