@@ -405,7 +405,6 @@ namespace CommonControls
             bool verNumbers = m_Data.p_State.p_Matrix_ShowVerNumbers;
 
             using (StringFormat sfLeft = new StringFormat { LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap })
-            using (StringFormat sfVer = new StringFormat { LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.DirectionVertical })
             using (StringFormat sfCenter = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             using (Brush brMarked = new SolidBrush(Color.FromArgb(200, 220, 255)))
             using (Brush brSelected = new SolidBrush(Color.FromArgb(170, 200, 250)))
@@ -433,7 +432,7 @@ namespace CommonControls
                     {
                         text = string.Format("{0}  {1}", c + 1, text);
                     }
-                    g.DrawString(text, Font, SystemBrushes.ControlText, rc, sfVer);
+                    g.DrawBrushText(rc, Color.Empty, null, null, 0, Font, SystemColors.ControlText, true, text, true, TextFormatFlags.Left);
                 }
 
                 for (int r = 0; r < rows; r++)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -318,7 +319,7 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void CylOfADoubleCylinderArticle_TypeABChosenInTheMask_KeepsItsSuitingOnSideB()
+        public void CylOfADoubleCylinderArticle_TypeABChosenInTheMask_KeepsItsSuitingOnSideB_AndTheMaskShowsEachSide()
         {
             _Articles();
             MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor)).p_ID);
@@ -339,6 +340,8 @@ namespace KeyMagic.Tests
             Assert.Equal(CylType.Mech_A_NOT_EQUAL_B, cyl.p_CylType);
             Assert.NotEqual(0, cyl.p_SuitingA_ID);
             Assert.NotEqual(0, cyl.p_SuitingB_ID);
+            view = _Loaded(LayoutID.Cyl);
+            Assert.Equal(new[] { "1", "2" }, _Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().Where(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_PanelInfo.m_GroupInfo.m_Group == MaskGroup.Con_Suiting_Other && x.m_Fld_Disp.p_FldID == FldID_Main.CylSuiting_Unique_VirtDisp).Select(x => ((MyTextBox)x.m_Ctrl).p_TextBox.Text));
         }
 
         [Fact]
@@ -404,6 +407,53 @@ namespace KeyMagic.Tests
             });
             view.OnContextAction(MainAction.Sel_Rec_Suiting, null, MyFldMain.Get(FldID_Main.Key_FK_Suiting_ID), string.Empty);
             Assert.Equal(suiting.p_ID, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).GetSuitingID(RecFlag.SideA));
+        }
+
+        [Fact]
+        public void KeySuiting_NamedInItsMask_IsKeptWhenTheNextOneIsMade_AndListedByThatNameInTheKeysSuitingSelection()
+        {
+            MyRecMain_Key key = _Key(_LockSys(), "A");
+            DbM_Cluster.M.NewRec_Suiting(key.p_LockSysID, SuitingType.KeyNormal).InsertRec();
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.LockSys_KeySuiting);
+            MyMaskInfo mask = _Field<MyMaskInfo>(view, "m_MaskInfo");
+            ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.KeySuiting_Unique_VirtDisp).m_Ctrl).p_TextBox.Text = "S7";
+            ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.KeySuiting_Desc).m_Ctrl).p_TextBox.Text = "Entrance";
+            view.OnContextAction(MainAction.RecNew, null);
+            List<string> listed = null;
+            _Answer(f => { listed = _Ctrl<MyGrid>(f, "m_Grid").p_Data.p_Rows.Cast<MyRecMain_Suiting>().Select(s => s.p_Unique_Disp + " " + s.p_Desc).ToList(); f.DialogResult = DialogResult.Cancel; });
+            _Loaded(LayoutID.Key).OnContextAction(MainAction.Sel_Rec_Suiting, null, MyFldMain.Get(FldID_Main.Key_FK_Suiting_ID), string.Empty);
+            Assert.Contains("S7 Entrance", listed);
+        }
+
+        [Fact]
+        public void KeyPlan_NamesTheCylindersSuitingInItsColumnHeader()
+        {
+            MyRecMain_Cyl cyl = DbM_Cluster.M.NewRec_Cyl(_LockSys().p_ID);
+            cyl.InsertRec();
+            cyl.SetValue(MyFldMain.Get(FldID_Main.Cyl_Suiting_VirtDispA), "Z1");
+            cyl.UpdateRec();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.LockSys_ScreenMatrix);
+            MyMatrix matrix = _Field<MyMatrix>(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_Matrix>(), "m_Matrix");
+            MethodInfo text = typeof(MyMatrix).GetMethod("GetRecText", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal(new object[] { "Z1" }, matrix.p_Data.GetList(matrix.p_Data.p_State.GetVerDataType(false)).Select(r => text.Invoke(null, new object[] { r })));
+            // the text is drawn in the first column's header: right of the 180 px row headers, 120 px high
+            using (Bitmap bmp = new Bitmap(400, 200))
+            {
+                matrix.Size = bmp.Size;
+                matrix.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                Assert.Contains(Enumerable.Range(1, 118).SelectMany(y => Enumerable.Range(182, 16).Select(x => bmp.GetPixel(x, y).GetBrightness())), b => b < 0.5);
+            }
+        }
+
+        [Fact]
+        public void ProjectTree_ListsTheStructureViews_AndAConventionalLockSystemsStructureShowsItsInfo()
+        {
+            _LockSys();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.LockSys);
+            IEnumerable<TreeNode> nodes = Program.MainForm.p_TreeCtrl.p_TreeView.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(m => new[] { m }.Concat(m.Nodes.Cast<TreeNode>()))));
+            Assert.Equal(new[] { "LockSys_StructInfo", "Key_StructInfo", "Cyl_StructInfo" }, nodes.Select(n => ((MyLayout)n.Tag).p_ID.ToString()).Where(id => id.Contains("Struct")));
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.LockSys_StructInfo);
+            Assert.Equal(StrID.InfoCtrl_NoStuYN, Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_Infos>().FindParam<MyCtrData_Infos>().p_TextObj);
         }
 
         [Fact]

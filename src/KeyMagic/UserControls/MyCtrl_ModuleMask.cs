@@ -128,6 +128,8 @@ namespace KeyMagic.UserControls
 
         public override bool OnContextParam(MainAction Action, Control SourceControl, object[] ParamIn, out object[] ParamOut)
         {
+            ParamOut = null;
+            if (!OnReadCtrlData(ReadReason.Unknown)) return false;
             MyList<object> Param = new MyList<object> { p_Tbl, myGrid1 };
             if (p_Lay.p_ID == LayoutID.LockSys_Order)
             {
@@ -257,20 +259,7 @@ namespace KeyMagic.UserControls
         {
             if (!FldInfo.p_IsInput || FldInfo.m_PanelInfo.m_GroupInfo.m_Group != MaskGroup.Main) return false;
             if (FldInfo.IsAnyFlagSet(MaskFlag.TextBox_Btn_Edit | MaskFlag.ComboBox_Btn)) return false;
-            if (FldInfo.m_Fld_Write.p_IsVirtual || FldInfo.m_Fld_Write.p_Tbl != p_Tbl.p_Tbl_Write) return false;
-            switch (FldInfo.m_Fld_Write.p_TypeClass)
-            {
-                case FldTypeClass.Int_PrimaryKey:
-                case FldTypeClass.Int_ForeignKey:
-                case FldTypeClass.Guid:
-                case FldTypeClass.Version:
-                case FldTypeClass.Timestamp:
-                case FldTypeClass.DateTime_Auto:
-                case FldTypeClass.Container:
-                case FldTypeClass.Container_Compressed:
-                case FldTypeClass.SubContainer:
-                    return false;
-            }
+            if (FldInfo.m_Fld_Write.IsReadOnly_MainMask() || FldInfo.m_Fld_Write.IsReadOnly_Protect(p_Rec)) return false;
             return !p_Tbl.p_IsJour && MyPrivilege.CanEditRec(p_Tbl);
         }
 
@@ -302,7 +291,7 @@ namespace KeyMagic.UserControls
                         case MaskCtrlType.TextBox:
                             {
                                 MyTextBox Tb = (MyTextBox)FldInfo.m_Ctrl;
-                                Tb.p_TextBox.Text = Rec == null ? string.Empty : Rec.GetText_Export(FldInfo.m_Fld_Disp);
+                                Tb.p_TextBox.Text = Rec == null ? string.Empty : FldInfo.m_PanelInfo.m_GroupInfo.m_Group == MaskGroup.Con_Suiting_Other && FldInfo.IsFlagSet(MaskFlag.IsSideB) ? Rec.GetCellInfo(FldInfo.m_Fld_Disp).m_Text2 : Rec.GetText_Export(FldInfo.m_Fld_Disp);
                                 Tb.p_TextBox.Enabled = Rec != null;
                                 Tb.p_TextBox.ReadOnly = !Editable;
                                 break;
@@ -385,7 +374,7 @@ namespace KeyMagic.UserControls
             }
             if (UpdFlds.Count > 0)
             {
-                Rec.UpdateRec(UpdFlds);
+                Rec.UpdateRec(UpdFlds.Exists(f => f.p_IsVirtual) ? null : UpdFlds);
                 myGrid1.Invalidate();
             }
             myGrid1.p_CtrlContentsChanged = false;

@@ -182,7 +182,7 @@ namespace KeyMagic.Sources.Forms_and_Controls
             foreach (LayoutID ID in Enum.GetValues(typeof(LayoutID)))
             {
                 string Rest = ID.ToString().StartsWith(Prefix) ? ID.ToString().Substring(Prefix.Length).Replace("_SideA", "").Replace("_SideB", "") : null;
-                if (Rest == null || Rest.Contains("_") || Rest.Contains("Struct")) continue;
+                if (Rest == null || Rest.Contains("_") || Rest.Contains("Struct") && Rest != "StructInfo") continue;
                 MyLayout Lay = MyLayout.New(ID);
                 if (Lay.p_TreeID == TreeID.UseFormID) continue;
                 _AddSubViewNodes(Tree, MyUserControl.CreateAndAddTreeNodes(Tree, Node.Nodes, Lay));
