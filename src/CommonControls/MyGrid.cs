@@ -895,6 +895,7 @@ namespace CommonControls
 
         protected override void OnMouseWheel(MouseEventArgs e)
         {
+            if (m_DynCtrl != null && m_DynCtrl.m_Ctrl is ComboBox cb && cb.DroppedDown) return; // Mono hands the open list's wheel on to the grid
             int n = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
             _OnDynamicChildCtrl(DynamicChildCtrlMode.CtrlDestroy);
             myVScroll1.p_Current = myVScroll1.p_Current - n;

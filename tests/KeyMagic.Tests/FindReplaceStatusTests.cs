@@ -14,6 +14,7 @@ using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.Sources.Forms_and_Controls;
 using KeyMagic.Threading;
+using KeyMagic.UserControls;
 using Xunit;
 
 namespace System.Runtime.CompilerServices { internal sealed class ModuleInitializerAttribute : Attribute { } }
@@ -190,11 +191,20 @@ namespace KeyMagic.Tests
             Assert.All(keys, k => Assert.Equal((Status.Key_Projected, ProtectType.NotProtected), (_Load(k).p_Status, _Load(k).p_ProtectType)));
         }
 
+        // the notes of the key highlighted in the grid, of the grid's current key and of the key the view's mask shows
+        private static string[] _HighlightedCurrentAndMasksKey(MyGrid grid)
+        {
+            var mask = (MyMaskInfo)typeof(MyCtrl_ModuleMask).GetField("m_MaskInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>());
+            string note = ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_Note).m_Ctrl).p_TextBox.Text;
+            return new[] { ((MyRecMain_Key)grid.p_Data.p_Rows.Single(r => r.GetRowSelect())).p_Note, ((MyRecMain_Key)grid.p_CurrentRow).p_Note, note };
+        }
+
         [Fact]
-        public void UserDefSort_MovingTheLastKeyToTheTop_IsKeptInTheSortKeys()
+        public void UserDefSort_MovingTheLastKeyToTheTop_IsKeptInTheSortKeys_AndTheMaskStaysOnTheHighlightedKey()
         {
             MyRecMain_Key[] keys = _Keys("A", "B", "C");
             MyGrid grid = _KeyGrid();
+            grid.SelectByRows(new MyList<MyGridRowBase> { grid.p_Data.p_Rows[1] });
             m_Answers.Enqueue(f =>
             {
                 MyGrid sort = _Ctrl<MyGrid>(f, "m_Grid");
@@ -205,23 +215,26 @@ namespace KeyMagic.Tests
             MyMainAction.OnAction(MainAction.UserDefSort, MyTblMain.p_Key, grid);
             Assert.Equal(new[] { "MyDlg_UserDefSort" }, m_Shown);
             Assert.Equal(new[] { "C", "A", "B" }, keys.Select(k => _Load(k)).OrderBy(k => k.p_SortKey, StringComparer.Ordinal).Select(k => k.p_Note));
+            Assert.Equal(new[] { "B", "B", "B" }, _HighlightedCurrentAndMasksKey(grid));
         }
 
         [Fact]
-        public void SortFavorite_SortsTheGrid_AndIsKeptAsTheActiveSort()
+        public void SortFavorite_SortsTheGrid_KeepsTheMaskOnTheHighlightedRow_AndIsKeptAsTheActiveSort()
         {
             _Keys("B", "C", "A");
             MyGrid grid = _KeyGrid();
             var fav = new MyCont_Sort { p_Name = "Note down" };
             fav.p_List.Add(new MyDbMaster<TblID_Main, FldID_Main>.MySortFldB(FldID_Main.Key_Note, SortFunction.Text, SortDirection.Descending));
             MyTblMain.p_Key.p_Module.p_List_Sort_Favorite.Add(fav);
+            grid.SelectByRows(new MyList<MyGridRowBase> { grid.p_Data.p_Rows[0] });
             MyMainAction.OnAction(MainAction.Sett_Proj_User_Sort_Favorite, MyTblMain.p_Key, grid, fav);
             Assert.Equal(new[] { "C", "B", "A" }, grid.p_Data.p_Rows.Cast<MyRecMain_Key>().Select(k => k.p_Note));
+            Assert.Equal(new[] { "B", "B", "B" }, _HighlightedCurrentAndMasksKey(grid));
             Assert.Equal("Note down", DbM_Cluster.M.LoadRec_ByPrimaryId<MyRecMain_User>(DbM_Cluster.M.p_Rec_User.p_ID).p_Container.p_Template.p_ModuleDict[TblID_Main.Key].p_Sort_Active.p_Name);
         }
 
         [Fact]
-        public void ConsolidateFavorite_GroupsTheRowsWithTheirQuantities_AndRestoreBringsTheKeysBack()
+        public void ConsolidateFavorite_GroupsTheRowsWithTheirQuantities_KeptOverASettingsSave_AndRestoreBringsTheKeysBack()
         {
             foreach (MyRecMain_Key k in _Keys("A", "B", "A")) { k.p_Quantity = 2; k.UpdateRec(); }
             MyGrid grid = _KeyGrid();
@@ -229,6 +242,11 @@ namespace KeyMagic.Tests
             MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Favorite_All, MyTblMain.p_Key, grid, cons);
             var rows = grid.p_Data.p_Rows.Cast<MyRecMain_Consolidate>().Where(r => r.p_Rec != null).ToList();
             Assert.Equal(new[] { "A:4", "B:2" }, rows.Select(r => r.GetCellInfo(MyFldMain.Get(FldID_Main.Key_Note)).m_Text1 + ":" + r.GetCellInfo(MyFldMain.Get(FldID_Main.Key_Quantity)).m_Text1));
+            // a user-settings dialog's OK (it asks every view to re-sort) leaves the consolidated list as it is
+            m_Answers.Enqueue(f => _Press(f, "OK"));
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Grid, MyTblMain.p_Key);
+            Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
+            Assert.Equal(rows, grid.p_Data.p_Rows.Cast<MyRecMain_Consolidate>().Where(r => r.p_Rec != null));
             MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Restore, MyTblMain.p_Key, grid);
             Assert.Equal(3, grid.p_Data.p_Rows.OfType<MyRecMain_Key>().Count());
         }

@@ -175,7 +175,7 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void Reminders_ListTheKeyAndThePersonWhoseDateHasCome()
+        public void Reminders_ListTheKeyAndThePersonWhoseDateHasCome_EachPageTitledAfterItsModule()
         {
             _New();
             MyRecMain_LockSys lockSys = DbM_Cluster.M.NewRec_LockSys(SystemType.Other, StuPlanningType.Conventional);
@@ -186,19 +186,24 @@ namespace KeyMagic.Tests
             MyRecMain_Person pers = DbM_Cluster.M.NewRec<MyRecMain_Person>();
             pers.p_Name1 = "Miller"; pers.p_ReminderDate = DateTime.Now.AddDays(-1); pers.InsertRec();
             string[] listed = null, listedPers = null;
+            List<string> titles = new List<string>();
             m_Steps.Enqueue(f =>
             {
                 f.p_LayoutHandler.OnChangeLayout(LayoutID.Reminder_Keys);
                 listed = _Controls(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>()).OfType<ListView>().Single().Items.Cast<ListViewItem>()
                     .Select(x => ((MyRecMain_Key)x.Tag).p_Desc).ToArray();
+                titles.Add(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>().p_Strip.Items[0].Text);
                 f.p_LayoutHandler.OnChangeLayout(LayoutID.Reminder_Pers);
                 listedPers = _Controls(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>()).OfType<ListView>().Single().Items.Cast<ListViewItem>()
                     .Select(x => ((MyRecMain_Person)x.Tag).p_Name1).ToArray();
+                titles.Add(f.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ReminderRec>().p_Strip.Items[0].Text);
                 f.DialogResult = DialogResult.Cancel;
             });
             MyMainAction.OnAction(MainAction.ProjectReminder);
             Assert.Equal(new[] { "Due" }, listed);
             Assert.Equal(new[] { "Miller" }, listedPers);
+            // each page is titled after its module
+            Assert.Equal(new[] { MyLayout.New(LayoutID.Reminder_Keys).p_Text, MyLayout.New(LayoutID.Reminder_Pers).p_Text }, titles);
         }
 
         [Fact]

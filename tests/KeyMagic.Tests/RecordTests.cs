@@ -267,7 +267,7 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void KeyArticle_TheChosenArticleIsSaved()
+        public void KeyArticle_TheChosenArticleIsSaved_AndATypedFreeText()
         {
             _Articles();
             MyRecMain_LockSys ls = _LockSys(MySysInfo.GetDefSysType_Mech(SysClass.Symelor));
@@ -284,6 +284,17 @@ namespace KeyMagic.Tests
             view.OnContextAction(MainAction.KeyArticle, null);
             Assert.NotNull(chosen);
             Assert.Equal(chosen, _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).p_Article);
+
+            // "Free text" takes the text typed in the dialog's text box
+            _Answer(f =>
+            {
+                ComboBox art = _Ctrl<ComboBox>(f, "m_ComboBox_Art");
+                art.SelectedItem = art.Items.Cast<MyComboBoxItem>().First(i => i.p_Value == MyArt.m_Art_FreeText);
+                _Ctrl<MyTextBox>(f, "m_TextBox_Hint").p_TextBox.Text = "Special key 7";
+                _Press(f, "OK");
+            });
+            view.OnContextAction(MainAction.KeyArticle, null);
+            Assert.Equal("Special key 7", _Reload<MyRecMain_Key>(MyTblMain.p_Key, key.p_ID).GetText_Disp(MyFldMain.Get(FldID_Main.Key_Article_VirtDisp)));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace KeyMagic.Sources
         public SystemType SysType { get; private set; }
         public MyLocation Loc { get; private set; }
         public bool IsKey { get; private set; }
-        public string Text { get; private set; }
+        public string Text { get; set; }
         public MyArt Art { get; private set; }
 
         private MyList<MyVarOptItem> m_List_VarOptItem = new MyList<MyVarOptItem>();

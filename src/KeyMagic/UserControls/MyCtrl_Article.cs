@@ -113,6 +113,7 @@ namespace KeyMagic.UserControls
             if (p_ReadCtrlDataLocked) return true;
             MyComboBoxItem Item = m_ComboBox_Art.SelectedItem as MyComboBoxItem;
             MyArt Art = (Item == null) ? null : Item.p_Value as MyArt;
+            if (p_DlgData.m_ArtItem.ArtType == ArtType.FreeText) p_DlgData.m_ArtItem.Text = m_TextBox_Hint.p_TextBox.Text;
             if (Art != null && Art != p_DlgData.m_ArtItem.Art) p_DlgData.OnArt_Chg(Art);
             return p_DlgData.m_LockSysOK;
         }
@@ -131,7 +132,9 @@ namespace KeyMagic.UserControls
             MyArtDispInfo Info = MyArtDataOld.GetDispInfo(p_DlgData.m_ArtItem, p_DlgData.m_FeatureInfo);
             string Hint = p_DlgData.m_LockSysOK ? Info.ArtHint : MyCult.GetStr(StrID.MultiArticleErr);
             if (p_DlgData.m_Different && string.IsNullOrEmpty(Hint)) Hint = MyCult.GetStr(StrID.ArticleDifferent);
-            m_TextBox_Hint.p_TextBox.Text = string.IsNullOrEmpty(Hint) ? Info.ArtDesc : Hint;
+            bool FreeText = p_DlgData.m_LockSysOK && p_DlgData.m_ArtItem.ArtType == ArtType.FreeText;
+            m_TextBox_Hint.p_TextBox.Text = FreeText ? p_DlgData.m_ArtItem.Text : string.IsNullOrEmpty(Hint) ? Info.ArtDesc : Hint;
+            m_TextBox_Hint.p_TextBox.ReadOnly = !FreeText;
             m_TextBox_Hint.p_DisplayStyle = p_DlgData.m_LockSysOK ? TextBoxDisplayStyle.Normal : TextBoxDisplayStyle.Error;
 
             m_List_VarOpt.BeginUpdate();

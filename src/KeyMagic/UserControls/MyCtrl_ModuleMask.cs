@@ -168,7 +168,8 @@ namespace KeyMagic.UserControls
             switch (Action)
             {
                 case GridAction.GetFlags:
-                    return GridFlag.ColChangeable | GridFlag.ColSortable | GridFlag.ColUserChangeable | GridFlag.MultiSelect | GridFlag.Sort | GridFlag.NotMuteReadOnly;
+                    return GridFlag.ColChangeable | GridFlag.ColSortable | GridFlag.ColUserChangeable | GridFlag.MultiSelect | GridFlag.Sort | GridFlag.NotMuteReadOnly
+                        | (Grid.GetSwapMode() == GridSwapMode.Consolidate || Grid.GetSwapMode() == GridSwapMode.Consolidate_Find ? GridFlag.DoNotProcessCtrlEvent : GridFlag.None);
 
                 case GridAction.GetColumns:
                     return p_Tbl.NewGridCol_List();

@@ -72,13 +72,13 @@ namespace KeyMagic.UserControls
 
         public override void OnInitCtrls()
         {
-            RefreshToolStripItems(p_Strip, CreateToolStripLabel(null, p_InitData));
             m_List.Font = MyAppearance.Font_Label;
             OnRefreshCtrls();
         }
 
         public override void OnRefreshCtrls()
         {
+            RefreshToolStripItems(p_Strip, CreateToolStripLabel(null, p_InitData));
             MyTblMain_Module Tbl = GetTbl(p_Lay.p_ID);
             m_List.BeginUpdate();
             m_List.Items.Clear();

@@ -29,9 +29,12 @@ namespace KeyMagic.Sources.Dialogs
 
         public static DialogResult ShowDlg(IWin32Window Owner, MyGrid GridItems, MyTblMain_Module Module, MyRecMain_LockSys LockSys)
         {
+            MyList<MyGridRowBase> Selected = GridItems.GetSelected();
             using (MyDlg_UserDefSort Dlg = new MyDlg_UserDefSort(GridItems, Module, LockSys))
             {
-                return Dlg.ShowDialog(Owner);
+                DialogResult Result = Dlg.ShowDialog(Owner);
+                GridItems.SelectByRows(Selected); // the dialog's grid selects the same rows
+                return Result;
             }
         }
 
@@ -102,7 +105,6 @@ namespace KeyMagic.Sources.Dialogs
             }
 
             m_GridItems.p_Data.p_Rows.SortExt(m_Module.NewComparer_GridRow_UserDefSort());
-            m_GridItems.OnSelChanged();
             m_GridItems.Refresh();
             DialogResult = DialogResult.OK;
         }
