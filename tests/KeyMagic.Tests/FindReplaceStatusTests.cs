@@ -13,6 +13,7 @@ using KeyMagic.Sources;
 using KeyMagic.Sources.DataBase;
 using KeyMagic.Sources.Dialogs;
 using KeyMagic.Sources.Forms_and_Controls;
+using KeyMagic.Sources.Printing;
 using KeyMagic.Threading;
 using KeyMagic.UserControls;
 using Xunit;
@@ -194,9 +195,13 @@ namespace KeyMagic.Tests
         // the notes of the key highlighted in the grid, of the grid's current key and of the key the view's mask shows
         private static string[] _HighlightedCurrentAndMasksKey(MyGrid grid)
         {
+            return new[] { ((MyRecMain_Key)grid.p_Data.p_Rows.Single(r => r.GetRowSelect())).p_Note, ((MyRecMain_Key)grid.p_CurrentRow).p_Note, _MasksNote() };
+        }
+
+        private static string _MasksNote()
+        {
             var mask = (MyMaskInfo)typeof(MyCtrl_ModuleMask).GetField("m_MaskInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>());
-            string note = ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_Note).m_Ctrl).p_TextBox.Text;
-            return new[] { ((MyRecMain_Key)grid.p_Data.p_Rows.Single(r => r.GetRowSelect())).p_Note, ((MyRecMain_Key)grid.p_CurrentRow).p_Note, note };
+            return ((MyTextBox)mask.GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_Note).m_Ctrl).p_TextBox.Text;
         }
 
         [Fact]
@@ -247,6 +252,22 @@ namespace KeyMagic.Tests
             MyMainAction.OnAction(MainAction.Sett_Proj_User_Grid, MyTblMain.p_Key);
             Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
             Assert.Equal(rows, grid.p_Data.p_Rows.Cast<MyRecMain_Consolidate>().Where(r => r.p_Rec != null));
+            // a consolidated row is no record: a click on it and a quick find that leaves it alone leave the mask empty
+            grid.SelectByRows(new MyList<MyGridRowBase> { rows[1] });
+            Assert.Equal("", _MasksNote());
+            var find = _Controls(Program.MainForm).OfType<MyTextBox_ToolStripFind>().Single(c => c.Visible);
+            find.p_TextBox.Text = "B";
+            find.OnClick();
+            Assert.Equal((GridSwapMode.Consolidate_Find, rows[1], ""), (grid.GetSwapMode(), grid.p_Data.p_Rows.Single(), _MasksNote()));
+            find.OnClick();
+            // from the consolidated list a status change (a record's action) is refused, and Print prints the consolidation
+            PrintDataMode mode = PrintDataMode.Standard;
+            m_Answers.Enqueue(f => { mode = ((MyForm)f).DataAs<MyDlgData_Print>().p_Mode; f.DialogResult = DialogResult.Cancel; });
+            MyCtrl_ModuleMask view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
+            view.OnContextAction(MainAction.StatusChg, grid);
+            view.OnContextAction(MainAction.Print, grid);
+            Assert.Equal(new[] { "MyDlg_ProjSettUser", "MyDlg_Print" }, m_Shown);
+            Assert.Equal(PrintDataMode.Consolidate, mode);
             MyMainAction.OnAction(MainAction.Sett_Proj_User_Consolidate_Restore, MyTblMain.p_Key, grid);
             Assert.Equal(3, grid.p_Data.p_Rows.OfType<MyRecMain_Key>().Count());
         }

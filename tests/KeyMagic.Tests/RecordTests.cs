@@ -165,14 +165,20 @@ namespace KeyMagic.Tests
         }
 
         [Fact]
-        public void RecNextAndPrev_MoveTheCurrentRow_AndKeepTheMasksEdit()
+        public void RecNextAndPrev_MoveTheCurrentRow_AndKeepTheMasksEdit_AllOfItOnceARefusedValueIsCorrected()
         {
             MyCtrl_ModuleMask view = _Keys("A", "B");
             MyGridRowBase first = view.p_Grid.p_CurrentRow;
+            MyTextBox quantity = (MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_Quantity).m_Ctrl;
             ((MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(x => x.m_CtrlType == MaskCtrlType.TextBox && x.m_Fld_Write.p_FldID == FldID_Main.Key_User).m_Ctrl).p_TextBox.Text = "Changed";
+            quantity.p_TextBox.Text = "one";
+            view.OnContextAction(MainAction.RecNext, null);
+            Assert.Same(first, view.p_Grid.p_CurrentRow);
+            quantity.p_TextBox.Text = "3";
             view.OnContextAction(MainAction.RecNext, null);
             Assert.NotSame(first, view.p_Grid.p_CurrentRow);
-            Assert.Equal("Changed", _Reload<MyRecMain_Key>(MyTblMain.p_Key, ((MyRecMain_Key)first).p_ID).p_User);
+            MyRecMain_Key stored = _Reload<MyRecMain_Key>(MyTblMain.p_Key, ((MyRecMain_Key)first).p_ID);
+            Assert.Equal(("Changed", 3), (stored.p_User, stored.p_Quantity));
             view.OnContextAction(MainAction.RecPrev, null);
             Assert.Same(first, view.p_Grid.p_CurrentRow);
         }

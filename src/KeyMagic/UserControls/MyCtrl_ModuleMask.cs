@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using CommonClasses;
@@ -32,7 +33,7 @@ namespace KeyMagic.UserControls
 
         private MyRecB p_Rec
         {
-            get { return myGrid1.p_SelectedCount == 1 ? myGrid1.p_CurrentRow as MyRecB : null; }
+            get { return myGrid1.p_SelectedCount == 1 && !(myGrid1.p_CurrentRow is MyRecMain_Consolidate) ? myGrid1.p_CurrentRow as MyRecB : null; }
         }
 
         #region Layout
@@ -134,6 +135,19 @@ namespace KeyMagic.UserControls
             if (p_Lay.p_ID == LayoutID.LockSys_Order)
             {
                 Param.Add(MyTblMain.p_LockSys.LoadRec_Current());
+            }
+            if (myGrid1.GetSwapMode() == GridSwapMode.Consolidate || myGrid1.GetSwapMode() == GridSwapMode.Consolidate_Find)
+            {
+                // a consolidated list holds no records: it is printed with its consolidation, copied, selected or restored, nothing else
+                switch (Action)
+                {
+                    case MainAction.Print:
+                        if (myGrid1.GetSwapParam<MyCont_Cons>() == null) return false;
+                        Param.Add(myGrid1.GetSwapParam<MyCont_Cons>());
+                        break;
+                    case MainAction.Sett_Proj_User_Consolidate_Restore: case MainAction.Grid_ClipBoard_Copy: case MainAction.SelectAll: break;
+                    default: return false;
+                }
             }
             if (ParamIn != null)
             {
@@ -342,6 +356,7 @@ namespace KeyMagic.UserControls
             if (Rec == null) return true;
 
             MyList<MyDbMaster<TblID_Main, FldID_Main>.MyFldB> UpdFlds = new MyList<MyDbMaster<TblID_Main, FldID_Main>.MyFldB>();
+            MyList<KeyValuePair<MyMaskFldInfo, object>> Values = new MyList<KeyValuePair<MyMaskFldInfo, object>>();
             foreach (MyMaskFldInfo FldInfo in m_MaskInfo.GetList_FldInfo())
             {
                 if (!_IsEditable(FldInfo)) continue;
@@ -370,8 +385,13 @@ namespace KeyMagic.UserControls
                     default:
                         continue;
                 }
-                Rec.SetValue<object>(FldInfo.m_Fld_Write, Value);
-                if (!UpdFlds.Contains(FldInfo.m_Fld_Write.p_QryFld)) UpdFlds.Add(FldInfo.m_Fld_Write.p_QryFld);
+                Values.Add(new KeyValuePair<MyMaskFldInfo, object>(FldInfo, Value));
+            }
+            // set on the record once no box is refused: a refused box leaves the record as it was, the other boxes' edits included
+            foreach (KeyValuePair<MyMaskFldInfo, object> Item in Values)
+            {
+                Rec.SetValue<object>(Item.Key.m_Fld_Write, Item.Value);
+                if (!UpdFlds.Contains(Item.Key.m_Fld_Write.p_QryFld)) UpdFlds.Add(Item.Key.m_Fld_Write.p_QryFld);
             }
             if (UpdFlds.Count > 0)
             {
