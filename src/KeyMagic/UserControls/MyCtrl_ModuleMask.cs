@@ -33,7 +33,13 @@ namespace KeyMagic.UserControls
 
         private MyRecB p_Rec
         {
-            get { return myGrid1.p_SelectedCount == 1 && !(myGrid1.p_CurrentRow is MyRecMain_Consolidate) ? myGrid1.p_CurrentRow as MyRecB : null; }
+            get { return myGrid1.p_SelectedCount == 1 && !p_IsConsolidated ? myGrid1.p_CurrentRow as MyRecB : null; }
+        }
+
+        // the grid shows a consolidated list: its rows are no records
+        private bool p_IsConsolidated
+        {
+            get { return myGrid1.GetSwapMode() == GridSwapMode.Consolidate || myGrid1.GetSwapMode() == GridSwapMode.Consolidate_Find; }
         }
 
         #region Layout
@@ -136,14 +142,15 @@ namespace KeyMagic.UserControls
             {
                 Param.Add(MyTblMain.p_LockSys.LoadRec_Current());
             }
-            if (myGrid1.GetSwapMode() == GridSwapMode.Consolidate || myGrid1.GetSwapMode() == GridSwapMode.Consolidate_Find)
+            if (p_IsConsolidated)
             {
                 // a consolidated list holds no records: it is printed with its consolidation, copied, selected or restored, nothing else
+                MyCont_Cons Cons = myGrid1.GetSwapParam<MyCont_Cons>();
                 switch (Action)
                 {
                     case MainAction.Print:
-                        if (myGrid1.GetSwapParam<MyCont_Cons>() == null) return false;
-                        Param.Add(myGrid1.GetSwapParam<MyCont_Cons>());
+                        if (Cons == null) return false;
+                        Param.Add(Cons);
                         break;
                     case MainAction.Sett_Proj_User_Consolidate_Restore: case MainAction.Grid_ClipBoard_Copy: case MainAction.SelectAll: break;
                     default: return false;
@@ -183,7 +190,7 @@ namespace KeyMagic.UserControls
             {
                 case GridAction.GetFlags:
                     return GridFlag.ColChangeable | GridFlag.ColSortable | GridFlag.ColUserChangeable | GridFlag.MultiSelect | GridFlag.Sort | GridFlag.NotMuteReadOnly
-                        | (Grid.GetSwapMode() == GridSwapMode.Consolidate || Grid.GetSwapMode() == GridSwapMode.Consolidate_Find ? GridFlag.DoNotProcessCtrlEvent : GridFlag.None);
+                        | (p_IsConsolidated ? GridFlag.DoNotProcessCtrlEvent : GridFlag.None);
 
                 case GridAction.GetColumns:
                     return p_Tbl.NewGridCol_List();
