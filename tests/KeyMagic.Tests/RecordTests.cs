@@ -174,6 +174,10 @@ namespace KeyMagic.Tests
             quantity.p_TextBox.Text = "one";
             view.OnContextAction(MainAction.RecNext, null);
             Assert.Same(first, view.p_Grid.p_CurrentRow);
+            // the grid's context menu, opening, warns of the refused value once, not once for each of its items
+            int shown = m_Shown.Count;
+            typeof(ToolStripDropDown).GetMethod("OnOpening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view.p_Grid.ContextMenuStrip, new object[] { new System.ComponentModel.CancelEventArgs() });
+            Assert.Equal(shown + 1, m_Shown.Count);
             quantity.p_TextBox.Text = "3";
             view.OnContextAction(MainAction.RecNext, null);
             Assert.NotSame(first, view.p_Grid.p_CurrentRow);
@@ -543,6 +547,27 @@ namespace KeyMagic.Tests
             Assert.Equal(Status.Key_Issued, given.p_Status);
             view.OnHeavyLoadData(false);
             Assert.Equal(key.p_ID, con.p_Data.p_Rows.Cast<MyRecMain_Key>().Single().p_ID);
+        }
+
+        // job 31 on persons: their default consolidation sums the balance and key quantity that the persons' keys make up
+        [Fact]
+        public void Persons_ConsolidatedAll_SumTheirKeysQuantityAndBalance_AndABalanceCellIsTheDepositPlusTheKeysDeposits()
+        {
+            MyRecMain_LockSys ls = _LockSys();
+            foreach ((string Staff, int Quantity, float Deposit) in new[] { ("S1", 2, 25f), ("S1", 3, 10f), ("S2", 0, 0f) })
+            {
+                MyRecMain_Person pers = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+                pers.SetValue(FldID_Main.Person_StaffNumber, Staff); pers.p_Deposit = 5; pers.InsertRec();
+                if (Quantity == 0) continue;
+                MyRecMain_Key k = _Key(ls, Staff);
+                k.p_PersonID = pers.p_ID; k.p_Quantity = Quantity; k.p_Deposit = Deposit; k.UpdateRec();
+            }
+            MyCtrl_ModuleMask view = _Loaded(LayoutID.Person);
+            MyFldMain balance = MyFldMain.Get(FldID_Main.Person_Balance), quantity = MyFldMain.Get(FldID_Main.Person_KeyQuantity);
+            Func<MyGridRowBase, string> cells = r => r.GetCellInfo(balance).m_Text1 + "|" + r.GetCellInfo(quantity).m_Text1;
+            Assert.Equal(new[] { $"{30.0:F2}|2", $"{15.0:F2}|3", $"{5.0:F2}|0" }, view.p_Grid.p_Data.p_Rows.Select(cells));
+            view.OnContextAction(MainAction.Sett_Proj_User_Consolidate_Active_All, null, MyTblMain.p_Pers.p_Module.p_Cons_Active);
+            Assert.Equal(new[] { $"S1: {45.0:F2}|5", $"S2: {5.0:F2}|0", $": Total: {50.0:F2}|Total: 5" }, view.p_Grid.p_Data.p_Rows.Select(r => r.GetCellInfo(MyFldMain.Get(FldID_Main.Person_StaffNumber)).m_Text1 + ": " + cells(r)));
         }
     }
 }

@@ -15,6 +15,7 @@ namespace KeyMagic.UserControls
     {
         private MyMaskInfo m_MaskInfo;
         private bool m_WriteLocked;
+        private bool m_MenuRefused;
 
         public MyCtrl_ModuleMask(MyUserCtrlInitData InitData)
             : base(InitData)
@@ -84,7 +85,10 @@ namespace KeyMagic.UserControls
         {
             if (Mode != ContextMenuMode.Init)
             {
-                base.OnContextMenu(Strip, Mode, Item);
+                // the mask is read once as the menu opens: a refused value warns once and leaves the items disabled
+                if (Mode == ContextMenuMode.Opening) m_MenuRefused = !OnReadCtrlData(ReadReason.Unknown);
+                if (Mode == ContextMenuMode.Item_Enable && m_MenuRefused) Item.Enabled = false;
+                else base.OnContextMenu(Strip, Mode, Item);
                 return;
             }
             MyList<object> Items = new MyList<object>

@@ -47,6 +47,14 @@ namespace KeyMagic.Sources.DataBase
                 return new MyCont_Person(Value);
             return base.Value_ConvertFromDb(Fld, Value);
         }
+        public override MyCellInfo GetCellInfo(object o, params object[] p)
+        {
+            MyFldMain Fld = MyCellInfo.Extract<MyFldMain>(o);
+
+            if (Fld != null && (Fld.p_FldID == FldID_Main.Person_Balance || Fld.p_FldID == FldID_Main.Person_KeyQuantity))
+                return new MyCellInfo(MyCalcFld.GetDispText(Fld, this));
+            return base.GetCellInfo(o, p);
+        }
 
         public override DeleteState CanDelete()
         {
