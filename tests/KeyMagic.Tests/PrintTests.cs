@@ -134,27 +134,28 @@ namespace KeyMagic.Tests
             return keys;
         }
 
-        // the print dialog for the records, its tree on the first document of the class; Show gets its preview's page, Print prints it
-        private void _PrintDlg(IEnumerable<MyGridRowBase> Recs, DocuClassType Class, Action<Image> Show, bool Print = false)
+        // the print dialog for the records (keys unless Tbl is given), its tree on the first document of the class (or of the Type);
+        // Show gets its preview's page, Print prints it and a question it asks gets the Answer
+        private void _PrintDlg(IEnumerable<MyGridRowBase> Recs, DocuClassType Class, Action<Image> Show, bool Print = false, MyTblMain Tbl = null, DocuType Type = DocuType.Unknown, StrID Answer = StrID.Yes)
         {
             _Steps(f =>
             {
                 TreeView tree = _Controls(f).OfType<TreeView>().First();
-                tree.SelectedNode = _Nodes(tree.Nodes).First(n => n.Nodes.Count == 0 && ((MyLayout)n.Tag).FindParam<MyPrintDoc>()?.p_Docu.p_Class == Class);
+                tree.SelectedNode = _Nodes(tree.Nodes).First(n => n.Nodes.Count == 0 && ((MyLayout)n.Tag).FindParam<MyPrintDoc>()?.p_Docu is MyCont_Docu d && d.p_Class == Class && (Type == DocuType.Unknown || d.p_Type == Type));
                 var preview = _Field<CoolPrintPreviewControl>(_Ctrl<MyCtrl_Print_Preview>(f), "m_Preview");
                 Show?.Invoke(preview.PageImages[0]);
-                _Steps(w => { });
+                _Steps(q => { if (q is MyDlg_MsgBox) { _Steps(w => { }); _Controls(q).OfType<Button>().Single(b => b.Text == MyCult.GetStr(Answer)).PerformClick(); } });
                 _Click(f, Print ? "m_Btn_Print" : "m_Btn_Cancel");
             });
-            MyMainAction.OnAction(MainAction.Print, MyTblMain.p_Key, new MyList<MyGridRowBase>(Recs));
+            MyMainAction.OnAction(MainAction.Print, Tbl ?? MyTblMain.p_Key, new MyList<MyGridRowBase>(Recs));
         }
 
         // printed to the system's default printer, CUPS's PDF printer: the text of the file it writes
-        private string _PrintPdf(IEnumerable<MyGridRowBase> Recs, DocuClassType Class)
+        private string _PrintPdf(IEnumerable<MyGridRowBase> Recs, DocuClassType Class, MyTblMain Tbl = null, DocuType Type = DocuType.Unknown, StrID Answer = StrID.Yes)
         {
             string dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF"), pdf = null;
             DateTime start = DateTime.Now.AddSeconds(-1);
-            _PrintDlg(Recs, Class, null, true);
+            _PrintDlg(Recs, Class, null, true, Tbl, Type, Answer);
             for (int i = 0; i < 120 && pdf == null; i++, Thread.Sleep(500))
                 pdf = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf").FirstOrDefault(x => File.GetLastWriteTime(x) > start) : null;
             Assert.NotNull(pdf);
@@ -197,6 +198,33 @@ namespace KeyMagic.Tests
             key.UpdateRec();
             Assert.Contains("Acme Locks AG", _PrintPdf(keys, DocuClassType.Letter));
             Assert.Contains("Acme Locks AG", _PrintPdf(keys, DocuClassType.Order));
+        }
+
+        // Document letter 2 (the persons' letter): the preview shows a person without keys; printing asks once whether to print
+        // persons without keys, Yes prints a letter for each person, No only for those with keys
+        [Fact]
+        public void PersonLetter_PreviewShowsAPersonWithoutKeys_PrintAsksOnce_YesPrintsEach_NoOnlyThoseWithKeys()
+        {
+            _New("persletter.dkdb");
+            var persons = new MyList<MyGridRowBase>();
+            foreach (string name in new[] { "Huber", "Schmid" })
+            {
+                MyRecMain_Person person = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+                person.p_Name1 = name;
+                person.InsertRec();
+                persons.Add(person);
+            }
+            MyRecMain_Key key = (MyRecMain_Key)_Keys("K-1")[0];
+            key.p_Status = Status.Key_Issued; key.p_PersonID = ((MyRecMain_Person)persons[0]).p_ID;
+            key.UpdateRec();
+            int dark = 0;
+            _PrintDlg(persons.Skip(1), DocuClassType.Letter, page => dark = _Dark(page), false, MyTblMain.p_Pers, DocuType.Letter_2);
+            Assert.True(dark > 100, dark.ToString());
+            string yes = _PrintPdf(persons, DocuClassType.Letter, MyTblMain.p_Pers, DocuType.Letter_2, StrID.Yes);
+            string no = _PrintPdf(persons, DocuClassType.Letter, MyTblMain.p_Pers, DocuType.Letter_2, StrID.No);
+            Assert.Equal(new[] { "MyDlg_Print", "MyDlg_Print", "MyDlg_MsgBox", "MyDlg_Wait", "MyDlg_Print", "MyDlg_MsgBox", "MyDlg_Wait" }, m_Shown);
+            Assert.Contains("Huber", yes); Assert.Contains("Schmid", yes);
+            Assert.Contains("Huber", no); Assert.DoesNotContain("Schmid", no);
         }
 
         // the key plan draws its grid: many rows of the page are dark from side to side

@@ -207,6 +207,30 @@ namespace KeyMagic.Tests
             Assert.Contains(added, DbM_Cluster.M.p_Rec_User.p_Container.p_Template.p_ModuleDict[TblID_Main.Key].GetList(MyListType.Grid).Cast<object>());
         }
 
+        // a field added to the persons' main mask shows at once in the open mask, and the name typed in the mask before is kept
+        [Fact]
+        public void MainMaskField_ChosenInTheUserTemplate_ShowsInTheOpenMask_AndThePendingEditIsKept()
+        {
+            _New("mask.dkdb");
+            MyRecMain_Person person = DbM_Cluster.M.NewRec<MyRecMain_Person>();
+            person.p_Name1 = "Huber";
+            person.InsertRec();
+            MyMainAction.OnAction(MainAction.ProjectChgLayout, LayoutID.Person);
+            MyCtrl_ModuleMask view = Program.MainForm.p_LayoutHandler.GetUserCtrl_First<MyCtrl_ModuleMask>();
+            view.OnHeavyLoadData(false);
+            TextBox NameBox() => ((MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(i => i.m_CtrlType == MaskCtrlType.TextBox && i.m_Fld_Write?.p_FldID == FldID_Main.Person_Name1).m_Ctrl).p_TextBox;
+            NameBox().Text = "Hubert";
+            object added = null;
+            _Steps(f => { MyGridData notActive = ((MyForm)f).DataAs<MyProjSettUserData>().p_TemplateData.p_ListDict1[MyTblMain.p_Pers][MyListType.Main];
+                _Field<MyGrid>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Grid1").SelectByRows(new MyList<MyGridRowBase>(notActive.p_Rows[0]));
+                added = notActive.p_Rows[0].p_Data; _Field<Button>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Btn_Add").PerformClick(); _Click(f, "m_Btn_OK"); });
+            MyMainAction.OnAction(MainAction.Sett_Proj_User_Main, MyTblMain.p_Pers);
+            Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
+            Assert.Contains(_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo(), i => i.m_Fld_Reference == added);
+            Assert.Equal("Hubert", NameBox().Text);
+            Assert.Equal("Hubert", DbM_Cluster.M.LoadList_All(MyTblMain.p_Pers).Cast<MyRecMain_Person>().Single().p_Name1);
+        }
+
         [Fact]
         public void ProjAddress_AnAddressWithLogoIsSavedInTheProject()
         {

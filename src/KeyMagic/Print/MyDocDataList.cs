@@ -48,7 +48,7 @@ namespace KeyMagic.Print
 
         public MyList<MyDocData> GetList(bool IsPreview)
         {
-            return new MyList<MyDocData>(m_List.Where(d => d.PrintThisDocu(this)));
+            return new MyList<MyDocData>(m_List.Where(d => IsPreview || d.PrintThisDocu(this)));
         }
 
         public bool IsLoadRequired(MyPrintDoc Doc)

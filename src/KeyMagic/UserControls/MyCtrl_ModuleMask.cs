@@ -130,7 +130,8 @@ namespace KeyMagic.UserControls
         public override void OnProgEventCtrl(object Sender, CtrlFlag Flags)
         {
             base.OnProgEventCtrl(Sender, Flags);
-            if ((Flags & CtrlFlag.Language) != 0 && m_MaskInfo != null)
+            // saved settings may change the mask's fields: an edit pending in the mask is set on its record first
+            if ((Flags & (CtrlFlag.Language | CtrlFlag.Columns)) != 0 && m_MaskInfo != null && OnReadCtrlData(ReadReason.Unknown))
             {
                 m_MaskInfo.Refresh_Controls();
                 OnWriteCtrlData();
