@@ -194,16 +194,23 @@ namespace KeyMagic.Tests
             Assert.Same(MyTblMain.p_Key.p_Module.p_Cons_Active, consAll.p_Params.OfType<MyCont_Cons>().Single());
         }
 
+        // the settings dialog of the Action adds the first not active field of the module's List and saves: the field added
+        private object _AddFirstField(MainAction Action, MyTblMain_Module Module, MyListType List)
+        {
+            object added = null;
+            _Steps(f => { MyGridData notActive = ((MyForm)f).DataAs<MyProjSettUserData>().p_TemplateData.p_ListDict1[Module][List];
+                _Field<MyGrid>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Grid1").SelectByRows(new MyList<MyGridRowBase>(notActive.p_Rows[0]));
+                added = notActive.p_Rows[0].p_Data; _Field<Button>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Btn_Add").PerformClick(); _Click(f, "m_Btn_OK"); });
+            MyMainAction.OnAction(Action, Module);
+            Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
+            return added;
+        }
+
         [Fact]
         public void ModuleColumns_ChosenInTheUserTemplate_AreTheGridsColumns()
         {
             _New("cols.dkdb");
-            object added = null;
-            _Steps(f => { MyGridData notActive = ((MyForm)f).DataAs<MyProjSettUserData>().p_TemplateData.p_ListDict1[MyTblMain.p_Key][MyListType.Grid];
-                _Field<MyGrid>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Grid1").SelectByRows(new MyList<MyGridRowBase>(notActive.p_Rows[0]));
-                added = notActive.p_Rows[0].p_Data; _Field<Button>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Btn_Add").PerformClick(); _Click(f, "m_Btn_OK"); });
-            MyMainAction.OnAction(MainAction.Sett_Proj_User_Grid, MyTblMain.p_Key);
-            Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
+            object added = _AddFirstField(MainAction.Sett_Proj_User_Grid, MyTblMain.p_Key, MyListType.Grid);
             Assert.Contains(added, DbM_Cluster.M.p_Rec_User.p_Container.p_Template.p_ModuleDict[TblID_Main.Key].GetList(MyListType.Grid).Cast<object>());
         }
 
@@ -220,12 +227,7 @@ namespace KeyMagic.Tests
             view.OnHeavyLoadData(false);
             TextBox NameBox() => ((MyTextBox)_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo().First(i => i.m_CtrlType == MaskCtrlType.TextBox && i.m_Fld_Write?.p_FldID == FldID_Main.Person_Name1).m_Ctrl).p_TextBox;
             NameBox().Text = "Hubert";
-            object added = null;
-            _Steps(f => { MyGridData notActive = ((MyForm)f).DataAs<MyProjSettUserData>().p_TemplateData.p_ListDict1[MyTblMain.p_Pers][MyListType.Main];
-                _Field<MyGrid>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Grid1").SelectByRows(new MyList<MyGridRowBase>(notActive.p_Rows[0]));
-                added = notActive.p_Rows[0].p_Data; _Field<Button>(_Ctrl<MyCtrl_ProjSettList>(f), "m_Btn_Add").PerformClick(); _Click(f, "m_Btn_OK"); });
-            MyMainAction.OnAction(MainAction.Sett_Proj_User_Main, MyTblMain.p_Pers);
-            Assert.Equal(new[] { "MyDlg_ProjSettUser" }, m_Shown);
+            object added = _AddFirstField(MainAction.Sett_Proj_User_Main, MyTblMain.p_Pers, MyListType.Main);
             Assert.Contains(_Field<MyMaskInfo>(view, "m_MaskInfo").GetList_FldInfo(), i => i.m_Fld_Reference == added);
             Assert.Equal("Hubert", NameBox().Text);
             Assert.Equal("Hubert", DbM_Cluster.M.LoadList_All(MyTblMain.p_Pers).Cast<MyRecMain_Person>().Single().p_Name1);
