@@ -128,7 +128,7 @@ namespace CommonClasses
 					ptrStart += seperator.Length;
 					SeparatorIndex = s.IndexOf(seperator, ptrStart);
 					if(SeparatorIndex == -1)
-						return rslt;
+						break;
 					continue;
 				}
 
@@ -297,11 +297,17 @@ namespace CommonClasses
 
 		public static bool CanConvertToFont(this string FontAsStr)
 		{
-			Font font = FontAsStr.ConvertToFont();
-			if(font != null)
+			try
 			{
-				font.Dispose();
-				return true;
+				Font font = FontAsStr.ConvertToFont();
+				if(font != null)
+				{
+					font.Dispose();
+					return true;
+				}
+			}
+			catch(Exception)
+			{
 			}
 			return false;
 		}
@@ -919,6 +925,8 @@ namespace CommonClasses
 				Width = imgImage.Width + 5;
 			}
 			g.DrawImage(imgImage, rcImg);
+			if(Rotate)
+				imgImage.Dispose();
 			return Width;
 		}
 
