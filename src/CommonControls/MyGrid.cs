@@ -3188,6 +3188,12 @@ namespace CommonControls
         public void InsertRow(MyGridRowBase row, int index, SelFlag flag)
         {
             // Insert Rows
+            if ((m_Current_SwapMode == GridSwapMode.Standard_Find) && (m_List_GridDataSwapped.Count == 1) && (m_List_GridDataSwapped[0].m_Mode == GridSwapMode.Standard))
+            {
+                var prevRows = m_List_GridDataSwapped[0].m_GridData.p_Rows;
+                int prevIndex = (index > 0 && index <= m_Data.p_Rows.Count) ? prevRows.IndexOf(m_Data.p_Rows[index - 1]) + 1 : 0;
+                prevRows.Insert(prevIndex, row);
+            }
             m_Data.p_Rows.Insert(index, row);
             if (flag != SelFlag.None)
                 _ChangeSelection(flag, index);
