@@ -1892,6 +1892,8 @@ namespace KeyMagic.Sources.DataBase
                             {
                                 if (MyDbB.IsCancellationPending(Worker))
                                 {
+                                    rec.p_Quantity = 1 + insert - j;
+                                    ((IMyRecB)rec).UpdateRec();
                                     MyList<MyGridRowBase> undo_result = new MyList<MyGridRowBase>(dict.Values);
 
                                     return undo_result;
