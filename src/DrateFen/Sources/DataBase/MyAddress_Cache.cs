@@ -94,7 +94,12 @@ namespace KeyMagic.Sources.DataBase
         public MyList<MyGridRowBase> GetListOther()
         {
             Synch();
-            return new MyList<MyGridRowBase>(dictM.Values);
+            MyList<MyGridRowBase> list = new MyList<MyGridRowBase>();
+            foreach (var m in dictM.Values)
+            {
+                list.Add(new MyGridRow_Address(m));
+            }
+            return list;
         }
         public MyList<MyGridRowBase> GetListAll()
         {
