@@ -998,6 +998,7 @@ namespace KeyMagic.Sources
                     case ContTypeClass.Float:
                     case ContTypeClass.Guid:
                     case ContTypeClass.Bool:
+                    case ContTypeClass.DateTime:
                         if (Value != ContItem.m_DefaultValue)
                         {
                             return Value.ToString();
@@ -1225,6 +1226,56 @@ namespace KeyMagic.Sources
                                 foreach (var Fld in (MyList<MyFldMain>)m_Values[item.m_Index])
                                 { new_List.Add(Fld); }
                                 Target.m_Values[item.m_Index] = new_List;
+                            }
+                            break;
+
+                        case ContTypeClass.List_Guid:
+                            {
+                                MyList<Guid> new_List = new();
+                                new_List.AddRange((MyList<Guid>)m_Values[item.m_Index]);
+                                Target.m_Values[item.m_Index] = new_List;
+                            }
+                            break;
+
+                        case ContTypeClass.List_Path:
+                            {
+                                MyList<string> new_List = new();
+                                new_List.AddRange((MyList<string>)m_Values[item.m_Index]);
+                                Target.m_Values[item.m_Index] = new_List;
+                            }
+                            break;
+
+                        case ContTypeClass.Hash_Rights:
+                            {
+                                MyHashSet<UserRightID> new_Set = new();
+                                new_Set.AddRange((MyHashSet<UserRightID>)m_Values[item.m_Index]);
+                                Target.m_Values[item.m_Index] = new_Set;
+                            }
+                            break;
+
+                        case ContTypeClass.Dict_TextFld:
+                            {
+                                MyDictionary<MyFldMain, MyDictionary<MyCult, string>> new_Dict3 = new();
+                                foreach (var kvpi in (MyDictionary<MyFldMain, MyDictionary<MyCult, string>>)m_Values[item.m_Index])
+                                {
+                                    new_Dict3.Add(kvpi.Key, new());
+                                    foreach (var kvpj in kvpi.Value)
+                                    { new_Dict3[kvpi.Key].Add(kvpj.Key, kvpj.Value); }
+                                }
+                                Target.m_Values[item.m_Index] = new_Dict3;
+                            }
+                            break;
+
+                        case ContTypeClass.Dict_TextStat:
+                            {
+                                MyDictionary<Status, MyDictionary<MyCult, string>> new_Dict4 = new();
+                                foreach (var kvpi in (MyDictionary<Status, MyDictionary<MyCult, string>>)m_Values[item.m_Index])
+                                {
+                                    new_Dict4.Add(kvpi.Key, new());
+                                    foreach (var kvpj in kvpi.Value)
+                                    { new_Dict4[kvpi.Key].Add(kvpj.Key, kvpj.Value); }
+                                }
+                                Target.m_Values[item.m_Index] = new_Dict4;
                             }
                             break;
 
