@@ -192,7 +192,7 @@ namespace KeyMagic.Sources
                                         {
                                             if (esrow == -1)
                                             {
-                                                tu_arr.Add(Tuple.Create(Grid3ListType.Cyl_ES_HG, Grid3ListFlag.Cyl_ES_HGx_ESr | Grid3ListFlag.Cyl_ES_HGx_ESn, hgrow, (Int64)0));
+                                                tu_arr.Add(Tuple.Create(Grid3ListType.Cyl_ES_HG, Grid3ListFlag.Cyl_ES_HGx_ESr | Grid3ListFlag.Cyl_ES_HGx_ESa, hgrow, (Int64)0));
                                             }
                                             else
                                             {
