@@ -358,24 +358,21 @@ namespace KeyMagic.Sources {
             }
         }
         private void LockAndThreadSave(Action a) {
-            lock (m_GraphicsLock) {
-                MethodInvoker m = new MethodInvoker(a);
-                if (m_Ctrl == null || !m_Ctrl.InvokeRequired) {
-                    m.Invoke();
-                }
-                else {
-                    m_Ctrl.Invoke(m);
-                }
+            MethodInvoker m = new MethodInvoker(delegate () { lock (m_GraphicsLock) { a(); } });
+            if (m_Ctrl == null || !m_Ctrl.InvokeRequired) {
+                m.Invoke();
+            }
+            else {
+                m_Ctrl.Invoke(m);
             }
         }
         private T LockAndThreadSave<T>(Func<T> f) {
-            lock (m_GraphicsLock) {
-                if (m_Ctrl == null || !m_Ctrl.InvokeRequired) {
-                    return f();
-                }
-                else {
-                    return (T)m_Ctrl.Invoke(new Func<T>(() => { return f(); }));
-                }
+            Func<T> g = new Func<T>(() => { lock (m_GraphicsLock) { return f(); } });
+            if (m_Ctrl == null || !m_Ctrl.InvokeRequired) {
+                return g();
+            }
+            else {
+                return (T)m_Ctrl.Invoke(g);
             }
         }
         public void DrawImage(Image Img, Rectangle rc) {
@@ -537,7 +534,7 @@ namespace KeyMagic.Sources {
                 CenterPoint.Y - Height_1 / 2,
                 Width_1, Height_1);
             /* draw Rounded Button with shadow */
-            DrawRoundBtn(rc, LinearBrushColorTop, LinearBrushColorBottom, 40, 20, null);
+            DrawRoundBtn(rc, LinearBrushColorTop, LinearBrushColorBottom, Radius, ShadowDistance, null);
             using (StringFormat fmt = new StringFormat()) {
                 fmt.Alignment = StringAlignment.Center;
                 fmt.LineAlignment = StringAlignment.Center;
