@@ -1099,7 +1099,7 @@ namespace KeyMagic.Sources
                                         select  x.GetFld(KwdRid).p_FldID).ToArray();
                   }
 
-                MyKwdInfoFid InfoFid  =  dictInfoFid.p_List.FirstOrDefault(x => x.IsFlagSet(FldFlag.X_BaseGuid));
+                MyKwdInfoFid InfoFid  =  dictInfoFid == null ? null : dictInfoFid.p_List.FirstOrDefault(x => x.IsFlagSet(FldFlag.X_BaseGuid));
                 if(InfoFid == null)
                   {
                   MyEnvironment.ShowDebugMsgBox();
