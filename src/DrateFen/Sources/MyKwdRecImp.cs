@@ -392,6 +392,7 @@ namespace KeyMagic.Sources
             {
                 case FldFlag.T_Str:
                 case FldFlag.T_Article:
+                case FldFlag.T_Str_Cont:
                     return Rec.GetText_Disp(FldMain);
 
                 case FldFlag.T_Int:
