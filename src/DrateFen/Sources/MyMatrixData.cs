@@ -100,6 +100,8 @@ namespace KeyMagic.Sources {
                 } // foreach
 
                 if (PartialMatrix) {
+                    if (m_KeySuitingsDict == m_KeySuitingsAllDict)
+                        m_KeySuitingsDict = new MySortedDictionary<int, IMyMatrixRec>();
                     var list2 = m_loadInfo.m_dict[TblID_Main.KeySuiting];
                     list2.SortExt(comparer);
                     foreach (MyRecMain_Suiting CurRow in list2) {
@@ -168,6 +170,8 @@ namespace KeyMagic.Sources {
                 }
 
                 if (PartialMatrix) {
+                    if (m_CylSuitingsDict == m_CylSuitingsAllDict)
+                        m_CylSuitingsDict = new MySortedDictionary<int, IMyMatrixRec>();
                     var list2 = m_loadInfo.m_dict[TblID_Main.CylSuiting];
                     list2.SortExt(comparer);
                     foreach (MyRecMain_Suiting CurRow in list2) {
@@ -576,6 +580,7 @@ namespace KeyMagic.Sources {
         /// </summary>
         public void Load(MyMxLoadInfo loadInfo, MyForm_Worker worker) {
             try {
+                p_Loaded = false;
                 m_loadInfo = loadInfo;
                 m_KeySuitingsAllDict.Clear();
                 m_KeySuitingsDict.Clear();
@@ -637,6 +642,7 @@ namespace KeyMagic.Sources {
                     prepItem(worker);
                 }
             } catch {
+                throw;
             }
         }
 
