@@ -172,7 +172,7 @@ namespace KeyMagic.Sources.Article
                         foreach (MyVarOptItem varOptItem in artItem.GetSortedList_VarOptItem())
                         {
                             var item = new MyArtDispItem();
-                            if (!featureInfo.IsFeature(artItem.IsKey, varOptItem.Var, out MyFeatureList featureList))
+                            if (featureInfo == null || !featureInfo.IsFeature(artItem.IsKey, varOptItem.Var, out MyFeatureList featureList))
                                 featureList = null;
                             item.VarDesc = varOptItem.VarDesc;
                             item.OptDesc = varOptItem.Opt.Desc;
