@@ -477,7 +477,6 @@ namespace KeyMagic.Sources.DataBase
                      IEnumerable<MyFldB> insFlds = tbl.p_FldList_InDb.Where(x => !x.p_IsPrimaryKey && !x.p_IsTimeStamp);
                      foreach (MyRecB rec in recs)
                      {
-                        rec.SetValue(fldUser, "Test Person");
                         VistaTbl.Insert();
                         IVistaDBRow VistaRow = VistaTbl.CurrentRow;
                         foreach (MyFldB fld in insFlds)
