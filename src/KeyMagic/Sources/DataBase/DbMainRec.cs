@@ -382,14 +382,14 @@ namespace KeyMagic.Sources.DataBase
                 using (var Dst = new DeflateStream(Source, CompressionMode.Decompress)) {
                     int w1 = 0, h = 0;
                     var Header = new byte[2 * sizeof(int)];
-                    if (Dst.Read(Header, 0, Header.Length) == Header.Length) {
+                    if (_ReadFull(Dst, Header) == Header.Length) {
                         w1 = BitConverter.ToInt32(Header, 0);
                         h = BitConverter.ToInt32(Header, sizeof(int));
                         for (int I = 0; I < h; I++) {
                             Ret.Add(new MyList<byte[]>());
                             for (int J = 0; J < w1; J++) {
                                 var Block = new byte[BlockSize];
-                                if (Dst.Read(Block, 0, Block.Length) == BlockSize) Ret[I].Add(Block);
+                                if (_ReadFull(Dst, Block) == BlockSize) Ret[I].Add(Block);
                                 else return Ret;
                             }
                         }
@@ -397,6 +397,13 @@ namespace KeyMagic.Sources.DataBase
                 }
             return Ret;
         } // ConvertFromByteArray
+
+        private static int _ReadFull(Stream S, byte[] Buf)
+        {
+            int Total = 0, N;
+            while (Total < Buf.Length && (N = S.Read(Buf, Total, Buf.Length - Total)) > 0) Total += N;
+            return Total;
+        } // _ReadFull
 
         public string DispText()
         {
