@@ -163,7 +163,7 @@ namespace KeyMagic.Sources.DataBase
                     }
                 }
             }
-            catch (Exception ex) { errMsg = ex.Message; }
+            catch (Exception ex) { errMsg = ex.Message; throw; }
         }
 
         /******************************************************************/
@@ -213,7 +213,7 @@ namespace KeyMagic.Sources.DataBase
                     loaded.Add(rec0);
             }
 
-            if (changedIDs.Count > 0)
+            if (changedIDs.Count > 0 || loaded.Count != dictOld_Guid.Count)
                 RefreshDict(dictOld_Guid, loaded, loadList(changedIDs));
         }
 
@@ -338,6 +338,7 @@ namespace KeyMagic.Sources.DataBase
             }
             catch
             {
+                throw;
             }
         }
 
@@ -459,6 +460,7 @@ namespace KeyMagic.Sources.DataBase
             }
             catch
             {
+                throw;
             }
         }
 
@@ -508,6 +510,7 @@ namespace KeyMagic.Sources.DataBase
             }
             catch
             {
+                throw;
             }
         }
 
@@ -647,6 +650,7 @@ namespace KeyMagic.Sources.DataBase
             }
             catch
             {
+                throw;
             }
         }
 
@@ -1112,6 +1116,7 @@ namespace KeyMagic.Sources.DataBase
                     rec.p_Guid = guid;
                     MyRecAppData_Address.FillSystemRec(rec);
                     rec.InsertRec();
+                    m_Dict_Addr.Add(guid, rec);
                 }
 
                 return base.OpenStep_New(Arg);
@@ -1211,6 +1216,7 @@ namespace KeyMagic.Sources.DataBase
                     recA.p_Guid = guid;
                     MyRecAppData_Address.FillSystemRec(recA);
                     recA.InsertRec();
+                    m_Dict_Addr.Add(guid, recA);
                 }
 
                 return base.OpenStep_New(Arg);
