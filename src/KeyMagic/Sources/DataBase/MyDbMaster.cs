@@ -2953,6 +2953,8 @@ namespace KeyMagic.Sources.DataBase
                 );
 
                 ExecuteJob(job);
+                if (!job.IsSuccess)
+                    throw new Exception(job.m_ErrMsg);
             }
 
             /// <summary>
@@ -3821,7 +3823,7 @@ namespace KeyMagic.Sources.DataBase
                             return ValidateResult.Err_Type;
 
                         string str = (string)In;
-                        if (str.Length >= p_ColDimension)
+                        if (p_TypeClass == FldTypeClass.String_FixLen && str.Length >= p_ColDimension)
                             return ValidateResult.Err_StrLen;
 
                         Out = str;
