@@ -890,7 +890,7 @@ namespace KeyMagic.Sources.DataBase
                 case FldTypeClass.String_FixLen:
                 case FldTypeClass.String_VarLen:
                     string s; if (p_Type != typeof(string) || MyValidation.TryParse<string>(ValueIn, out s) == false) { VItem.m_Res = ValidationRes.Err_Type; }
-                    else if (s.Length >= p_ColDimension) { VItem.m_Res = ValidationRes.Err_StringLen; VItem.m_Msg = MyCult.GetStr_Format("{0} [{1}]", StrID.TxtLen_Invalid, p_ColDimension - 1); }
+                    else if (p_ColDimension > 0 && s.Length >= p_ColDimension) { VItem.m_Res = ValidationRes.Err_StringLen; VItem.m_Msg = MyCult.GetStr_Format("{0} [{1}]", StrID.TxtLen_Invalid, p_ColDimension - 1); }
                     else
                     {
                         VItem.m_Value = s;
@@ -961,8 +961,8 @@ namespace KeyMagic.Sources.DataBase
                                     case FldID_Main.Order_Status: IsOk = MyFldValues.IsOrdStatus(Status); break;
                                     default: throw new Exception();
                                 }
-                                if (IsOk) { VItem.m_Value = Status; } else { VItem.m_Res = ValidationRes.Err_Type; }
                             }
+                            if (IsOk) { VItem.m_Value = Status; } else { VItem.m_Res = ValidationRes.Err_Type; }
                             break;
                         case FldID_Main.Order_ShipmentType:
                             ShipmentType ShippingT; if (MyValidation.TryParse<ShipmentType>(ValueIn, out ShippingT) && MyFldValues.IsShipmentType(ShippingT) == true) { VItem.m_Value = ShippingT as object; } else { VItem.m_Res = ValidationRes.Err_Type; }
