@@ -40,7 +40,7 @@ namespace KeyMagic.Sources.DataBase
 
 		private MyDictionary<EposMediaType, MySortedDictionary<int, MyComboBoxItem>> m_dict_EposComboBox;
 
-		private static MyDictionary<TblID_Main, (IComparer<MyGridRowBase> m_comparer, MySortedDictionary<int, MyGridRowBase> m_sorted_suiting)> m_dict_UserDefSort;
+		private MyDictionary<TblID_Main, (IComparer<MyGridRowBase> m_comparer, MySortedDictionary<int, MyGridRowBase> m_sorted_suiting)> m_dict_UserDefSort = new MyDictionary<TblID_Main, (IComparer<MyGridRowBase>, MySortedDictionary<int, MyGridRowBase>)>();
 
 		private static IComparer<MyGridRowBase> m_comparer_UserDefSort_KeySuiting;
 
@@ -50,7 +50,6 @@ namespace KeyMagic.Sources.DataBase
 		{
 			m_comparer_UserDefSort_KeySuiting = new MyComparer_WithDelegate<MyGridRowBase>((MyGridRowBase A, MyGridRowBase B) => string.CompareOrdinal(((MyRecMain_Suiting)A).p_Sort_K, ((MyRecMain_Suiting)B).p_Sort_K));
 			m_comparer_UserDefSort_CylSuiting = new MyComparer_WithDelegate<MyGridRowBase>((MyGridRowBase A, MyGridRowBase B) => string.CompareOrdinal(((MyRecMain_Suiting)A).p_Sort_C, ((MyRecMain_Suiting)B).p_Sort_C));
-			m_dict_UserDefSort = new MyDictionary<TblID_Main, (IComparer<MyGridRowBase>, MySortedDictionary<int, MyGridRowBase>)>();
 		}
 
 		public MyLockSys_CacheItem(MyRecMain_LockSys rec_locksys)
@@ -584,7 +583,7 @@ namespace KeyMagic.Sources.DataBase
 			{
 				MyList<MyGridRowBase> list = new MyList<MyGridRowBase>();
 				list.AddRange(m_Dict[TblID_Main.KeySuiting].Values);
-				list.AddRange(m_Dict[TblID_Main.CylSuiting].Values.Where((MyDbMaster<TblID_Main, FldID_Main>.MyRecB x) => ((MyRecMain_Suiting)x).p_IsCylSuiting));
+				list.AddRange(m_Dict[TblID_Main.CylSuiting].Values.Where((MyDbMaster<TblID_Main, FldID_Main>.MyRecB x) => !((MyRecMain_Suiting)x).p_IsKeySuiting));
 				return list;
 			}
 			return new MyList<MyGridRowBase>((IEnumerable<MyGridRowBase>)m_Dict[tbl_id].Values);
