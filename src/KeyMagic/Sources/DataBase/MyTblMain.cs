@@ -420,7 +420,7 @@ namespace KeyMagic.Sources.DataBase
         {
             if (Tbl == null) return;
             MyTblMain_Module Tbl_Module;
-            if (Tbl.p_TblID == TblID_Main.Suiting)
+            if (Tbl.p_TblID == TblID_Main.Suiting && Rec != null)
             {
                 var s = (MyRecMain_Suiting)Rec;
                 Tbl_Module = s.p_IsKeySuiting ? p_KeySuiting : p_CylSuiting;
