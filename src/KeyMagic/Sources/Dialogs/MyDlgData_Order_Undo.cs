@@ -58,7 +58,7 @@ namespace KeyMagic.Sources.Dialogs
                 {
                     case StuPlanningType.Transponder:
                     case StuPlanningType.Mechanical:
-                        MyRecMain_Suiting.LoadList_AffectedFor_Struct(LockSys.p_ID, List_Key, List_Cyl, List_CylSuiting_Affected, List_CylSuiting_Affected, Worker);
+                        MyRecMain_Suiting.LoadList_AffectedFor_Struct(LockSys.p_ID, List_Key, List_Cyl, List_KeySuiting_Affected, List_CylSuiting_Affected, Worker);
                         break;
 
                     case StuPlanningType.SuitingExact:
