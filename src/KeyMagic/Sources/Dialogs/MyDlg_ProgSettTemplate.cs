@@ -210,6 +210,7 @@ namespace KeyMagic.Sources.Dialogs
             m_Dict_AllUser.Remove(Item.p_Rec);
             m_Dict_User.Remove(Item.p_Rec);
 
+            while (Node.Parent != null && Node.Parent != m_Node_Custom) Node = Node.Parent;
             p_TreeCtrl.p_TreeView.SelectedNode = Node.Parent;
             Node.Remove();
         }
