@@ -225,7 +225,7 @@ namespace KeyMagic.Sources
 					case ContID.Stu_G:			HasElem = stu.GetVal_Bool(StuElemType.Has_G); break;
 					case ContID.Stu_YNC_or_Pos: HasElem = tblID == TblID_Main.CylSuiting ? stu.GetVal_Bool(StuElemType.Has_YNC) || stu.GetVal_Bool(StuElemType.Has_YNC_HG) : tblID == TblID_Main.KeySuiting; break;
 					case ContID.Stu_YNK_or_ES:	HasElem = tblID == TblID_Main.CylSuiting ? stu.GetVal_Bool(StuElemType.HasAny_ES)									   		  : tblID == TblID_Main.KeySuiting ? stu.GetVal_Bool(StuElemType.Has_YNK) || stu.GetVal_Bool(StuElemType.Has_YNK_HG) : false; break;
-					case ContID.Stu_YNK_Index:	HasElem = tblID == TblID_Main.CylSuiting ? stu.GetVal_Bool(StuElemType.Has_YNK	)   || stu.GetVal_Bool(StuElemType.Has_YNK_HG)									   : false; break;
+					case ContID.Stu_YNK_Index:	HasElem = tblID == TblID_Main.Cyl ? stu.GetVal_Bool(StuElemType.Has_YNK	)   || stu.GetVal_Bool(StuElemType.Has_YNK_HG)									   : false; break;
 					default:					throw new Exception();
 				}
 
