@@ -506,6 +506,10 @@ namespace KeyMagic.Sources {
                         base_suit = (MyRecMain_Suiting)rec_base;
                         rec_suit = (MyRecMain_Suiting)MyGridRowBase_Rec;
                     }
+                    if (base_suit == null || rec_suit == null) {
+                        MyGridRowBase_Rec.RemRowSelect(p_GridRem);
+                        continue;
+                    }
                     bool add = true;
                     if (base_suit.p_IsE && base_suit.p_ID == rec_suit.p_ID) {
                         flag |= InfoDlgFlag.Has_E;
