@@ -130,6 +130,7 @@ namespace KeyMagic.Sources
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
