@@ -1306,13 +1306,13 @@ namespace KeyMagic.Sources
 
         public static MyGridCol_ImpExpInfo New_ProgressStep(string Text)
         {
-            return new MyGridCol_ImpExpInfo(0, Text) { p_Width = 300, p_Flags = GridColumnFlag.Marked_A };
+            return new MyGridCol_ImpExpInfo(0, 300, Text, GridColumnFlag.Marked_A);
 
         } // New_ProgressStep
 
         public static MyGridCol_ImpExpInfo New_Result(int Offset, string Text, GridColumnFlag Flags)
         {
-            return new MyGridCol_ImpExpInfo(Offset, Text) { p_Width = 300, p_Flags = GridColumnFlag.HasImage | Flags };
+            return new MyGridCol_ImpExpInfo(Offset, 300, Text, GridColumnFlag.HasImage | Flags);
 
         } // New_Result
 
