@@ -168,7 +168,10 @@ namespace KeyMagic.Sources
 		{
 			foreach ( KeyValuePair<MyTblMain_Module, MyDlgData_SettSort> Item in p_SortActiveDict )
 			{
-				p_Template_User.p_ModuleDict[ Item.Key.p_TblID ].p_Sort_Active = Item.Value.ConvertToSortData();
+				if ( Item.Key.IsListTypePossible( MyListType.SortActive ) )
+				{
+					p_Template_User.p_ModuleDict[ Item.Key.p_TblID ].p_Sort_Active = Item.Value.ConvertToSortData();
+				}
 			}
 			foreach ( KeyValuePair<MyTblMain_Module, MyList<MyDlgData_SettSort>> Item in p_SortFavoriteDict )
 			{
