@@ -5,9 +5,11 @@ namespace Microsoft.Office.Interop.Excel
     {
         public Workbooks Workbooks { get; }
 
+        public bool DisplayAlerts { get; set; } = true;
+
         public Application()
         {
-            Workbooks = new Workbooks();
+            Workbooks = new Workbooks(this);
         }
 
         public void Quit()

@@ -29,7 +29,7 @@ namespace Microsoft.Office.Interop.Excel
                 }
                 Rows.Add(Cells);
             }
-            MiniExcel.SaveAs((string)Filename, Rows, printHeader: false, overwriteFile: true);
+            MiniExcel.SaveAs((string)Filename, Rows, printHeader: false, overwriteFile: !m_Owner.m_App.DisplayAlerts);
         }
 
         public void Close(object SaveChanges)

@@ -11,6 +11,13 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<Workbook> m_List = new List<Workbook>();
 
+        internal readonly Application m_App;
+
+        internal Workbooks(Application App)
+        {
+            m_App = App;
+        }
+
         public int Count => m_List.Count;
 
         public Workbook Add(object Template)

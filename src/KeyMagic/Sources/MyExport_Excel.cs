@@ -113,6 +113,7 @@ namespace KeyMagic.Sources
             try
             {
                 App = new Microsoft.Office.Interop.Excel.Application();
+                App.DisplayAlerts = false;
                 Book = App.Workbooks.Add(Missing.Value);
                 Sheet = (Worksheet)Book.ActiveSheet;
                 Range = Sheet.get_Range("A1", Missing.Value).get_Resize(Values.GetLength(0), Math.Max(Values.GetLength(1), 1));
