@@ -517,6 +517,13 @@ namespace KeyMagic.Sources
         }
         private void            _OnRunWorkerCompleted ( object sender , RunWorkerCompletedEventArgs e )
         {
+            if ( e.Error != null )
+            {
+                MessageBox.Show ( this , e.Error.Message , Text , MessageBoxButtons.OK , MessageBoxIcon.Error ) ;
+                if ( p_StatusStrip != null ) p_StatusStrip.Items.Remove ( m_ProgressBarHost ) ;
+                if ( p_AcceptBtn != null ) p_AcceptBtn.Enabled = true ;
+                return ;
+            }
             Close() ;
         }
         public void             ThreadSave              ( MethodInvoker Delegate )
