@@ -611,7 +611,7 @@ namespace KeyMagic.Sources
                                 int addToLeft1 = item.rectScrollBar.Left - cRect.Item2.Right;
                                 int addToLeft2 = cRect.Item2.Left - item.rectItemB.Left;
                                 int ptX = addToLeft1 > sz.Width || addToLeft2 < sz.Width ? cRect.Item2.Right : cRect.Item2.Left - sz.Width;
-                                int ptY = isTitleAreaFirst ? cRect.Item2.Top * (2 * rowHeight) + 2 : cRect.Item2.Top + 1;
+                                int ptY = isTitleAreaFirst ? cRect.Item2.Top + (2 * rowHeight) + 2 : cRect.Item2.Top + 1;
                                 var rect = new Rectangle(ptX, ptY, sz.Width, cRect.Item2.Height);
                                 item.dictText[HG_ItemTextType.Dynamic].Add(Tuple.Create(textFont, text,
                                     TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine, rect));
