@@ -465,13 +465,17 @@ namespace KeyMagic.Sources {
                     foreach (var Key in MyLockSys_Cache.GetList(m_LockSys_Master.m_Rec.p_ID, TblID).Cast<IMyRecMain_KeyOrCyl>().Where((x) => x.p_Quantity == 0 && x.p_ProtectType == ProtectType.Protected)) {
                         Key.p_ProtectType = ProtectType.NotProtected;
                         Key.p_OrderID = 0;
-                        m_Dda.AddBlockItem((MyDbMaster<TblID_Main, FldID_Main>.MyRecB)Key, UpdFlag.None);
+                        if (speedUp) {
+                            m_Dda.AddBlockItem((MyDbMaster<TblID_Main, FldID_Main>.MyRecB)Key, UpdFlag.None);
+                        } else {
+                            ((MyDbMaster<TblID_Main, FldID_Main>.MyRecB)Key).UpdateRec();
+                        }
                     }
                 }
             } catch {
                 // do nothing
             } finally {
-                m_Dda.ExecuteBlock();
+                if (speedUp) { m_Dda.ExecuteBlock(); }
             }
         }
 
@@ -594,10 +598,11 @@ namespace KeyMagic.Sources {
 
             _Import_PreWork(Worker);
 
+            MyKwdModImp Mod_Current = null;
             try {
-                foreach (MyKwdModImp Mod in GetModule_SortedFor_AnalyseOrImport().Where((x) => x.HasRec_Src)) { Mod.Import(Worker); if (Mod.m_Status == KwdModImpStatus.Import_Abort) { break; } }
+                foreach (MyKwdModImp Mod in GetModule_SortedFor_AnalyseOrImport().Where((x) => x.HasRec_Src)) { Mod_Current = Mod; Mod.Import(Worker); if (Mod.m_Status == KwdModImpStatus.Import_Abort) { break; } }
             } catch {
-                // do nothing
+                if (Mod_Current != null) { Mod_Current.m_Status = KwdModImpStatus.Import_Err; }
             } finally {
                 if (speedUp) { m_Dda.ExecuteBlock(); m_Dda.ExecuteBlockSortKeyAndMatrix(); }
             }
