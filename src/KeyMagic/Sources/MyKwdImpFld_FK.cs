@@ -412,7 +412,7 @@ namespace KeyMagic.Sources
             MySuitingUnique suiting_unique = HasSuitingUnique ? MySuitingUnique.New(Rec_LockSys, m_Mod.m_Tbl, m_Str_Suiting_Unique) : null;
             if (suiting_unique != null && m_Status == ImpFldStatus.Valid2)
             {
-                m_UniqueKey2 = MyUniqueKey.New(m_Rec.RidNew, suiting_unique.m_disp_suiting, m_UniqueKey2.m_Unique_LockSys, m_UniqueKey2.m_SuitingType);
+                m_UniqueKey2 = MyUniqueKey.New(m_Mod_Foreign.KwdRid, suiting_unique.m_disp_suiting, m_UniqueKey2.m_Unique_LockSys, m_UniqueKey2.m_SuitingType);
             }
             Rec_Foreign = Get_ForeignRec(Rec_LockSys, suiting_unique);
             if (Rec_Foreign == null)
