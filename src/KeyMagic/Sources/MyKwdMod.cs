@@ -645,8 +645,8 @@ namespace KeyMagic.Sources
                     Add_20(KwdFid.JD_LockSys_Brand, DataBase.FldID_Main.JourCyl_LockSys_Brand, FldFlag.SetModSpec12 | FldFlag.ImpRstNul);
                     Add_20(KwdFid.JD_LockSys_SystemDesc, DataBase.FldID_Main.JourCyl_LockSys_SystemDesc, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
                     Add_20(KwdFid.JD_CylSuiting_DescA, DataBase.FldID_Main.JourCyl_CylSuiting_DescA, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
-                    Add_20(KwdFid.JK_LockSys_SystemInfo, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef1A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
-                    Add_20(KwdFid.JK_LockSys_Brand, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef2A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
+                    Add_20(KwdFid.JD_CylSuiting_UserDef1A, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef1A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
+                    Add_20(KwdFid.JD_CylSuiting_UserDef2A, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef2A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
                     Add_20(KwdFid.JD_CylSuiting_UserDef3A, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef3A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
                     Add_20(KwdFid.JD_CylSuiting_UserDef4A, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef4A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
                     Add_20(KwdFid.JD_CylSuiting_UserDef5A, DataBase.FldID_Main.JourCyl_CylSuiting_UserDef5A, FldFlag.SetModSpec10 | FldFlag.ImpRstNul);
