@@ -556,7 +556,7 @@ namespace KeyMagic.Sources
 			}
 			else
 			{
-				m_HashCode = m_Unique.GetHashCode() ^ m_Unique_LockSys.GetHashCode();
+				m_HashCode = m_Unique.GetHashCode();
 			}
 		}
 
