@@ -581,7 +581,7 @@ namespace KeyMagic.Sources {
             {
                 return 0;
             }
-            long len = (long)(Math.Log(Cnt, _GetBase(Pattern)) + 1);
+            long len = _DigitCount(Cnt, _GetBase(Pattern));
             if (Pattern == StuPatternType.Numeric_YNK)
             {
                 return len + 1;
@@ -2945,6 +2945,14 @@ namespace KeyMagic.Sources {
                             desc);
             }
         }
+        private static long _DigitCount (long Cnt, long Base) {
+            long len = 0;
+            do {
+                len++;
+                Cnt /= Base;
+            } while (Cnt > 0);
+            return len;
+        }
         private static long _GetBase (StuPatternType Pattern) {
             switch (Pattern)
             {
@@ -2972,8 +2980,7 @@ namespace KeyMagic.Sources {
                 return 0;
             }
             var _base = _GetBase(Pattern);
-            var Val = Math.Log(Cnt, _base) + 1;
-            var _int = (long)Val;
+            var _int = _DigitCount(Cnt, _base);
             if (ElemType_Cnt == StuElemType.Cnt_YNK)
             {
                 return _int + 1;
