@@ -51,7 +51,7 @@ namespace KeyMagic.Sources
                 if (ch > m_MinChar)
                 {
                     --ch;
-                    if (LastCharIndex == 0)
+                    if (LastCharIndex == 0 && ch > m_MinChar)
                     {
                         return new string(ch, 1);
                     }
