@@ -143,6 +143,7 @@ namespace KeyMagic.UserControls
             MyDlgData_Export Data = p_DlgData;
             Data.m_ImpExpType.p_Sel = m_List_Type[m_Combo_Type.SelectedIndex].p_Value as MyImpExpTypeItem;
             m_Label_TypeExt.Text = Data.m_ImpExpType.p_Sel == null ? string.Empty : Data.m_ImpExpType.p_Sel.m_TextExt;
+            m_Check_ShowOpt.Visible = Data.m_ImpExpType.p_Sel != null && Data.m_ImpExpType.p_Sel.Format == ImpExpFlag.Kwd;
         }
 
         public override bool OnReadCtrlData(ReadReason Reason)
