@@ -77,6 +77,7 @@ namespace KeyMagic.Sources.Dialogs
 
             m_VerSplit.Dock             = DockStyle.Fill;
             m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.Size             = new Size(480, 338);
             m_VerSplit.SplitterDistance = 150;
             m_VerSplit.Name             = "m_VerSplit";
             m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);

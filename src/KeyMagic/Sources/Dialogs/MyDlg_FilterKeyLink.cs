@@ -74,6 +74,7 @@ namespace KeyMagic.Sources.Dialogs
 
             m_VerSplit.Dock             = DockStyle.Fill;
             m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.Size             = new Size(680, 398);
             m_VerSplit.SplitterDistance = 180;
             m_VerSplit.Name             = "m_VerSplit";
 

@@ -62,6 +62,7 @@ namespace KeyMagic.Sources.Dialogs
 
             m_VerSplit.Dock             = DockStyle.Fill;
             m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.Size             = new Size(900, 518);
             m_VerSplit.SplitterDistance = 380;
             m_VerSplit.Panel1MinSize    = 380;
             m_VerSplit.Name             = "m_VerSplit";

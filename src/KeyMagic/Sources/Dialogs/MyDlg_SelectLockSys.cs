@@ -60,6 +60,7 @@ namespace KeyMagic.Sources.Dialogs
 
             m_VerSplit.Dock             = DockStyle.Fill;
             m_VerSplit.Orientation      = Orientation.Vertical;
+            m_VerSplit.Size             = new Size(600, 378);
             m_VerSplit.SplitterDistance = 150;
             m_VerSplit.Name             = "m_VerSplit";
             m_VerSplit.Panel2.Controls.Add(m_Panel_Ctrl);
