@@ -272,6 +272,7 @@ namespace KeyMagic.Tests
         public void SelectedKeys_ExportToAnExcelList_OfOnlyThoseKeys()
         {
             MyList<MyGridRowBase> keys = _NewProjectWithKeys("g.dkdb");
+            _Export(new MyList<MyGridRowBase>(), "sel.xlsx");
             string file = _Export(new MyList<MyGridRowBase>(keys[1]), "sel.xlsx");
 
             _NewProject("h.dkdb");

@@ -168,6 +168,9 @@ namespace KeyMagic.Tests
             Assert.Contains("Main door", text);
             Assert.Contains("Entrance", text);
             Assert.Contains("\r\nP;Meier;", text);
+            // the cylinder's line last, after an empty line and without a line break
+            string cylLine = text.Split(new[] { "\r\n" }, StringSplitOptions.None).Single(l => l.Contains("Entrance"));
+            File.WriteAllText(_File("a.kwd"), text.Replace(cylLine + "\r\n", "").TrimEnd() + "\r\n\r\n" + cylLine, System.Text.Encoding.Default);
 
             _NewProject("b.dkdb");
             MyKwdImp imp = _Import(_File("a.kwd"));
