@@ -24,20 +24,4 @@ namespace KeyMagic.UserControls
       m_List_PanelInfo.Add(new MyMaskPanelInfo(this, FldInfo));
     }
   }
-
-  public class MyMaskPanelInfo
-  {
-    public MyMaskGroupInfo m_GroupInfo;
-    public MyMaskFldInfo[] m_FldInfo;
-
-    public MyMaskPanelInfo(MyMaskGroupInfo GroupInfo, params MyMaskFldInfo[] FldInfo)
-    {
-      m_GroupInfo = GroupInfo;
-
-      foreach (MyMaskFldInfo  fi in FldInfo)
-        fi.m_PanelInfo = this;
-
-      m_FldInfo = FldInfo;
-    }
-  }
 }
