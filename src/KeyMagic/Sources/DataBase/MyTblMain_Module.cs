@@ -345,7 +345,7 @@ namespace KeyMagic.Sources.DataBase
       if (Enumerable != null)
       {
         foreach (FldID_Main FldID in Enumerable)
-          List.Add((T1)(object)MyFldMain.Get(FldID).NewFldItem<T2>());
+          List.Add((T1)MyFldMain.Get(FldID).NewFldItem<T2>());
       }
       return List;
     }
@@ -359,7 +359,7 @@ namespace KeyMagic.Sources.DataBase
       {
         foreach (FldID_Main FldID in Sort(flds))
         {
-          List.Add((T1)(object)MyFldMain.Get(FldID).NewFldItem<T2>());
+          List.Add((T1)MyFldMain.Get(FldID).NewFldItem<T2>());
         }
       }
       return List;
