@@ -471,9 +471,6 @@ namespace KeyMagic.Sources.DataBase
                {
                   using (IVistaDBTable VistaTbl = VistaDatabase.OpenTable(tbl.p_DbName_Write, true, false))
                   {
-                     MyFldMain fldContainer = MyFldMain.Get(FldID_Main.Key_Container);
-                     MyFldMain fldUser = MyFldMain.Get(FldID_Main.Key_User);
-                     MyFldMain fldQuantity = MyFldMain.Get(FldID_Main.Key_Quantity);
                      IEnumerable<MyFldB> insFlds = tbl.p_FldList_InDb.Where(x => !x.p_IsPrimaryKey && !x.p_IsTimeStamp);
                      foreach (MyRecB rec in recs)
                      {
