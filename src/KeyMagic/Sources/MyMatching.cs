@@ -548,10 +548,8 @@ namespace KeyMagic.Sources
 			m_Unique_LockSys = Unique_LockSys.Trim().ToUpper();
 			m_SuitingType = suitingType;
 
-			m_HashCode = m_Unique_LockSys.GetHashCode();
 			if(m_kwdRid == KwdRid.Epos)
 			{
-				m_HashCode = m_Unique_LockSys.GetHashCode();
 				m_HashCode = m_Unique_LockSys.GetHashCode();
 			}
 			else
