@@ -83,6 +83,7 @@ namespace CommonClasses
             System.Uri uri = new System.Uri(pathRes.FTP_Path);
             var result = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(uri);
             result.Credentials = CommonClasses.MyFTP.Credentials;
+            result.EnableSsl = true;
             result.UsePassive = true;
             result.UseBinary = true;
             result.KeepAlive = false;
@@ -115,11 +116,7 @@ namespace CommonClasses
         }
         public static void Upload(CommonClasses.MyPathRes path, byte[] data)
         {
-            using (System.Net.WebClient wc = new System.Net.WebClient())
-            {
-                wc.Credentials = CommonClasses.MyFTP.Credentials;
-                wc.UploadData(path.FTP_Path, data);
-            }
+            CommonClasses.MyFTP.Upload(path, data, new System.Threading.CancellationTokenSource());
         }
         public static byte[] ZipIt(System.Tuple<string, byte[]>[] entries)
         {
